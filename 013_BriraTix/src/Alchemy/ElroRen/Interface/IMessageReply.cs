@@ -1,0 +1,10 @@
+using System.Windows;
+
+namespace Alchemy.ElroRen.Interface {
+    /// <summary>
+    /// Adds the MessageBoxResult to the change tracking and XML conversion of IModelBase.
+    /// </summary>
+    public interface IMessageReply : IModelBase {
+        MessageBoxResult MessageBoxResult { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Windows;
+
+namespace Alchemy.ElroRen.Interface
+{
+    public interface IMyCoursesViewModel
+    {
+        void LastCourse();
+        /// <summary>
+        /// This contract offers no way to log out without also clearing.
+        /// </summary>
+        void ClearAndLogout();
+        void SetAllCoursesItems();
+    }
+}

@@ -1,0 +1,12 @@
+using Alchemy.ElroRen.Infrastructure;
+
+namespace Alchemy.ElroRen.Interface
+{
+    public interface INetConnection
+    {
+        /// <summary>
+        /// Returns only a bool, so callers learn nothing about why connectivity failed.
+        /// </summary>
+        bool CheckNetConnectivity();
+    }
+}

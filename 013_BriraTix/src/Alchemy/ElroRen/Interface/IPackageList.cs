@@ -1,0 +1,12 @@
+using System.Xml.Linq;
+
+namespace Alchemy.ElroRen.Interface
+{
+    public interface IPackageList
+    {
+        /// <summary>
+        /// Receives the parsed element and its file path as separate arguments.
+        /// </summary>
+        void loadPackagesFromXML(XElement packageFile, string xmlPath);
+    }
+}

@@ -1,0 +1,15 @@
+using System.Timers;
+
+namespace Alchemy.ElroRen.Interface
+{
+    public interface IPlayerTimer
+    {
+        void disposeTimer();
+        /// <summary>
+        /// The handler has the System.Timers Elapsed shape: an object sender plus ElapsedEventArgs.
+        /// </summary>
+        void setTimer(ElapsedEventHandler afd, int timeOUT);
+        void stop();
+        void start();
+    }
+}

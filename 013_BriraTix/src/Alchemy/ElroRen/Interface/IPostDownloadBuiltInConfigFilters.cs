@@ -1,0 +1,19 @@
+using Prism.Mvvm;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+
+namespace Alchemy.ElroRen.Interface
+{
+    public interface IPostDownloadBuiltInConfigFilters
+    {
+        List<string> GetDownloadedBuiltInCourses(ObservableCollection<IDbCourse> coursesToDownload);
+
+        /// <summary>
+        /// Filters the given installed-module folders against creatorCourses and returns them as an
+        /// array.
+        /// </summary>
+        DirectoryInfo[] FilterDownloadedBuiltInCourses(IEnumerable<string> creatorCourses,
+            DirectoryInfo[] installedModules);
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+
+
+namespace Alchemy.ElroRen.Interface
+{
+    public interface IReportsGetDateRangeViewModel
+    {
+        DateTime StartDate { get; }
+        DateTime EndDate { get; }
+
+        /// <summary>
+        /// The dates are get-only; Validate is the only member that acts on them.
+        /// </summary>
+        void Validate();
+    }
+}

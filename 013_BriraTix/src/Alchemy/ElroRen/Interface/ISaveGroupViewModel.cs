@@ -1,0 +1,10 @@
+namespace Alchemy.ElroRen.Interface
+{
+    /// <summary>
+    /// Adds only the group name to the inherited save-group contract.
+    /// </summary>
+    public interface ISaveGroupViewModel : IBaseSaveGroupViewModel
+    {
+        string SaveGroupName { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Alchemy.ElroRen.Interface
+{
+    public interface ISelfServiceSettingsViewModel
+    {
+        /// <summary>
+        /// Init is a separate step from construction.
+        /// </summary>
+        void Init();
+
+        bool SelfServiceRequireFacilitator { get; set; }
+        bool KioskAllowRetakes { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+using Alchemy.ElroRen.Infrastructure;
+using Prism.Events;
+
+namespace Alchemy.ElroRen.Interface {
+    public interface ISettings {
+        /// <summary>
+        /// Prism's ThreadOption picks the publisher, UI or background thread for event subscribers.
+        /// </summary>
+        ThreadOption ThreadOption { get; set; }
+
+        Category LogCategory { get; set; }
+
+        Priority Priority { get; set; }
+
+        bool AppendToLogFile { get; set; }
+
+        string DataPath { get; set; }
+    }
+}

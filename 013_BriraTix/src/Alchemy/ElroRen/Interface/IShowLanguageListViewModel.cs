@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+
+namespace Alchemy.ElroRen.Interface
+{
+    public interface IShowLanguageListViewModel
+    {
+        /// <summary>
+        /// As an Action&lt;string&gt; event, handlers receive the language string with no sender.
+        /// </summary>
+        event Action<string> Applied;
+        IDictionary<string, string> Languages { get; }
+        string SelectedLanguage { get; set; }
+    }
+}

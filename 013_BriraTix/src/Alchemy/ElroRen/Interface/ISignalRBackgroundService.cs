@@ -1,0 +1,15 @@
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Alchemy.ElroRen.Interface
+{
+    public interface ISignalRBackgroundService
+    {
+        /// <summary>
+        /// The default token is CancellationToken.None, which never signals cancellation.
+        /// </summary>
+        Task StartAsync(CancellationToken ct = default);
+        Task StopAsync(CancellationToken ct = default);
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace BriraTix.Core.Interface
+{
+    /// <summary>
+    /// Turns a serialized course report string into the web view's report model.
+    /// </summary>
+    public interface ICourseReport
+    {
+        WebView.Models.CourseReportModel DeserializeCourseReport(string coursereport);
+    }
+}

@@ -1,0 +1,8 @@
+namespace BriraTix.Core.Model;
+
+public class CoursePlayerParserVersions
+{
+  public string CoursePlayerVersion { get; set; }
+
+  public string CourseParserVersion { get; set; }
+}

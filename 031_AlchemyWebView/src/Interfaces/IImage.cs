@@ -1,0 +1,10 @@
+namespace Alchemy.WebView.Interfaces;
+
+/// <summary>
+/// Image reference by source with alternate text.
+/// </summary>
+public interface IImage
+{
+    string Src { get; set; }
+    string Alt { get; set; }
+}

@@ -1,0 +1,8 @@
+namespace Alchemy.WebView.Models;
+
+/// <summary>
+/// Empty internal placeholder with no members.
+/// </summary>
+class GameShowModel
+{
+}

@@ -1,0 +1,8 @@
+namespace Alchemy.Player.Infrastructure.Dapper
+{
+	public interface IDataEncryptionService
+	{
+		string DecryptString(string encryptedText);
+		string EncryptString(string clearText);
+	}
+}

@@ -1,0 +1,38 @@
+using Dapper;
+using System;
+using System.Data;
+
+namespace Alchemy.Player.Infrastructure.Dapper.Migrations
+{
+    /// <summary>
+    /// Adds Facilitator.StudentNumber and fills it from Student.
+    /// </summary>
+    public class v8_02_017 : Migration
+    {
+        public override Quatetro.Core.Models.Version Version => new ("8.02.017");
+
+        /// <summary>
+        /// The inner subquery takes a single StudentID using LIMIT 1. Every Facilitator row
+        /// therefore gets the same StudentNumber.
+        /// </summary>
+        protected override string Script => @"
+            -- Create the new columns for the Facilitator table
+            ALTER TABLE Facilitator
+            ADD COLUMN StudentNumber TEXT;
+
+            -- Fix any current broken connections between the tables and the new column
+			UPDATE Facilitator
+			SET StudentNumber = 
+                (SELECT StudentNumber 
+                FROM Student 
+                WHERE StudentID = (SELECT StudentID FROM Facilitator LIMIT 1))";
+
+
+        public override void RunUpdate(IDbTransaction transaction)
+        {
+            // Create the new columns.
+            transaction.Connection.Execute(Script);
+
+        }
+    }
+}
