@@ -35,6 +35,14 @@ namespace Alchemy.Logging
         /// <summary>
         /// Fine-grained information messages that are most useful to debug an application.
         /// </summary>
-        Debug
+        Debug,
+        /// <summary>
+        /// Other spellings the callers use, each the same level as the member it names.
+        /// </summary>
+        Normal = Info,
+        INFO = Info,
+        WARN = Warn,
+        ERROR = Error,
+        DEBUG = Debug
     }
 }

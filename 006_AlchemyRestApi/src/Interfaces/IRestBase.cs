@@ -1,4 +1,3 @@
-using Alchemy.Logging.Interfaces;
 using RestSharp;
 using System.Net;
 

@@ -1,4 +1,3 @@
-using Alchemy.RestApi.Model;
 using Newtonsoft.Json;
 using RestSharp;
 using System.Collections.Generic;

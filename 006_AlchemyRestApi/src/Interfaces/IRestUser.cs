@@ -1,4 +1,3 @@
-using Alchemy.RestApi.Model;
 using Alchemy.RestApi.Models;
 using Newtonsoft.Json;
 using RestSharp;

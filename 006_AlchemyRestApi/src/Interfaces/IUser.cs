@@ -1,5 +1,3 @@
-using Alchemy.RestApi.Connectors;
-using Alchemy.RestApi.Model;
 using Alchemy.RestApi.Models;
 using Newtonsoft.Json;
 using RestSharp;

@@ -7,7 +7,13 @@ namespace Alchemy.Player.UpdaterShared.Interfaces
         Debug,
         Exception,
         Info,
-        Warn
+        Warn,
+        // Other names the callers use, each logged as the member it names.
+        Error = Exception,
+        Warning = Warn,
+        Application = Info,
+        System = Info,
+        Internet = Info
     }
 
     /// <summary>
@@ -18,7 +24,11 @@ namespace Alchemy.Player.UpdaterShared.Interfaces
         None,
         High,
         Medium,
-        Low
+        Low,
+        // Other names the callers use, each the same priority as the member it names.
+        Important = High,
+        Normal = Medium,
+        Verbose = Low
     }
 
     /// <summary>

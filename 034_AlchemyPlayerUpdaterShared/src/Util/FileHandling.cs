@@ -10,7 +10,7 @@ public static class FileHandling
 	/// Never throws: empty paths and missing targets are ignored and failures are logged at low
 	/// priority.
 	/// </summary>
-	public static void SafeDelete(string path, ICustomLogger logger, bool isDirectory = false)
+	public static void SafeDelete(this string path, ICustomLogger logger, bool isDirectory = false)
 	{
 		try
 		{
