@@ -1,7 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 
-namespace Alchemy.ElroRen.Interface {
+namespace BriraTix.Core.Interface {
     public interface IManageUserViewModel {
         /// <summary>
         /// global:: makes this bind to the top-level Prism namespace even if a nested namespace

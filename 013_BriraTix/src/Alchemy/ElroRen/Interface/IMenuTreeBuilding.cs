@@ -5,9 +5,9 @@ using Alchemy.RestApi.Models;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Alchemy.ElroRen.Infrastructure;
+using BriraTix.Core.Infrastructure;
 
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     public interface IMenuTreeBuilding
     {

@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace Alchemy.ElroRen.Interface {
+namespace BriraTix.Core.Interface {
     /// <summary>
     /// Adds MessageBox button and icon choices to the change tracking and XML conversion of
     /// IModelBase.

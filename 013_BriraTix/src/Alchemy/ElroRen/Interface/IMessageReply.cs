@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace Alchemy.ElroRen.Interface {
+namespace BriraTix.Core.Interface {
     /// <summary>
     /// Adds the MessageBoxResult to the change tracking and XML conversion of IModelBase.
     /// </summary>

@@ -1,6 +1,6 @@
-using Alchemy.ElroRen.Infrastructure;
+using BriraTix.Core.Infrastructure;
 
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     public interface IMessages
     {

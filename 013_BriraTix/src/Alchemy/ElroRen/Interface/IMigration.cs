@@ -1,8 +1,8 @@
-using Alchemy.ElroRen.Models;
+using BriraTix.Core.Models;
 using System.Data;
 
 
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     public interface IMigration
     {
@@ -10,7 +10,7 @@ namespace Alchemy.ElroRen.Interface
         /// Written in full so that adding using System cannot make Version ambiguous with
         /// System.Version.
         /// </summary>
-        Alchemy.ElroRen.Models.Version Version { get; }
+        BriraTix.Core.Models.Version Version { get; }
         void RunUpdate(IDbTransaction transaction);
     }
 }

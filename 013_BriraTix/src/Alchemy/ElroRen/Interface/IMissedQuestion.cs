@@ -1,4 +1,4 @@
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     /// <summary>
     /// Pairs one question's text with its answer, both held as plain strings.

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Xml.Linq;
 
-namespace Alchemy.ElroRen.Interface {
+namespace BriraTix.Core.Interface {
     /// <summary>
     /// IRevertibleChangeTracking gives every model IsChanged, AcceptChanges and RejectChanges on
     /// top of change notification.

@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     public interface IMyCoursesViewModel
     {

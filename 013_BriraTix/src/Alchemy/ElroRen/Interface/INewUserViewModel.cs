@@ -1,7 +1,7 @@
 using System.Windows.Media;
 
-namespace Alchemy.ElroRen.Interface {
-    using Alchemy.ElroRen.Infrastructure;
+namespace BriraTix.Core.Interface {
+    using BriraTix.Core.Infrastructure;
     using System.Windows;
     using System.Windows.Input;
 

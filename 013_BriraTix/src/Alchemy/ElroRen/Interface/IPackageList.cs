@@ -1,6 +1,6 @@
 using System.Xml.Linq;
 
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     public interface IPackageList
     {

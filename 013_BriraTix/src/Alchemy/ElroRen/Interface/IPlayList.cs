@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     public interface IPlayList
     {

@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
 
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     /// <summary>
     /// Groups playlist course items under ItemName, with a flag for self-service use.

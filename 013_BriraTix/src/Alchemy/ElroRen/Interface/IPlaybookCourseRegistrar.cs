@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     public interface IPlaybookCourseRegistrar
     {

@@ -1,6 +1,6 @@
 using System.Timers;
 
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     /// <summary>
     /// Same members as IPlayerTimer but a distinct type, so neither can stand in for the other.

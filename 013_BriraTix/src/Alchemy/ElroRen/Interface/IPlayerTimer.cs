@@ -1,6 +1,6 @@
 using System.Timers;
 
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     public interface IPlayerTimer
     {

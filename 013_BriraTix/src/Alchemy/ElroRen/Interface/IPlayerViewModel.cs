@@ -1,5 +1,5 @@
-using Alchemy.ElroRen.Infrastructure;
-using Alchemy.ElroRen.Models;
+using BriraTix.Core.Infrastructure;
+using BriraTix.Core.Models;
 using Alchemy.WebView.Models;
 using Prism.Ioc;
 using System;
@@ -9,7 +9,7 @@ using System.Windows;
 using ListCollectionView = System.Windows.Data.ListCollectionView;
 using Screen = System.Windows.Forms.Screen;
 
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     /// <summary>
     /// Screen and ListCollectionView come in as aliases so that System.Windows.Forms and

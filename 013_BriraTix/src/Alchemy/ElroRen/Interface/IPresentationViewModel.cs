@@ -2,7 +2,7 @@ using System.Collections.ObjectModel;
 using System.Windows.Media.Imaging;
 
 
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     public interface IPresentationViewModel
     {

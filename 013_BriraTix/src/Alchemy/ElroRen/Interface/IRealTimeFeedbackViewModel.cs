@@ -1,7 +1,7 @@
 using Alchemy.WebView.Models;
 using System;
 
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     public interface IRealTimeFeedbackViewModel
     {

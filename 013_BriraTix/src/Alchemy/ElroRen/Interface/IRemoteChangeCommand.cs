@@ -1,6 +1,6 @@
 using System.Windows.Input;
 
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     /// <summary>
     /// An ICommand that also exposes StopTimer to callers outside command execution.

@@ -1,8 +1,8 @@
-using Alchemy.ElroRen.Infrastructure;
+using BriraTix.Core.Infrastructure;
 using System.Windows.Data;
 
 
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     public interface IRemotesModel
     {

@@ -2,7 +2,7 @@ using System;
 
 
 
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     public interface IReportsGetDateRangeViewModel
     {

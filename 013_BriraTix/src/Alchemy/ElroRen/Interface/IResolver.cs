@@ -1,4 +1,4 @@
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     /// <summary>
     /// Covariant: an IResolver&lt;Derived&gt; can be used where an IResolver&lt;Base&gt; is

@@ -1,7 +1,7 @@
 using System.Windows.Input;
-using Alchemy.ElroRen.Infrastructure;
+using BriraTix.Core.Infrastructure;
 
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     public interface IRestoreRemoteGroupViewModel
     {

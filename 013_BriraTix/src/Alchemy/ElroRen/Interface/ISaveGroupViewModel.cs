@@ -1,4 +1,4 @@
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     /// <summary>
     /// Adds only the group name to the inherited save-group contract.

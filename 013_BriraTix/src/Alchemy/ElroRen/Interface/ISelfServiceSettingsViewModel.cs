@@ -1,4 +1,4 @@
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     public interface ISelfServiceSettingsViewModel
     {

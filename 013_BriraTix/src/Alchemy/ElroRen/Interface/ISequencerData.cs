@@ -1,7 +1,7 @@
 using System;
 
 
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     public interface ISequencerData
     {

@@ -1,9 +1,9 @@
-using Alchemy.ElroRen.Infrastructure;
+using BriraTix.Core.Infrastructure;
 using System.Collections;
 using System.IO.Ports;
 using System.Windows;
 
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     public interface ISerialClass
     {

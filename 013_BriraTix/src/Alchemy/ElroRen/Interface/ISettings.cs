@@ -1,7 +1,7 @@
-using Alchemy.ElroRen.Infrastructure;
+using BriraTix.Core.Infrastructure;
 using Prism.Events;
 
-namespace Alchemy.ElroRen.Interface {
+namespace BriraTix.Core.Interface {
     public interface ISettings {
         /// <summary>
         /// Prism's ThreadOption picks the publisher, UI or background thread for event subscribers.

@@ -2,7 +2,7 @@ using System.Windows;
 using Prism.Ioc;
 
 
-namespace Alchemy.ElroRen.Interface
+namespace BriraTix.Core.Interface
 {
     public interface IShowChildWindow
     {

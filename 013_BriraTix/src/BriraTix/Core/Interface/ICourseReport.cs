@@ -5,6 +5,6 @@ namespace BriraTix.Core.Interface
     /// </summary>
     public interface ICourseReport
     {
-        WebView.Models.CourseReportModel DeserializeCourseReport(string coursereport);
+        Alchemy.WebView.Models.CourseReportModel DeserializeCourseReport(string coursereport);
     }
 }
