@@ -1,5 +1,5 @@
 /// <summary>
-/// Values are numbered 0 to 6 in declaration order, so reordering changes them.
+/// Values are numbered 0 to 7 in declaration order, so reordering changes them.
 /// </summary>
 public enum CourseTypes
 {
@@ -9,5 +9,16 @@ public enum CourseTypes
     StandaloneTest,
     StandaloneEval,
     LinkedTest,
-    LinkedEval
+    LinkedEval,
+    NONE,
+
+    /// <summary>
+    /// The upper-case spellings the playback uses, equal to the values above.
+    /// </summary>
+    COMPANY = Company,
+    CREATOR = Creator,
+    STANDALONETEST = StandaloneTest,
+    STANDALONEEVAL = StandaloneEval,
+    LINKEDTEST = LinkedTest,
+    LINKEDEVAL = LinkedEval
 }

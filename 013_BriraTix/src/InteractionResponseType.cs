@@ -7,5 +7,6 @@ public enum InteractionResponseType
     /// Game is 0 and Question is 1, so reordering swaps their values.
     /// </summary>
     Game,
-    Question
+    Question,
+    Multiple
 }

@@ -17,7 +17,7 @@ namespace BriraTix.Core.Interface
         /// Returns untyped nodes, so consumers must type-test each item. Default argument values
         /// are compiled into callers; changing them needs callers rebuilt.
         /// </summary>
-        ObservableCollection<object> CreateLearningPlanTreeCollection(IEnumerable<IMenuCourseItem> menucourselist, ObservableCollection<LearningPlan> learningPlans,
+        ObservableCollection<object> CreateLearningPlanTreeCollection(IEnumerable<IMenuCourseItem> menucourselist, ObservableCollection<Alchemy.Player.Domain.LearningPlan> learningPlans,
             ObservableCollection<Parent> parents, bool filterByActiveAssignments = false, IEnumerable<ActiveCourse> activeCourses = null);
         ObservableCollection<object> CreateCategoryTreeCollection(IEnumerable<IMenuCourseItem> menucourselist,
             IEnumerable<Icourse_config> builtincourselist

@@ -35,7 +35,7 @@ namespace BriraTix.Core.Infrastructure
         public bool Unpack()
         {
             var filename = GetFilePath(ZIP_FILENAME);
-            var targetPath = Path.GetDirectoryName("C:\\ProgramData\\Northwind Labs\\Quatetro\\_Updates\\Blackbox\\BriraTix.Update.Blackbox.exe");
+            var targetPath = Path.GetDirectoryName(Commands.LaunchUpdaterCommand.UPDATER_PATH);
 
             try
             {

@@ -12,5 +12,17 @@ public enum CommandNames
     ReportsGetReportCommand,
     ReportsGetDateRangeViewCommand,
     DownloadZipRecordsCommand,
-    ChangeAutoCourseDownloadsViewCommand
+    ChangeAutoCourseDownloadsViewCommand,
+    UpdateFacilitator,
+    Sessions,
+    Help,
+
+    /// <summary>
+    /// The short names the message file uses for the same commands.
+    /// </summary>
+    Main = MainPlayVideoCommand,
+    Report = ReportsGetReportCommand,
+    DateRange = ReportsGetDateRangeViewCommand,
+    DownloadZip = DownloadZipRecordsCommand,
+    AutoViewLink = ChangeAutoCourseDownloadsViewCommand
 }

@@ -33,5 +33,8 @@ public enum CustomMessageBoxResult
     Yes, 
     No, 
     Restart, 
-    Exit
+    Exit,
+    FirstButton,
+    SecondButton,
+    StopCourses
 }

@@ -6,10 +6,21 @@ namespace BriraTix.Core.Interface;
 public enum Category
 {
     /// <summary>
-    /// Numbered 0 to 3 in declaration order.
+    /// Debug, Exception, Info and Warn are numbered 0 to 3; the later spellings follow.
     /// </summary>
     Debug,
     Exception,
     Info,
-    Warn
+    Warn,
+    General,
+    Issue,
+    API,
+    User,
+
+    /// <summary>
+    /// Other spellings of the same four categories, equal to them.
+    /// </summary>
+    Question = Debug,
+    Information = Info,
+    Warning = Warn
 }

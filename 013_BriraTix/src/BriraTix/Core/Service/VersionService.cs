@@ -42,11 +42,23 @@ public abstract class VersionService : IVersionService
       }
     }
 
-    return new UpdateVersionInfo
+    var latest = new UpdateVersionInfo
     {
       Version = localVersion,
       Source = UpdateVersionSource.Local
     };
+
+    if (pendingVersion.CompareTo(latest.Version) > 0)
+    {
+      latest = new UpdateVersionInfo { Version = pendingVersion, Source = UpdateVersionSource.Pending };
+    }
+
+    if (remoteVersion.CompareTo(latest.Version) > 0)
+    {
+      latest = new UpdateVersionInfo { Version = remoteVersion, Source = UpdateVersionSource.Remote };
+    }
+
+    return latest;
   }
 
   private Version ParseVersionFromFile(string path)
@@ -68,14 +80,30 @@ public abstract class VersionService : IVersionService
     return ParseVersionFromFile(path);
   }
 
+  /// <summary>
+  /// Reads the Version.txt served beside the payload (baseUrl/UrlPath/Version.txt); null when it
+  /// cannot be fetched or read.
+  /// </summary>
   protected async Task<Version> GetRemoteVersion(string baseUrl, CancellationToken cancelToken)
   {
-    return new Version(1, 0);
+    var url = $"{baseUrl.TrimEnd('/')}/{UrlPath}/{VERSION_FILENAME}";
+    var tempPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), VERSION_FILENAME);
+    try
+    {
+      return await _downloadSvc.DownloadFileAsync(url, tempPath, cancelToken) ? ParseVersionFromFile(tempPath) : null;
+    }
+    finally
+    {
+      if (Directory.Exists(Path.GetDirectoryName(tempPath)))
+      {
+        Directory.Delete(Path.GetDirectoryName(tempPath), true);
+      }
+    }
   }
 
   public async Task<bool> IsLaterVersionAvailable(string baseUrl, CancellationToken cancelToken)
   {
-    var newVersionInfo = await GetLatestVersion(baseUrl, CancellationToken.None);
+    var newVersionInfo = await GetLatestVersion(baseUrl, cancelToken);
     return newVersionInfo.Version.CompareTo(GetLocalVersion()) == 1;
   }
 }

@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.Windows.Threading;
+
+namespace BriraTix.Core.Infrastructure
+{
+    /// <summary>
+    /// An ObservableCollection that may be changed from any thread: each change notification is
+    /// passed to a listening view on that view's own dispatcher.
+    /// </summary>
+    public class MTObservableCollection<T> : ObservableCollection<T>
+    {
+        public MTObservableCollection()
+        {
+        }
+
+        public MTObservableCollection(IEnumerable<T> items) : base(items)
+        {
+        }
+
+        public override event NotifyCollectionChangedEventHandler CollectionChanged;
+
+        protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
+        {
+            var handlers = CollectionChanged;
+            if (handlers == null)
+            {
+                return;
+            }
+
+            using (BlockReentrancy())
+            {
+                foreach (NotifyCollectionChangedEventHandler handler in handlers.GetInvocationList())
+                {
+                    if (handler.Target is DispatcherObject dispatcherObject && !dispatcherObject.CheckAccess())
+                    {
+                        dispatcherObject.Dispatcher.Invoke(DispatcherPriority.DataBind, handler, this, e);
+                    }
+                    else
+                    {
+                        handler(this, e);
+                    }
+                }
+            }
+        }
+    }
+}

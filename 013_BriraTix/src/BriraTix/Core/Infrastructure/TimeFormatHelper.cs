@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BriraTix.Core.Interface;
+
+namespace BriraTix.Core.Infrastructure
+{
+    /// <summary>
+    /// Adds up the durations of the courses a kiosk user has chosen. A course duration is given per
+    /// locale as "h:mm" or "h:mm:ss"; the first one is counted.
+    /// </summary>
+    public class TimeFormatHelper
+    {
+        private readonly ICustomLogger _customLogger;
+        private readonly IMessages _messages;
+        private TimeSpan _estimatedTime = TimeSpan.Zero;
+
+        public TimeFormatHelper(ICustomLogger customLogger, IMessages messages)
+        {
+            _customLogger = customLogger;
+            _messages = messages;
+        }
+
+        public void AddEstimatedTime(IDictionary<string, string> courseDuration)
+        {
+            _estimatedTime += ParseDuration(courseDuration);
+        }
+
+        /// <summary>
+        /// The total never goes below zero.
+        /// </summary>
+        public void SubstractEstimatedTime(IDictionary<string, string> courseDuration)
+        {
+            _estimatedTime -= ParseDuration(courseDuration);
+            if (_estimatedTime < TimeSpan.Zero)
+            {
+                _estimatedTime = TimeSpan.Zero;
+            }
+        }
+
+        public void ResetEstimatedTime()
+        {
+            _estimatedTime = TimeSpan.Zero;
+        }
+
+        /// <summary>
+        /// The total as hours, minutes and seconds, for example "1:05:00"; hours are not wrapped at 24.
+        /// </summary>
+        public string GetEstimatedTime()
+        {
+            return $"{(int)_estimatedTime.TotalHours}:{_estimatedTime.Minutes:00}:{_estimatedTime.Seconds:00}";
+        }
+
+        private TimeSpan ParseDuration(IDictionary<string, string> courseDuration)
+        {
+            var duration = courseDuration?.Values.FirstOrDefault(d => !string.IsNullOrWhiteSpace(d));
+            if (duration == null)
+            {
+                return TimeSpan.Zero;
+            }
+
+            var parts = duration.Split(':');
+            if (parts.Length >= 2 && parts.Length <= 3 &&
+                int.TryParse(parts[0], out var hours) && int.TryParse(parts[1], out var minutes))
+            {
+                var seconds = 0;
+                if (parts.Length == 3 && !int.TryParse(parts[2], out seconds))
+                {
+                    seconds = 0;
+                }
+
+                return new TimeSpan(hours, minutes, seconds);
+            }
+
+            _customLogger?.Log("Course duration not understood: " + duration, Category.Warn, Priority.Low, GetType());
+            return TimeSpan.Zero;
+        }
+    }
+}

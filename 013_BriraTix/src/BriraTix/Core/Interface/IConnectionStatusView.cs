@@ -1,0 +1,6 @@
+namespace BriraTix.Core.Interface
+{
+    public interface IConnectionStatusView
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace BriraTix.Core.Interface
+{
+    /// <summary>
+    /// The footer view of the base station connection.
+    /// </summary>
+    public interface IConnectionStatusViewModel
+    {
+        object View { get; }
+    }
+}

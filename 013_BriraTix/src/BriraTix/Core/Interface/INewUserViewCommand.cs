@@ -1,0 +1,8 @@
+using System.Windows.Input;
+
+namespace BriraTix.Core.Interface
+{
+    public interface INewUserViewCommand : ICommand
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace BriraTix.Core.Interface
+{
+    /// <summary>
+    /// Uploads the stored training records.
+    /// </summary>
+    public interface ITrainingRecordUpload
+    {
+        void UploadTRs();
+    }
+}

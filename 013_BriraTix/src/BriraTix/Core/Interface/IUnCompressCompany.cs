@@ -1,0 +1,9 @@
+namespace BriraTix.Core.Interface
+{
+    /// <summary>
+    /// Unpacks a company course.
+    /// </summary>
+    public interface IUnCompressCompany
+    {
+    }
+}

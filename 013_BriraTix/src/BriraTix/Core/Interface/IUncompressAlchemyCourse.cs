@@ -1,0 +1,10 @@
+namespace BriraTix.Core.Interface
+{
+    /// <summary>
+    /// Unpacks a downloaded course.
+    /// </summary>
+    public interface IUncompressAlchemyCourse
+    {
+        bool ExtractAlchemyCourse(IDbCourse alchemyCourse);
+    }
+}

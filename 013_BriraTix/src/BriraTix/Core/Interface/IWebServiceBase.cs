@@ -1,0 +1,9 @@
+namespace BriraTix.Core.Interface
+{
+    /// <summary>
+    /// A web service download.
+    /// </summary>
+    public interface IWebServiceBase
+    {
+    }
+}

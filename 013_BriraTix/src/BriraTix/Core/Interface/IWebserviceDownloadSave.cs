@@ -1,0 +1,9 @@
+namespace BriraTix.Core.Interface
+{
+    /// <summary>
+    /// Saves the web service download settings.
+    /// </summary>
+    public interface IWebserviceDownloadSave
+    {
+    }
+}

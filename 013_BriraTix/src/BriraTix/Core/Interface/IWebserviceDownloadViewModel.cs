@@ -1,0 +1,10 @@
+namespace BriraTix.Core.Interface
+{
+    /// <summary>
+    /// The web service download choices.
+    /// </summary>
+    public interface IWebserviceDownloadViewModel
+    {
+        bool IsDownloadContentChecked { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace BriraTix.Core.Interface
+{
+    /// <summary>
+    /// Checks course archives.
+    /// </summary>
+    public interface IZipUtils
+    {
+        bool CheckIfZipIsValid(string zipPath);
+    }
+}
