@@ -16,6 +16,8 @@ namespace Alchemy.InstallShield.Helper
                         Directory.Delete(target, true);
                     }
 
+                    Directory.CreateDirectory(target);
+
                     var subDirectories = Directory.GetDirectories(source, "*", SearchOption.AllDirectories);
                     foreach (var directory in subDirectories)
                     {
