@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
-using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
@@ -67,12 +66,12 @@ namespace Prism.Regions
                 throw new InvalidOperationException("A ContentControl that has content cannot be a region.");
             }
             region.ActiveViews.CollectionChanged += (s, e) => regionTarget.Content = region.ActiveViews.FirstOrDefault();
-            // A view added to (or left in) a region with no active view becomes the active one.
+            // A view added to a region with no active view becomes the active one.
             region.Views.CollectionChanged += (s, e) =>
             {
-                if (!region.ActiveViews.Any() && region.Views.Any())
+                if (e.Action == NotifyCollectionChangedAction.Add && !region.ActiveViews.Any())
                 {
-                    region.Activate(region.Views.First());
+                    region.Activate(e.NewItems[0]);
                 }
             };
         }

@@ -371,6 +371,11 @@ namespace Prism.Regions
         /// </summary>
         public static void UpdateRegions()
         {
+            // Regions are made on the UI thread; a look-up from a worker thread sees those made so far.
+            if (System.Windows.Threading.Dispatcher.FromThread(System.Threading.Thread.CurrentThread) == null)
+            {
+                return;
+            }
             foreach (var weakElement in PendingElements.ToList())
             {
                 if (!weakElement.TryGetTarget(out var element))
