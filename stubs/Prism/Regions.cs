@@ -139,8 +139,6 @@ namespace Prism.Regions
 
         public event NotifyCollectionChangedEventHandler CollectionChanged;
 
-        public bool Contains(object value) => _items.Contains(value);
-
         public IEnumerator<object> GetEnumerator() => _items.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
