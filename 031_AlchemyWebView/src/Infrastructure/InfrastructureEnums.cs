@@ -66,5 +66,9 @@ public enum ControllerCommands
     updateUser,
     getCurrentInteraction,
     interactionCollectionComplete,
-    getCourseParserPlayerVersions
+    getCourseParserPlayerVersions,
+    // The page's script objects the commands are called on.
+    controller,
+    PlayerController,
+    localController
 }

@@ -47,24 +47,16 @@ public class InfoPanelModel
     public string Message { get; set; }
     public string Src { get; set; }
 }
-public class SlideModel
+public partial class SlideModel
 {
-    public string Id { get; set; }
     /// <summary>
     /// Nullable, so an unset value stays distinct from false.
     /// </summary>
     public bool? FirstQuestion { get; set; }
-    public bool ShowIntro { get; set; } = false;
     /// <summary>
     /// Slides are Other unless marked as Question or Game.
     /// </summary>
     public SlideType SlideType { get; set; } = SlideType.Other;
-    public string Template { get; set; }
-    /// <summary>
-    /// TemplateBase here, whereas ISlide exposes object; SlideModel does not implement ISlide.
-    /// </summary>
-    public TemplateBase TemplateData { get; set; }
-    public string Transition { get; set; }
 }
 
 public enum SlideType

@@ -5,7 +5,7 @@ namespace Alchemy.WebView.Models;
 /// <summary>
 /// TemplateData is untyped; its shape depends on Template.
 /// </summary>
-public class SlideModel : ISlide
+public partial class SlideModel : ISlide
 {
     public bool ShowIntro { get; set; }
 
