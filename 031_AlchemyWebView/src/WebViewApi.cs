@@ -454,9 +454,8 @@ namespace Alchemy.WebView
             args[0] = userId;
             args[1] = answer;
             // The time is sent as milliseconds since the Unix epoch, like JavaScript Date values.
-            // For example, 1970-01-01 00:00:01 UTC gives 1000. The subtraction ignores
-            // DateTimeKind, so a local time shifts the result by the UTC offset.
-            args[2] = (responseTime - UnixEpoch).TotalMilliseconds;
+            // For example, 1970-01-01 00:00:01 UTC gives 1000. A local time is taken to UTC first.
+            args[2] = (responseTime.ToUniversalTime() - UnixEpoch).TotalMilliseconds;
             args[3] = batteryLevel;
             return _jsRunner.InvokeQueueScript(ControllerCommands.addUserAnswer.ToString(), args,
                 nameof(ControllerCommands.controller));
@@ -726,11 +725,9 @@ namespace Alchemy.WebView
             if (!Enum.TryParse(args.FunctionName, out ControllerEvents courseEvent))
                 throw new ArgumentException("An invalid state was dispatched from CoursePlayer");
 
-            // The handler table is built lazily on the first message from the page and then kept,
-            // so it holds the delegates subscribed at that moment. Handlers added to
-            // CoursePlayingEvent and the other state events after the first JSExtInvoke are never
-            // called through this table.
-            _eventPairs = _eventPairs ?? CreateEventPairs();
+            // The handler table is built on each message from the page, so it holds the delegates
+            // subscribed at that moment.
+            _eventPairs = CreateEventPairs();
 
             // broadcast event for matching CourseState
             if (_eventPairs.ContainsKey(courseEvent)) _eventPairs[courseEvent]?.Invoke(this, MakeCourseStateEventArgs(args.Arguments));
