@@ -4,7 +4,6 @@
 // invoked, is recorded in FunctionCalls. RaiseJSExtInvoke and RaiseConsoleMessage let a test play the page.
 using System;
 using System.Collections.Generic;
-using System.IO;
 
 namespace EO.WebBrowser
 {
@@ -33,9 +32,6 @@ namespace EO.WebBrowser
 
         /// <summary>The page functions the host called, by name, with their arguments, in call order.</summary>
         public List<(string Function, object[] Arguments)> FunctionCalls { get; } = new List<(string, object[])>();
-
-        /// <summary>The resource handlers registered now, in registration order.</summary>
-        public IReadOnlyList<ResourceHandler> ResourceHandlers => _handlers;
 
         /// <summary>
         /// Loads the address through the first registered handler that matches it, then raises LoadCompleted
