@@ -156,7 +156,12 @@ namespace Prism.Events
         {
             lock (Subscriptions)
             {
-                Subscriptions.RemoveAll(s => s.Matches(subscriber));
+                // One call removes one subscription of the action, the earliest.
+                var index = Subscriptions.FindIndex(s => s.Matches(subscriber));
+                if (index >= 0)
+                {
+                    Subscriptions.RemoveAt(index);
+                }
             }
         }
     }
