@@ -1,7 +1,6 @@
 using System.Net.Http;
 using System.Security.Cryptography;
 using Alchemy.Player.UpdaterService.Application.Interfaces;
-using Alchemy.Player.UpdaterService.Domain.Logger;
 using Alchemy.Player.UpdaterShared.Interfaces;
 using Alchemy.Player.UpdaterShared.Models;
 using Alchemy.Player.UpdaterShared.Util;
