@@ -42,7 +42,16 @@ namespace Alchemy.Player.UpdaterService
             );
 
             //REquired set dependency
-            services.AddSingleton<IRegistryWrapper, UpdaterShared.Models.RegistryWrapper>();
+            if (OperatingSystem.IsWindows())
+            {
+                services.AddSingleton<IRegistryWrapper, UpdaterShared.Models.RegistryWrapper>();
+            }
+            else
+            {
+                // No registry off Windows: its stand-in keeps the values in registry.ini in the
+                // working directory.
+                services.AddSingleton<IRegistryWrapper>(new FileRegistry.FileRegistryWrapper("registry.ini"));
+            }
             // A second CustomLogger instance, separate from the static one in Program, is shared
             // by all resolved services.
             services.AddSingleton<ICustomLogger, CustomLogger>();

@@ -49,12 +49,11 @@ namespace Alchemy.Player.UpdaterService.Controllers
                 {
                     _logger.Log($"Installer failed to launch for path: {request.InstallerPath}", 
                         Category.Info, Priority.Low);
-                    return StatusCode(500, 
-                        Problem(
+                    return Problem(
                             detail: "The installer could not be launched.", 
                             statusCode: 500, 
                             title: "Installer launch failed"
-                    ));
+                    );
                 }
 
                 _logger.Log($"Installer launched successfully for path: {request.InstallerPath}", 
@@ -65,12 +64,11 @@ namespace Alchemy.Player.UpdaterService.Controllers
             {
                 _logger.Log($"Failed to launch installer from zip: {ex.Message}", 
                     Category.Error, Priority.Low);
-                return StatusCode(500, 
-                    Problem(
+                return Problem(
                         detail: ex.Message, 
                         statusCode: 500, 
                         title: "Error launching installer"
-                ));
+                );
             }
         }
 
@@ -105,10 +103,10 @@ namespace Alchemy.Player.UpdaterService.Controllers
                 _logger.Log($"Failed to download WhatsNew.xml: {ex.Message}", 
                     Category.Error, Priority.Low);
 
-                return StatusCode(500, Problem(
+                return Problem(
                     detail: ex.Message,
                     statusCode: 500,
-                    title: "Error downloading WhatsNew.xml"));
+                    title: "Error downloading WhatsNew.xml");
             }
         }
 

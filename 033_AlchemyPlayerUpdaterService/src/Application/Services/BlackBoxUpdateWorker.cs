@@ -268,7 +268,9 @@ namespace Alchemy.Player.UpdaterService.Application.Services
             "Blackbox"
         );
 
-        public const string UpdaterPath = @"C:\ProgramData\Alchemy Systems\Quatetro\_Updates\Blackbox\BriraTix.Update.Blackbox.exe";
+        public static readonly string UpdaterPath = Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
+            "Alchemy Systems", "Quatetro", "_Updates", "Blackbox", "BriraTix.Update.Blackbox.exe");
         private const string ZIP_NAME = "Blackbox.zip";
         private const string MD5_NAME = "Blackbox.zip.md5";
         private const string TXT_NAME = "Version.txt";

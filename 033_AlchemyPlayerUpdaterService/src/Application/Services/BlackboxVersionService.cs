@@ -171,8 +171,13 @@ namespace Alchemy.Player.UpdaterService.Application.Services
         private readonly IRegistryWrapper _registry;
         private readonly IDownloadService _downloadService;
 
-        public const string UpdaterPath = @"C:\ProgramData\Alchemy Systems\Quatetro\_Updates\Blackbox\BriraTix.Update.Blackbox.exe";
-        public const string PendingBase = @"C:\ProgramData\Alchemy Systems\Quatetro\_Updates\Pending";
+        // The same CommonApplicationData folders DownloadService and BlackBoxUpdateWorker use.
+        public static readonly string UpdaterPath = Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
+            "Alchemy Systems", "Quatetro", "_Updates", "Blackbox", "BriraTix.Update.Blackbox.exe");
+        public static readonly string PendingBase = Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
+            "Alchemy Systems", "Quatetro", "_Updates", "Pending");
         public const string VersionFilename = "Version.txt";
         public const string UrlPath = "Blackbox";
         #endregion

@@ -133,7 +133,7 @@ namespace Alchemy.Player.UpdaterService.Application.Services
                 {
                     _logger.Log("PLAYER_AUTO_UPDATE_URL tunable not configured. Skipping WhatsNew download.",
                         Category.Internet, Priority.Medium);
-                    return;
+                    throw new InvalidOperationException("PLAYER_AUTO_UPDATE_URL tunable not configured.");
                 }
 
                 Directory.CreateDirectory(destinationDirectory);
@@ -143,6 +143,7 @@ namespace Alchemy.Player.UpdaterService.Application.Services
             catch (Exception ex)
             {
                 _logger.Log($"Error in DownloadWhatsNewAsync: {ex.Message}", Category.Exception, Priority.Medium);
+                throw;
             }
         }
 
@@ -161,11 +162,13 @@ namespace Alchemy.Player.UpdaterService.Application.Services
                 else
                 {
                     _logger.Log($"Failed to download WhatsNew.xml: {response.Message}", Category.Exception, Priority.Medium);
+                    throw new InvalidOperationException(response.Message);
                 }
             }
             catch (Exception ex)
             {
                 _logger.Log($"Unknown error downloading WhatsNew.xml: {ex.Message}", Category.Exception, Priority.Medium);
+                throw;
             }
         }
 
@@ -174,7 +177,7 @@ namespace Alchemy.Player.UpdaterService.Application.Services
             if (Directory.Exists(_extractDir))
             {
                 _logger.Log($"Cleaning up old extraction directory: {_extractDir}", Category.System, Priority.Low);
-                _extractDir.SafeDelete(_logger);
+                _extractDir.SafeDelete(_logger, true);
             }
         }
 
@@ -258,7 +261,12 @@ namespace Alchemy.Player.UpdaterService.Application.Services
         {
             try
             {
-                var path = _registry.GetValue(REGISTRY_PATH, APPLICATION_PATH_KEY, null)?.ToString();
+                // Looked up as LocateInstallation does: the 32-bit view first, then the base key.
+                var path = _registry.GetValue(_win8PlusKey, APPLICATION_PATH_KEY, null)?.ToString();
+                if (string.IsNullOrEmpty(path))
+                {
+                    path = _registry.GetValue(REGISTRY_PATH, APPLICATION_PATH_KEY, null)?.ToString();
+                }
 
                 if (string.IsNullOrEmpty(path))
                 {
@@ -320,7 +328,7 @@ namespace Alchemy.Player.UpdaterService.Application.Services
                     whatsNewPath.SafeDelete(_logger, false);
                 }
 
-                parentDir.SafeDelete(_logger);
+                parentDir.SafeDelete(_logger, true);
             }
 
             // Also delete WhatsNew.xml and its .md5 file from Pending folder if they exist

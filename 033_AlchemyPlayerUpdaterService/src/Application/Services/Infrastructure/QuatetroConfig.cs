@@ -50,7 +50,7 @@ namespace Alchemy.Player.UpdaterService.Application.Services.Infrastructure
             }
 
             // Setup FileSystemWatcher to monitor config file changes
-            var directoryPath = Path.GetDirectoryName(XmlFileName);
+            var directoryPath = Path.GetDirectoryName(Path.GetFullPath(XmlFileName));
             var fileName = Path.GetFileName(XmlFileName);
 
             if (string.IsNullOrEmpty(directoryPath) || string.IsNullOrEmpty(fileName))
