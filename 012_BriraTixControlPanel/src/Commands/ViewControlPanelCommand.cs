@@ -76,7 +76,9 @@ namespace BriraTix.ControlPanel.Commands
                     IViewAuthentication authentication = _containerProvider.Resolve<IViewAuthentication>();
                     showChildWin.InitializeChildWindow(_containerProvider, childwidth, childheight, true, System.Windows.WindowStyle.SingleBorderWindow);
                     IRegion serviceRegion = _regionManager.Regions["CPRegionName"];
-                    authentication.LoadAuthentication(serviceRegion, _containerProvider, true);
+                    // No "Show all" on the panel's own prompt: it would open the panel without the
+                    // password, the flag above being already set.
+                    authentication.LoadAuthentication(serviceRegion, _containerProvider, false);
                     _msgFile = _containerProvider.Resolve<IMessages>();
                     _msgFile.SelectedCommand = _containerProvider.Resolve<IViewControlPanelCommand>();
                 }

@@ -3,12 +3,14 @@ using Alchemy.Player.Infrastructure.Dapper;
 using BriraTix.EvviVan;
 using BriraTix.EvviVan.Services;
 using BriraTix.Core.Commands;
-using BriraTix.Core.Config;
 using BriraTix.Core.Infrastructure;
 using BriraTix.Core.Interface;
-using BriraTix.Core.Internals;
 using BriraTix.Core.Model;
 using BriraTix.Core.Service;
+using BriraTix.Main;
+using BriraTix.Main.Commands;
+using BriraTix.Main.View;
+using BriraTix.Main.ViewModel;
 using BriraTix.Shell.Model;
 using BriraTix.Shell.ViewModel;
 using Prism.Ioc;
@@ -49,11 +51,15 @@ namespace BriraTix.Shell
 
         protected override Window CreateShell()
         {
-            return Container.Resolve<Shell>();
+            return Container.Resolve<Views.Shell>();
         }
 
         protected override void RegisterTypes(IContainerRegistry containerRegistry)
         {
+            // This must run before any setting is read, such as those below, because a corrupt user
+            // config throws on first access.
+            CheckUserConfig();
+
             // DataPath is the data folder beside the executable's folder and ends in a backslash,
             // so callers can append file names directly.
             var settings = new Settings
@@ -143,6 +149,16 @@ namespace BriraTix.Shell
             // EvviVan
             containerRegistry.RegisterSingleton<ISignalRBackgroundService, SignalRBackgroundService>();
 
+            // Main (020) has no module: its home view is the first view of the main content region
+            // and the guided screens' "MainView" step; its view model and commands go with it.
+            containerRegistry.Register<IMainViewModel, MainViewModel>();
+            containerRegistry.Register<object, MainView>("MainView");
+            Container.Resolve<IRegionViewRegistry>().RegisterViewWithRegion("MainContentRegionName", typeof(MainView));
+            containerRegistry.Register<IMediaElementMediaOpenedCommand, MediaElementMediaOpenedCommand>();
+            containerRegistry.Register<IMediaElementPlayMediaCommand, MediaElementPlayMediaCommand>();
+            containerRegistry.Register<IMediaElementPauseMediaCommand, MediaElementPauseMediaCommand>();
+            containerRegistry.Register<IGetManagerTunableForAutomaticDownload, GetManagerTunableForAutomaticDownloadCommand>();
+
             // Instantiate the class for the Global Registry class
             var registryInstance = new GetRegistry(Container.Resolve<ICustomLogger>());
             containerRegistry.RegisterInstance((IQuatetroRegistry)registryInstance);
@@ -180,10 +196,6 @@ namespace BriraTix.Shell
                 Environment.Exit(1);
                 return;
             }
-
-            // This must run before any user setting is read, such as Fullscreen below, because a
-            // corrupt user config throws on first access.
-            CheckUserConfig();
 
             // MainWindow is the Shell built by CreateShell.
             System.Windows.Application.Current.MainWindow = MainWindow;

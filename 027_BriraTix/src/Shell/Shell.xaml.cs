@@ -7,7 +7,7 @@ using BriraTix.Shell.Model;
 using Prism.Ioc;
 using SizeChangedEventArgs = System.Windows.SizeChangedEventArgs;
 
-namespace BriraTix.Shell
+namespace BriraTix.Shell.Views
 {
     /// <summary>
     /// Interaction logic for Shell.xaml

@@ -220,7 +220,7 @@ public sealed class SignalRBackgroundService : ISignalRBackgroundService, IAsync
     {
         var body = new
         {
-            downloadPath = destinationPath,
+            destinationPath,
             force = ""
         };
 

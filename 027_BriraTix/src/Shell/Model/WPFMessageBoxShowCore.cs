@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Windows;
 
-using BriraTix.Core.Enum.Message;
 using BriraTix.Core.Interface;
 using BriraTix.Shell.Views;
 
@@ -17,7 +16,7 @@ namespace BriraTix.Shell.Model
                 // A given owner is only checked when it is non-null; with no owner, the most
                 // recent open child window or the main window is used once the main window has
                 // loaded.
-                if (owner == null && ((Window)Application.Current.MainWindow).IsLoaded)
+                if (owner == null && Application.Current.MainWindow?.IsLoaded == true)
                 {
                     // Matches by exact type name, so subclasses count only if named ChildWindow.
                     var lastChildWindow = Application.Current.Windows.OfType<Window>().LastOrDefault(x => x.GetType().Name.Equals("ChildWindow") && x.IsLoaded);
