@@ -177,7 +177,7 @@ public class CreateSQLiteDatabase : ICreateSQLiteDatabase
 
            @"CREATE TABLE 'Student' 
 (
-                            'StudentID' TEXT PRIMARY KEY,
+                            'StudentID' INTEGER PRIMARY KEY,
                             'StudentNumber' TEXT,
                             'LastName' TEXT,
                             'FirstName' TEXT,

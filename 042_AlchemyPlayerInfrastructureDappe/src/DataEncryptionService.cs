@@ -1,8 +1,10 @@
 using System;
+using System.IO;
 using System.Security.AccessControl;
 using System.Security.Cryptography;
 using System.Security.Principal;
 using System.Text;
+using BriraTix.Core.Interface;
 
 namespace Alchemy.Player.Infrastructure.Dapper
 {
@@ -17,12 +19,14 @@ namespace Alchemy.Player.Infrastructure.Dapper
 				Flags = CspProviderFlags.UseMachineKeyStore,
 				KeyContainerName = @"Alchemy Player Database"
 			};
-			var ca = new CryptoKeyAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), CryptoKeyRights.FullControl, AccessControlType.Allow);
-			cp.CryptoKeySecurity = new CryptoKeySecurity();
-			cp.CryptoKeySecurity.SetAccessRule(ca);
-
 			using (var rsa = new RSACryptoServiceProvider(cp))
 			{
+				// Everyone gets full control of the key container, set on its machine key file.
+				var keyFile = new FileInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Microsoft\Crypto\RSA\MachineKeys", rsa.CspKeyContainerInfo.UniqueKeyContainerName));
+				var ca = new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl, AccessControlType.Allow);
+				var keySecurity = keyFile.GetAccessControl();
+				keySecurity.SetAccessRule(ca);
+				keyFile.SetAccessControl(keySecurity);
 				_rsaBlob = rsa.ExportCspBlob(true);
 			}
 		}

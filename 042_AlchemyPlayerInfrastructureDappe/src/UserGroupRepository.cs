@@ -103,12 +103,13 @@ public class UserGroupRepository : IUserGroupRepository
 		try
 		{
 			using var conn = _databaseConnectionProvider.GetDbConnection();
-			// The student number is compared as given, so it must be in the same form (encrypted
-			// or plain) as it was stored.
+			// The student number is put in the form AddUserToGroup stored it in.
 			_dapperWrapper.Execute(conn, @"DELETE FROM Is_In_Group 
                         WHERE User_GroupID = @UserGroupId 
                         AND StudentNumber = @StudentNumber",
-				new { UserGroupId = groupId, StudentNumber = studentNumber });
+				new { UserGroupId = groupId, StudentNumber = FeatureService.IsFeatureEnabled(FeatureService.Keys.PiiEncryption)
+					? _dataEncryptionService.EncryptString(studentNumber)
+					: studentNumber });
 		}
 		catch (Exception e)
 		{

@@ -160,8 +160,8 @@ namespace BriraTix.SisConfig.Model
                 else
                 {
                     // Node not found, create new node along with child nodes
-                    string concatenatedValues = string.Join(",", strValues.Select(value => $"<{childElementName}>{value}</{childElementName}>"));
-                    return AddNodeIfNotAvailable(strToFind, concatenatedValues);
+                    return AddNodeIfNotAvailable(strToFind, string.Empty) && doc.SelectSingleNode(strToFind) != null
+                        && UpdateConfigValueWithChildren(strToFind, strValues, childElementName);
                 }
             }
             catch (Exception ex)

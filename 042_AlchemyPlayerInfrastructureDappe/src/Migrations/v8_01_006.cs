@@ -9,7 +9,7 @@ namespace Alchemy.Player.Infrastructure.Dapper.Migrations
     /// </summary>
     public class v8_01_006 : Migration
     {
-        public override Quatetro.Core.Models.Version Version => new Quatetro.Core.Models.Version("8.01.006");
+        public override BriraTix.Core.Models.Version Version => new BriraTix.Core.Models.Version("8.01.006");
 
         protected override string Script { get; }
         

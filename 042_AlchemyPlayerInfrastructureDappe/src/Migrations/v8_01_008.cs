@@ -10,7 +10,7 @@ namespace Alchemy.Player.Infrastructure.Dapper.Migrations
     /// </summary>
     public class v8_01_008: Migration
     {
-        public override Quatetro.Core.Models.Version Version => new Quatetro.Core.Models.Version("8.01.008");
+        public override BriraTix.Core.Models.Version Version => new BriraTix.Core.Models.Version("8.01.008");
 
         /// <summary>
         /// ADD COLUMN fails if the column already exists, so this step depends on running only

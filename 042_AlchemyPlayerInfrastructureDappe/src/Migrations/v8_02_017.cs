@@ -9,7 +9,7 @@ namespace Alchemy.Player.Infrastructure.Dapper.Migrations
     /// </summary>
     public class v8_02_017 : Migration
     {
-        public override Quatetro.Core.Models.Version Version => new ("8.02.017");
+        public override BriraTix.Core.Models.Version Version => new ("8.02.017");
 
         /// <summary>
         /// The inner subquery takes a single StudentID using LIMIT 1. Every Facilitator row

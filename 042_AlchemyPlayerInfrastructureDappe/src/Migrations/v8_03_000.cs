@@ -10,7 +10,7 @@ namespace Alchemy.Player.Infrastructure.Dapper.Migrations
     /// </summary>
     public class v8_03_000 : Migration
     {
-        public override Quatetro.Core.Models.Version Version => new("8_03_000");
+        public override BriraTix.Core.Models.Version Version => new("8_03_000");
 
         protected override string Script => @"
 			CREATE TABLE IF NOT EXISTS DownloadedCourses

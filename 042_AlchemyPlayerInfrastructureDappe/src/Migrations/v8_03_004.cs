@@ -10,7 +10,7 @@ namespace Alchemy.Player.Infrastructure.Dapper.Migrations
     /// </summary>
     public class v8_03_004 : Migration
     {
-        public override Quatetro.Core.Models.Version Version => new("8_03_004");
+        public override BriraTix.Core.Models.Version Version => new("8_03_004");
 
         /// <summary>
         /// Only rows where StudentNumber is NULL or empty are changed. Rows with no matching

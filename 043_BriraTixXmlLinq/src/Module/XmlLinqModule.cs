@@ -8,7 +8,7 @@ namespace BriraTix.XmlLinq.Module
     /// <summary>
     /// Prism loads this module by this name and calls RegisterTypes before OnInitialized.
     /// </summary>
-    [Module(ModuleName = "XmlLinqModule")]
+    [Prism.Modularity.Module(ModuleName = "XmlLinqModule")]
     public class XmlLinqModule : IModule
     {
         public void RegisterTypes(IContainerRegistry containerRegistry)
