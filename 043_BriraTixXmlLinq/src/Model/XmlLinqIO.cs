@@ -1,4 +1,3 @@
-using BriraTix.Core.Enums;
 using BriraTix.Core.Interface;
 using BriraTix.Core.Service;
 using System;
