@@ -7,10 +7,6 @@ using BriraTix.Core.Infrastructure;
 using BriraTix.Core.Interface;
 using BriraTix.Core.Model;
 using BriraTix.Core.Service;
-using BriraTix.Main;
-using BriraTix.Main.Commands;
-using BriraTix.Main.View;
-using BriraTix.Main.ViewModel;
 using BriraTix.Shell.Model;
 using BriraTix.Shell.ViewModel;
 using Prism.Ioc;
@@ -64,10 +60,10 @@ namespace BriraTix.Shell
             // so callers can append file names directly.
             var settings = new Settings
             {
-                AppendToLogFile = Properties.Settings.Default.AppendToLogfile,
+                AppendToLogFile = Shell.Properties.Settings.Default.AppendToLogfile,
                 DataPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\..\data\",
-                LogCategory = Properties.Settings.Default.LogCategory,
-                ThreadOption = Properties.Settings.Default.ThreadOption,
+                LogCategory = Shell.Properties.Settings.Default.LogCategory,
+                ThreadOption = Shell.Properties.Settings.Default.ThreadOption,
             };
 
             containerRegistry.RegisterInstance((ISettings)settings);
@@ -148,16 +144,6 @@ namespace BriraTix.Shell
 
             // EvviVan
             containerRegistry.RegisterSingleton<ISignalRBackgroundService, SignalRBackgroundService>();
-
-            // Main (020) has no module: its home view is the first view of the main content region
-            // and the guided screens' "MainView" step; its view model and commands go with it.
-            containerRegistry.Register<IMainViewModel, MainViewModel>();
-            containerRegistry.Register<object, MainView>("MainView");
-            Container.Resolve<IRegionViewRegistry>().RegisterViewWithRegion("MainContentRegionName", typeof(MainView));
-            containerRegistry.Register<IMediaElementMediaOpenedCommand, MediaElementMediaOpenedCommand>();
-            containerRegistry.Register<IMediaElementPlayMediaCommand, MediaElementPlayMediaCommand>();
-            containerRegistry.Register<IMediaElementPauseMediaCommand, MediaElementPauseMediaCommand>();
-            containerRegistry.Register<IGetManagerTunableForAutomaticDownload, GetManagerTunableForAutomaticDownloadCommand>();
 
             // Instantiate the class for the Global Registry class
             var registryInstance = new GetRegistry(Container.Resolve<ICustomLogger>());
@@ -260,7 +246,7 @@ namespace BriraTix.Shell
             else
             {
                 _customLogger.Log("QUATETRO tracker -- Loading QUATETRO Player in Normal Mode", Category.Warn, Priority.Medium, GetType());
-                if (Properties.Settings.Default.Fullscreen)
+                if (Shell.Properties.Settings.Default.Fullscreen)
                 {
                     System.Windows.Application.Current.MainWindow.WindowStyle = WindowStyle.SingleBorderWindow;
                     System.Windows.Application.Current.MainWindow.WindowState = WindowState.Maximized;
@@ -380,9 +366,9 @@ namespace BriraTix.Shell
         {
             try
             {
-                if (Properties.Settings.Default != null)
+                if (Shell.Properties.Settings.Default != null)
                 {
-                    _ = Properties.Settings.Default.Expender;
+                    _ = Shell.Properties.Settings.Default.Expender;
                 }
             }
             catch (ConfigurationErrorsException ex)
