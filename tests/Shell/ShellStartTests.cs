@@ -1,0 +1,224 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using BriraTix.Core.Events;
+using BriraTix.Core.Infrastructure;
+using BriraTix.Core.Interface;
+using BriraTix.Core.Service;
+using BriraTix.Shell.Model;
+using BriraTix.Tests.Core;
+using BriraTix.Tests.Data;
+using Prism.Events;
+using Prism.Ioc;
+using Prism.Modularity;
+using Prism.Unity;
+using Xunit;
+
+namespace BriraTix.Tests.Shell
+{
+    /// <summary>The player's start as far as it runs without WPF: its module catalog, the modules' registrations in
+    /// that order, the user settings and the update check.</summary>
+    [Collection("ContainerLocator")]
+    public sealed class ShellStartTests
+    {
+        /// <summary>The catalog of the Shell's App.config (built beside the Shell as BriraTix.Shell.dll.config), read
+        /// through the Prism stand-in's configuration section as ConfigurationModuleCatalog reads it.</summary>
+        private static List<ModuleInfo> Catalog()
+        {
+            var map = new ExeConfigurationFileMap { ExeConfigFilename = Path.Combine(AppContext.BaseDirectory, "BriraTix.Shell.dll.config") };
+            var section = (ModulesConfigurationSection)ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None).GetSection("modules");
+            return section.Modules.Cast<ModuleConfigurationElement>().Select(m => new ModuleInfo(m.ModuleName, m.ModuleType, m.AssemblyFile)).ToList();
+        }
+
+        [Fact]
+        public void The_catalog_names_each_module_once_and_every_IModule_class_of_its_assemblies()
+        {
+            var catalog = Catalog();
+            var types = catalog.Select(m => m.LoadType()).ToList();
+
+            Assert.All(types, t => Assert.True(typeof(IModule).IsAssignableFrom(t), t.FullName));
+            Assert.Equal(catalog.Count, catalog.Select(m => m.ModuleName).Distinct().Count());
+            Assert.Equal(types.Count, types.Distinct().Count());
+            // A module's [Module] name, where it has one, is the name the catalog gives it.
+            Assert.All(catalog.Zip(types), p => Assert.Equal(
+                ((ModuleAttribute)Attribute.GetCustomAttribute(p.Second, typeof(ModuleAttribute)))?.ModuleName ?? p.First.ModuleName, p.First.ModuleName));
+            var modulesOfTheirAssemblies = types.Select(t => t.Assembly).Distinct()
+                .SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+                .Where(t => t.IsClass && !t.IsAbstract && typeof(IModule).IsAssignableFrom(t));
+            Assert.Empty(modulesOfTheirAssemblies.Except(types));
+        }
+
+        /// <summary>
+        /// Each module's RegisterTypes, in catalog order, against the application's container holding what the
+        /// Shell registers before the modules (PlayerApplication.RegisterTypes). A module resolving something no
+        /// module before it registered throws here. Registrations that need WPF while registering are made as the
+        /// module makes them, named below.
+        /// </summary>
+        [Fact]
+        public void Each_module_finds_what_it_resolves_while_registering_in_catalog_order()
+        {
+            using var database = new PlayerDatabase(new ReversingEncryption()).Created();
+            using var folder = new Libs.TempFolder();
+            var container = database.Container;
+            ContainerLocator.SetContainerExtension(() => container);
+            container.RegisterSingleton<IEventAggregator, EventAggregator>();
+            container.RegisterInstance<IAppState>(new AppState());
+            container.RegisterInstance<IQuatetroRegistry>(new FixedRegistry { DataLocation = folder.Path, PlayerVersion = "8.4.0" });
+
+            // SisConfigModule's QuatetroConfig holds a WPF message box for a missing file: the configuration is
+            // registered as the module registers it, on a file of the data folder.
+            var cannotRunHere = new Dictionary<string, Action>
+            {
+                ["SisConfigModule"] = () => container.RegisterInstance<IQuatetroConfig>(new MemoryConfig { xmlFileName = folder.Write("quatetro_specific.xml", "<quatetro />") }),
+            };
+
+            foreach (var module in Catalog())
+            {
+                if (cannotRunHere.TryGetValue(module.ModuleName, out var register))
+                {
+                    register();
+                    continue;
+                }
+                var instance = (IModule)container.Resolve(module.LoadType());
+                var exception = Record.Exception(() => instance.RegisterTypes(container));
+                Assert.True(exception == null, $"{module.ModuleName}: {exception}");
+            }
+
+            // What the Shell's own classes resolve at start is there.
+            Assert.NotNull(container.Resolve<IMessages>());
+            Assert.NotNull(container.Resolve<IViewHelpCommand>());
+        }
+
+        [Fact]
+        public void User_settings_are_saved_to_the_users_settings_file_at_once()
+        {
+            var file = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoamingAndLocal).FilePath;
+            var created = ExistingAncestor(file);
+            try
+            {
+                var settings = new UserSettings();
+                settings.SetLoginLocale("fr-CA");
+                settings.SetExpanderState(true);
+                settings.SetPlShowAdvancedState(true);
+
+                var saved = XDocument.Load(file).Descendants("setting").ToDictionary(e => (string)e.Attribute("name"), e => (string)e.Element("value"));
+                Assert.Equal("fr-CA", saved["LoginLocale"]);
+                Assert.Equal("True", saved["Expender"]);
+                Assert.Equal("True", saved["Pl_ShowAdvanced"]);
+                Assert.True(settings.GetExpanderState() && settings.GetPlShowAdvancedState() && !settings.GetIsLanguageChanged());
+            }
+            finally
+            {
+                // Only the folders this test made go again.
+                var madeTop = Path.GetDirectoryName(file);
+                while (madeTop != null && Path.GetDirectoryName(madeTop) != created) madeTop = Path.GetDirectoryName(madeTop);
+                if (madeTop != null && Directory.Exists(madeTop)) Directory.Delete(madeTop, true);
+                else if (File.Exists(file)) File.Delete(file);
+            }
+        }
+
+        private static string ExistingAncestor(string path)
+        {
+            var dir = Path.GetDirectoryName(path);
+            while (!Directory.Exists(dir)) dir = Path.GetDirectoryName(dir);
+            return dir;
+        }
+
+        /// <summary>
+        /// The update check the home view starts: with a later player on the update host (the PLAYER_AUTO_UPDATE_URL
+        /// tunable), its release notes and version are fetched into the pending Player folder and the views are told;
+        /// release notes that fail their md5, or no update host, tell nothing.
+        /// </summary>
+        [Theory]
+        [InlineData("9.1.0", true, true)]
+        [InlineData("9.1.0", false, false)]
+        [InlineData("8.4.0", true, false)]
+        [InlineData(null, true, false)]
+        public void The_update_check_tells_the_views_of_a_later_player_once_its_release_notes_are_in(string served, bool md5Matches, bool told)
+        {
+            const string notes = "<whatsnew><en-us>Hello</en-us><en-us>New</en-us><en-us>Features</en-us></whatsnew>";
+            var md5 = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(md5Matches ? notes : notes + " "))).ToLowerInvariant();
+            using var host = new FileHost(new Dictionary<string, string>
+            {
+                ["/updates/Player/Version.txt"] = served,
+                ["/updates/Player/WhatsNew.xml"] = notes,
+                ["/updates/Player/WhatsNew.xml.md5"] = md5,
+            });
+            var pending = Path.Combine(DownloadService.PENDING_PATH, "Player");
+            if (Directory.Exists(DownloadService.PENDING_PATH)) Directory.Delete(DownloadService.PENDING_PATH, true);
+            try
+            {
+                var logger = new RecordingLogger();
+                var rest = new TunableRestService();
+                if (served != null) rest.Tunables[UpdateMetadataService.PLAYER_AUTO_UPDATE_URL] = host.BaseUrl + "updates/Player";
+                var downloads = new DownloadService(logger);
+                var config = new MemoryConfig();
+                var events = new EventAggregator();
+                var toldViews = false;
+                events.GetEvent<UpdateAvailableEvent>().Subscribe(available => toldViews = available);
+                var task = new UpdaterTask(new UpdateMetadataService(rest, config),
+                    new BlackboxUpdateWorker(logger, downloads, new BlackboxVersionService(downloads)),
+                    new PlayerUpdateWorker(logger, downloads, new PlayerVersionService(downloads, new FixedRegistry { PlayerVersion = "8.4.0" })),
+                    events, config, logger);
+
+                task.Start(true);
+
+                Assert.True(SpinWait.SpinUntil(() => !task.IsRunning, TimeSpan.FromSeconds(30)));
+                Assert.True(config.BlackboxWillTriggerRestart);
+                Assert.Equal(told, toldViews);
+                if (told)
+                {
+                    Assert.Equal(served, File.ReadAllText(Path.Combine(pending, "Version.txt")));
+                    Assert.Equal(notes, File.ReadAllText(Path.Combine(pending, "WhatsNew.xml")));
+                }
+            }
+            finally
+            {
+                if (Directory.Exists(DownloadService.PENDING_PATH)) Directory.Delete(DownloadService.PENDING_PATH, true);
+            }
+        }
+
+        /// <summary>Serves the given texts by path over HTTP on 127.0.0.1; any other path, or a null text, is 404.</summary>
+        private sealed class FileHost : IDisposable
+        {
+            private readonly HttpListener _listener = new HttpListener();
+
+            public FileHost(Dictionary<string, string> files)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                BaseUrl = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+                probe.Stop();
+                _listener.Prefixes.Add(BaseUrl);
+                _listener.Start();
+                Task.Run(async () =>
+                {
+                    while (_listener.IsListening)
+                    {
+                        HttpListenerContext context;
+                        try { context = await _listener.GetContextAsync(); }
+                        catch (Exception) { return; }
+                        var found = files.TryGetValue(context.Request.Url.AbsolutePath, out var text) && text != null;
+                        context.Response.StatusCode = found ? 200 : 404;
+                        var body = Encoding.UTF8.GetBytes(found ? text : "not found");
+                        context.Response.OutputStream.Write(body, 0, body.Length);
+                        context.Response.Close();
+                    }
+                });
+            }
+
+            public string BaseUrl { get; }
+
+            public void Dispose() => _listener.Close();
+        }
+    }
+}
