@@ -48,10 +48,10 @@ namespace BriraTix.Course.Commands
             try
             {
                 var config = _containerProvider.Resolve<IQuatetroConfig>();
-                // Only the exact value "yes" turns on self-service mode. Any other value lets the
-                // dialog open.
+                // The value "yes", in any casing, turns on self-service mode. Any other value lets
+                // the dialog open.
                 var strSelfService = config.getConfigValue("//training_module//selfservice_mode");
-                if (strSelfService == "yes")
+                if (string.Equals(strSelfService, "yes", StringComparison.InvariantCultureIgnoreCase))
                 {
                     var _eventAggregator = _containerProvider.Resolve<IEventAggregator>();
                     MessageEvent _messageEvent = _eventAggregator.GetEvent<MessageEvent>();

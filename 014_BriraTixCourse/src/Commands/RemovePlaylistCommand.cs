@@ -101,7 +101,7 @@ public class RemovePlaylistCommand : IRemovePlaylistCommand
             // In self-service mode deletion is refused. A warning is published through the event
             // aggregator instead of a dialog, and the method returns before the enrolled list is
             // touched.
-            if (_containerProvider.Resolve<IQuatetroConfig>().getConfigValue("//training_module//selfservice_mode") == "yes")
+            if (_containerProvider.Resolve<IQuatetroConfig>().getConfigValue("//training_module//selfservice_mode").Equals("yes", StringComparison.InvariantCultureIgnoreCase))
             {
                 var eventAggregator = _containerProvider.Resolve<IEventAggregator>();
 

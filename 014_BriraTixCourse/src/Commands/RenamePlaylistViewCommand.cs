@@ -82,9 +82,9 @@ public class RenamePlaylistViewCommand : IRenamePlaylistViewCommand
     {
         try
         {
-            // In self-service mode the rename is refused with a warning message event. Only the
-            // exact value "yes" enables the mode.
-            if (this._containerProvider.Resolve<IQuatetroConfig>().getConfigValue("//training_module//selfservice_mode") == "yes")
+            // In self-service mode the rename is refused with a warning message event. The value
+            // "yes", in any casing, enables the mode.
+            if (this._containerProvider.Resolve<IQuatetroConfig>().getConfigValue("//training_module//selfservice_mode").Equals("yes", StringComparison.InvariantCultureIgnoreCase))
             {
                 var mEvent = this._containerProvider.Resolve<IEventAggregator>().GetEvent<MessageEvent>();
                 var message = new Message()

@@ -79,7 +79,7 @@ public class RestoreLastPlaylistCommand : IRestoreLastPlaylistCommand
         try
         {
             // Same self-service refusal as the rename command, and nothing is restored.
-            if (this._containerProvider.Resolve<IQuatetroConfig>().getConfigValue("//training_module//selfservice_mode") == "yes")
+            if (this._containerProvider.Resolve<IQuatetroConfig>().getConfigValue("//training_module//selfservice_mode").Equals("yes", StringComparison.InvariantCultureIgnoreCase))
             {
                 var mEvent = this._containerProvider.Resolve<IEventAggregator>().GetEvent<MessageEvent>();
                 var message = new Message()

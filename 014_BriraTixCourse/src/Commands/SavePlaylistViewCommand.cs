@@ -59,10 +59,10 @@ namespace BriraTix.Course.Commands
         {
             try
             {
-                // Only the exact value "yes" blocks saving. The warning is published through the
+                // The value "yes", in any casing, blocks saving. The warning is published through the
                 // event aggregator, and the method returns before the parameter is read.
-                if (_containerProvider.Resolve<IQuatetroConfig>().getConfigValue("//training_module//selfservice_mode") ==
-                    "yes")
+                if (_containerProvider.Resolve<IQuatetroConfig>().getConfigValue("//training_module//selfservice_mode")
+                    .Equals("yes", StringComparison.InvariantCultureIgnoreCase))
                 {
                     MessageEvent messageEvent = _containerProvider.Resolve<IEventAggregator>().GetEvent<MessageEvent>();
                     BriraTix.Core.Model.Message messageError = new Core.Model.Message

@@ -39,7 +39,7 @@ namespace BriraTix.Course.Model
 
                 foreach (ICategory courseCategory in categoriesFromRestApi)
                 {
-                    var courseCat = new Player.Domain.CourseCategory {Name = courseCategory.name, Order = courseCategory.order};
+                    var courseCat = new Alchemy.Player.Domain.CourseCategory {Name = courseCategory.name, Order = courseCategory.order};
 
                     // Without an id the category keeps the entity's default id and gets no
                     // translations.
@@ -54,7 +54,7 @@ namespace BriraTix.Course.Model
                     {
                         if (courseCategory.id != null)
                         {
-                            var translatedCourseCategory = new Player.Domain.TranslatedCourseCategory
+                            var translatedCourseCategory = new Alchemy.Player.Domain.TranslatedCourseCategory
                             {
                                 CourseCategoryId = (long) courseCategory.id,
                                 Name = translation.name,
@@ -74,7 +74,7 @@ namespace BriraTix.Course.Model
             }
         }
 
-        public void PopulateFromEntity(Player.Domain.CourseCategory c)
+        public void PopulateFromEntity(Alchemy.Player.Domain.CourseCategory c)
         {
             Name = c.Name;
             Id = c.Id;

@@ -192,7 +192,7 @@ namespace BriraTix.Course.Model
         /// <summary>
         /// Assumes CourseFiles and Parent are loaded; a course without either throws here.
         /// </summary>
-        public void PopulateFromEntity(Player.Domain.Course c)
+        public void PopulateFromEntity(Alchemy.Player.Domain.Course c)
         {
             Type = c.Type;
             CourseID = c.CourseID;
@@ -213,7 +213,7 @@ namespace BriraTix.Course.Model
         /// Replaces every course together with its files and all evaluations, because tests,
         /// questions and answers belong to courses.
         /// </summary>
-        public void SaveToDb(IEnumerable<RestApi.Interfaces.ICourse> coursesFromRestApi)
+        public void SaveToDb(IEnumerable<Alchemy.RestApi.Interfaces.ICourse> coursesFromRestApi)
         {
             try
             {
@@ -225,13 +225,13 @@ namespace BriraTix.Course.Model
                 _courseRepository.DeleteAllCourseFiles();
                 _courseRepository.DeleteAllCourses();
                
-                var courseList = new List<Player.Domain.Course>();
+                var courseList = new List<Alchemy.Player.Domain.Course>();
 
                 foreach (var course in coursesFromRestApi)
                 {
                     // Competencies comes from the service's description and Description from its
                     // intro.
-                    var s = new Player.Domain.Course
+                    var s = new Alchemy.Player.Domain.Course
                     {
                         Type = course.type,
                         CourseID = course.code,
@@ -250,7 +250,7 @@ namespace BriraTix.Course.Model
                     // Courses without media are saved with no file record.
                     if ( course.media != null)
                     {
-                        s.CourseFiles = new Player.Domain.CourseFile
+                        s.CourseFiles = new Alchemy.Player.Domain.CourseFile
                         {
                            CourseID = course.code, 
                            Name = course.media.name,

@@ -26,7 +26,7 @@ namespace BriraTix.Course.Model
         /// <summary>
         /// Does not delete existing tests first; that is done in DbCourse.SaveToDb.
         /// </summary>
-        public void SaveToDb(IEnumerable<RestApi.Interfaces.IEvaluation> evaluationsFromRestApi)
+        public void SaveToDb(IEnumerable<Alchemy.RestApi.Interfaces.IEvaluation> evaluationsFromRestApi)
         {
             try
             {

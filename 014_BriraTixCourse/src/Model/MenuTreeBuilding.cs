@@ -626,8 +626,8 @@ namespace BriraTix.Course.Model
         private bool ShouldLoadPlaylist(IGrouping<string, IDbPlaylist> playlistGroup)
         {
             // If in Self Service mode then enable only Self Service playlists
-            if (_containerProvider.Resolve<IQuatetroConfig>().getConfigValue("//training_module//selfservice_mode") ==
-                "yes")
+            if (_containerProvider.Resolve<IQuatetroConfig>().getConfigValue("//training_module//selfservice_mode")
+                .Equals("yes", StringComparison.InvariantCultureIgnoreCase))
             {
                 // In self-service mode, the "Last Playlist" group and any group whose first entry
                 // is not self-service are hidden. Only the first entry of each group decides this.

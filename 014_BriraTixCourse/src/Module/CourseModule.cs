@@ -69,8 +69,8 @@ public class CourseModule : IModule
       containerRegistry.Register<IPlayListRepository, PlayListRepository> ();
       containerRegistry.Register<ILearningPlanRepository, LearningPlanRepository> ();
       containerRegistry.Register<IParentRepository, ParentRepository> ();
-      // This one collection is filled by all the tree builders below, so each tree's items also
-      // land in it.
+      // This one collection is filled from the database by the library menu, and all the tree
+      // builders below take their items from it.
       var menuCourseList = new ObservableCollection<IMenuCourseItem> ();
       containerRegistry.RegisterInstance (menuCourseList, "MenuCourseList");
 
@@ -89,6 +89,7 @@ public class CourseModule : IModule
                           : "CreatorCourseList"));
 
       containerRegistry.RegisterInstance<ILibraryMenu> (i_LibraryMenu);
+      i_LibraryMenu.LoadCourses (menuCourseList);
       var i_QuatetroRegistry = ContainerLocator.Container.Resolve<IQuatetroRegistry> ();
 
       var i_QuatetroConfig = ContainerLocator.Container.Resolve<IQuatetroConfig> ();
