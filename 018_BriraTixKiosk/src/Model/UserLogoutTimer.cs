@@ -182,7 +182,7 @@ namespace BriraTix.Kiosk.Model
         {
             // Closing by the user restarts idle tracking; after a timeout the logout path runs
             // instead.
-            if (!_containerProvider.Resolve<Boolean>("AutoLoggedOffUser"))
+            if (!_containerProvider.Resolve<IAppState>().AutoLoggedOffUser)
             {
                 //user clicked "Stay logged in"
                 _containerProvider.Resolve<IUserLogoutTimerViewModel>().StopWarningTimer();

@@ -26,8 +26,8 @@ namespace BriraTix.Kiosk.Module
             containerRegistry.Register<object, MyCoursesView>("MyCoursesView");
             containerRegistry.RegisterSingleton<IUserLogoutTimer, UserLogoutTimer>();            
             containerRegistry.Register<IDownloadContentPlayerCommand, DownloadContentPlayerCommand>();
-            // Named bool instances default to false. The timer's Closing handler reads
-            // "AutoLoggedOffUser" from here, not the IAppState flag set on timeout.
+            // Named bool instances default to false. The logged-off state itself is the IAppState
+            // flag that the timeout sets and the timer's Closing handler reads.
             containerRegistry.RegisterInstance<bool>(false, "ReturnToSelfServiceSettingsAfterSelectFacilitator");
             containerRegistry.RegisterInstance<bool>(false, "AutoLoggedOffUser");
             // One shared list under this name, so every resolver sees the same enrolled

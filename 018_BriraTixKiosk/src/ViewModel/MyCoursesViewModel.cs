@@ -479,8 +479,8 @@ public class MyCoursesViewModel : ObservableObject, IMyCoursesViewModel, IRegion
                 _containerProvider.Resolve<ObservableCollection<IMenuCourseItem>>("MenuCourseList"),
                 new ObservableCollection<LearningPlan>(learningPlanList),
                 _containerProvider.Resolve<ObservableCollection<Parent>>("ParentsCollection"),
-                learningPlanEnabled: true,
-                myCourses: activeCourses);
+                filterByActiveAssignments: true,
+                activeCourses: activeCourses);
     }
 
     /// <summary>
@@ -586,7 +586,7 @@ public class MyCoursesViewModel : ObservableObject, IMyCoursesViewModel, IRegion
     public void LastCourse()
     {
         // The result is not processed if the session was already signed out automatically.
-        bool autoLoggedOffUser = _containerProvider.Resolve<bool>("AutoLoggedOffUser");
+        bool autoLoggedOffUser = _containerProvider.Resolve<IAppState>().AutoLoggedOffUser;
 
         if (autoLoggedOffUser == true)
         {
@@ -942,8 +942,8 @@ public class MyCoursesViewModel : ObservableObject, IMyCoursesViewModel, IRegion
                 _containerProvider.Resolve<ObservableCollection<IMenuCourseItem>>("MenuCourseList"),
                 LearningPlans,
                 _containerProvider.Resolve<ObservableCollection<Parent>>("ParentsCollection"),
-                learningPlanEnabled: false,
-                myCourses: null);
+                filterByActiveAssignments: false,
+                activeCourses: null);
 
         LearningPlanItems = new ObservableCollection<PlaylistItem>();
 
@@ -1587,10 +1587,8 @@ public class MyCoursesViewModel : ObservableObject, IMyCoursesViewModel, IRegion
                                     };
                                 }).ToList()
                             };
-                            // The parent shows the greatest child CourseTime. That is a string
-                            // comparison, not a numeric one, so the result depends on how the
-                            // durations are formatted.
-                            parent.CourseTime = parent.ChildrenCourses.Max(c => c.CourseTime);
+                            // The parent shows the longest child CourseTime, compared as times.
+                            parent.CourseTime = parent.ChildrenCourses.MaxBy(c => TimeSpan.TryParse(c.CourseTime, CultureInfo.InvariantCulture, out var time) ? time : TimeSpan.Zero)?.CourseTime;
                             parent.LearningPlanDueDate = x.TreeItem.LearningPlanEndDate;
                             // SingleOrDefault throws if two enabled parents in the same learning
                             // plan share this ParentName. If none matches, the priority is the
