@@ -8,6 +8,7 @@ using BriraTix.Core;
 using BriraTix.Core.Infrastructure;
 using BriraTix.Core.Interface;
 using Alchemy.RestApi.Models;
+using LearningPlan = Alchemy.Player.Domain.LearningPlan;
 using Alchemy.RestApi.Interfaces;
 
 

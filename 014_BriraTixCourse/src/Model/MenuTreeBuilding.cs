@@ -10,6 +10,7 @@ using System.Xml.Linq;
 using Alchemy.Player.Domain;
 using Alchemy.Player.Domain.Interfaces.Repositories;
 using Alchemy.RestApi.Models;
+using LearningPlan = Alchemy.Player.Domain.LearningPlan;
 using BriraTix.Core.Infrastructure;
 using BriraTix.Core.Interface;
 using BriraTix.Course.View;

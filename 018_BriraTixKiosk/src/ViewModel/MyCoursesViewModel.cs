@@ -26,6 +26,8 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using Action = System.Action;
+using LearningPlan = Alchemy.Player.Domain.LearningPlan;
+using Category = BriraTix.Core.Interface.Category;
 
 namespace BriraTix.Kiosk.ViewModel;
 
