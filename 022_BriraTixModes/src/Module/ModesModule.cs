@@ -10,6 +10,7 @@ using Alchemy.Player.Infrastructure.Dapper;
 using BriraTix.EvviVan.ViewModel;
 using BriraTix.Core.Infrastructure;
 using BriraTix.Webservice.Services;
+using BriraTix.Webservice.Model;
 using Prism.Ioc;
 using Prism.Modularity;
 using System;
@@ -23,7 +24,7 @@ namespace BriraTix.Modes.Module
     /// Registers the kiosk and guided screens, builds the SOAP client from config and loads user
     /// lists, then navigates to one screen.
     /// </summary>
-    [Module(ModuleName = "ModesModule")]
+    [Prism.Modularity.Module(ModuleName = "ModesModule")]
     [ViewSortHint("04")]
     public class ModesModule : IModule
     {
@@ -31,7 +32,7 @@ namespace BriraTix.Modes.Module
         {
             containerRegistry.RegisterSingleton<IKioskViewModel, KioskViewModel>();
             containerRegistry.RegisterSingleton<IGBTViewModel, GbtViewModel>();
-            containerRegistry.Register<object, Kiosk>("Kiosk");
+            containerRegistry.Register<object, View.Kiosk>("Kiosk");
             containerRegistry.Register<object, GBT>("GBT");
             containerRegistry.Register<object, KioskSyncView>("KioskSyncView");
             containerRegistry.Register<ISelfServiceNewUserViewCommand, SelfServiceNewUserViewCommand>();

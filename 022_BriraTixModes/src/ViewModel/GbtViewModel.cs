@@ -1,5 +1,6 @@
 using BriraTix.Core.Infrastructure;
 using BriraTix.Core.Interface;
+using BriraTix.Modes.Model;
 using Newtonsoft.Json.Linq;
 using Prism.Commands;
 using Prism.Ioc;
@@ -462,14 +463,14 @@ namespace BriraTix.Modes.ViewModel
                 {
                     if (screen.Primary)
                     {
-                        var strPrimaryMonitorDisplay = _quatetroConfig.getConfigValue("Display") + " " + 1;
+                        var strPrimaryMonitorDisplay = _containerProvider.Resolve<IMessages>().getMessage("Display") + " " + 1;
                         // The value is the device name stripped to letters, digits and underscore,
                         // for example "\\.\DISPLAY2" becomes "DISPLAY2".
                         _displayShowOn.Add(new KeyValuePair<string, string>(strPrimaryMonitorDisplay, RemoveSpecialCharacters(screen.DeviceName)));
                     }
                     else
                     {
-                        var strSecondaryMonitorDisplay = _quatetroConfig.getConfigValue("displayAdminCmbShowonPrimaryMonitor") + " " + i;
+                        var strSecondaryMonitorDisplay = _containerProvider.Resolve<IMessages>().getMessage("Display") + " " + i;
                         _displayShowOn.Add(new KeyValuePair<string, string>(strSecondaryMonitorDisplay, RemoveSpecialCharacters(screen.DeviceName)));
                         i++;
                     }
@@ -479,7 +480,7 @@ namespace BriraTix.Modes.ViewModel
             set
             {
                 _displayShowOn = value;
-                RaisePropertyChanged("BadgeRegistrationEnabled");
+                RaisePropertyChanged("ShowOnValues");
             }
         }
 
@@ -487,9 +488,9 @@ namespace BriraTix.Modes.ViewModel
         {
             get
             {
-                // Only the exact lower-case string "yes" shows the badge option; any other value,
-                // including "Yes" or empty, collapses it.
-                return _containerProvider.Resolve<IQuatetroConfig>().getConfigValue("//training_module//show_barcode") == "yes" ? Visibility.Visible : Visibility.Collapsed;
+                // "yes" in any casing shows the badge option; any other value, or empty, collapses
+                // it.
+                return string.Equals(_containerProvider.Resolve<IQuatetroConfig>().getConfigValue("//training_module//show_barcode"), "yes", StringComparison.InvariantCultureIgnoreCase) ? Visibility.Visible : Visibility.Collapsed;
             }
             set
             {
@@ -535,8 +536,8 @@ namespace BriraTix.Modes.ViewModel
         {
             get
             {
-                // Recomputed from config on every read; the exact string "yes" means required.
-                _facilitatorRequired = _containerProvider.Resolve<IQuatetroConfig>().getConfigValue("//training_module//facilitator_required") == "yes";
+                // Recomputed from config on every read; "yes" in any casing means required.
+                _facilitatorRequired = string.Equals(_containerProvider.Resolve<IQuatetroConfig>().getConfigValue("//training_module//facilitator_required"), "yes", StringComparison.InvariantCultureIgnoreCase);
                 return _facilitatorRequired;
             }
             set

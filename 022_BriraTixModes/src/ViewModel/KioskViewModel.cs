@@ -1,7 +1,5 @@
-using Alchemy.Player.Domain.Enums;
 using BriraTix.Core.Events;
 using BriraTix.Core.Infrastructure;
-using BriraTix.Core.Infrastructure.Prism;
 using BriraTix.Core.Interface;
 using BriraTix.Core.Model;
 using BriraTix.Modes.View;
