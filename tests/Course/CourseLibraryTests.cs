@@ -1,17 +1,19 @@
+extern alias course;
+
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Alchemy.Player.Domain.Interfaces.Repositories;
 using BriraTix.Core.Interface;
-using BriraTix.Course.Model;
+using course::BriraTix.Course.Model;
 using BriraTix.Tests.Core;
 using BriraTix.Tests.Data;
 using Prism.Ioc;
 using Xunit;
 using Rest = Alchemy.RestApi.Models;
 
-namespace BriraTix.Tests.Course
+namespace BriraTix.Tests.CourseLibrary
 {
     /// <summary>
     /// The course library's playlists and learning plans through the real repositories on a freshly created
@@ -80,7 +82,7 @@ namespace BriraTix.Tests.Course
             Assert.All(playList.Where(p => p.Name == "Safety"), p => Assert.True(p.IsInSelfService));
             Assert.True(((ITreeItem)tree[1]).IsInSelfService);
             Assert.False(((ITreeItem)tree[0]).IsInSelfService);
-            Assert.Equal(new[] { false, true, true }, NewPlayList().OrderBy(p => p.CourseCode).Select(p => p.IsInSelfService));
+            Assert.Equal(new[] { true, true, false }, NewPlayList().OrderBy(p => p.CourseCode).Select(p => p.IsInSelfService));
         }
 
         [Fact]

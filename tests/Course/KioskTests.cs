@@ -3,7 +3,7 @@ using BriraTix.Core.Infrastructure;
 using BriraTix.Tests.Core;
 using Xunit;
 
-namespace BriraTix.Tests.Course
+namespace BriraTix.Tests.CourseLibrary
 {
     /// <summary>The kiosk's estimated time of the chosen activities, as the my-activities screen keeps it.</summary>
     public sealed class KioskTests
