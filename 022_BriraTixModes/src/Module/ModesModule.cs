@@ -90,39 +90,8 @@ namespace BriraTix.Modes.Module
             var tempStudentRepository = ContainerLocator.Container.Resolve<IStudentRepository>();
             containerRegistry.RegisterInstance(typeof(IDbUser), new DbUser(ContainerLocator.Container.Resolve<IFacilitatorRepository>(), tempStudentRepository), "DBuser");
 
-            var logger = ContainerLocator.Container.Resolve<ICustomLogger>();
-
-            ObservableCollection<IDbUser> tempCoursesList;
-
-            // A failed database read yields an empty list so startup continues; the error is only
-            // logged.
-            try
-            {
-                tempCoursesList = ContainerLocator.Container.Resolve<IDbUser>("DBuser").GetUsersFromDB();
-            }
-            catch (Exception ex)
-            {
-                tempCoursesList = new ObservableCollection<IDbUser>();
-                logger.LogException(ex);
-            }
-
-            containerRegistry.RegisterInstance(tempCoursesList, "UserList");
-
-            ObservableCollection<IDbUser> tempManageUserList;
-
-            // A second, separate read so "ManageUserList" is its own collection object, not shared
-            // with "UserList".
-            try
-            {
-                tempManageUserList = ContainerLocator.Container.Resolve<IDbUser>("DBuser").GetUsersFromDB();
-            }
-            catch (Exception ex)
-            {
-                tempManageUserList = new ObservableCollection<IDbUser>();
-                logger.LogException(ex);
-            }
-
-            containerRegistry.RegisterInstance(tempManageUserList, "ManageUserList");
+            // "UserList" and "ManageUserList" are the user module's, which loads before this one: its
+            // group tree and sorted view are built on those instances, so they are not replaced here.
 
             // Registered last so the singleton returns this fully configured instance rather than
             // a new one.
