@@ -43,15 +43,15 @@ namespace BriraTix.Player.Commands
             win.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             win.Closed += win_Closed;
 
-            // The handler removes itself before closing, so a later CloseExitViewEvent does not
+            // The handler removes itself before closing, so a later CloseBarChartViewEvent does not
             // reach this closed chart.
             EventHandler handler = null;
             handler = delegate
             {
-                _viewModel.CloseExitViewEvent -= handler;
+                _viewModel.CloseBarChartViewEvent -= handler;
                 if (win != null) win.Close();
             };
-            _viewModel.CloseExitViewEvent += handler;
+            _viewModel.CloseBarChartViewEvent += handler;
 
             // The close timer must start before ShowDialog, because ShowDialog blocks until the
             // window closes.

@@ -78,6 +78,10 @@ namespace BriraTix.Player.Commands
         {
             try
             {
+                // Answers are scored first, as in CreateTrainingRecord, so the check and the
+                // record see them.
+                _playerViewModel.ScoreUsersBiAnswers();
+
                 // When every question is answered, the record is saved as COMPLETE without
                 // prompting the user.
                 if (_playerViewModel.CheckIfAllQuestionsAnswered())

@@ -171,7 +171,7 @@ namespace BriraTix.Player.Commands
 
             _containerProvider.Resolve<IRealTimeFeedbackViewModel>("SingletonRealTimeFeedbackViewModel").ResetRealTimeFeedback();
 
-            //Remove this course from player playlist.
+            //Stop this course in the player.
             _viewModel.UnloadCourse();
 
             //Check if have skipped part of a 3d course.
@@ -182,11 +182,12 @@ namespace BriraTix.Player.Commands
 
             _viewModel.CoursePlaylistIndex++;
 
-            //Mark Next Course in menu
-            _viewModel.EnrolledCourses.First(p => p.CourseId == _viewModel.CoursePlaylistList[_viewModel.CoursePlaylistIndex].CourseCode).CourseTaken = false;
-            // Needs a playlist entry at the new index, so skipping the last course makes this
-            // lookup fail.
-            _viewModel.EnrolledCourses.First(p => p.CourseId == _viewModel.CoursePlaylistList[_viewModel.CoursePlaylistIndex].CourseCode).NextCourse = true;
+            //Mark Next Course in menu; past the last course there is none.
+            if (_viewModel.CoursePlaylistIndex < _viewModel.CoursePlaylistList.Count)
+            {
+                _viewModel.EnrolledCourses.First(p => p.CourseId == _viewModel.CoursePlaylistList[_viewModel.CoursePlaylistIndex].CourseCode).CourseTaken = false;
+                _viewModel.EnrolledCourses.First(p => p.CourseId == _viewModel.CoursePlaylistList[_viewModel.CoursePlaylistIndex].CourseCode).NextCourse = true;
+            }
 
             _viewModel.ModulePauseScreenSetup();
 

@@ -31,8 +31,7 @@ namespace BriraTix.Player.Commands
         private readonly ITokenManager _tokenManager;
         private readonly IContainerProvider _containerProvider;
         /// <summary>
-        /// Set only when Execute gets a non-null course, so a null argument reuses the previous
-        /// call's code.
+        /// The course a kiosk opens the player on; null for a guided session.
         /// </summary>
         private string KioskCourseCode;
         /// <summary>
@@ -83,11 +82,11 @@ namespace BriraTix.Player.Commands
             Mouse.OverrideCursor = Cursors.Wait;
             DisplayScaleFactor.GetScaleFactor(Application.Current.MainWindow, out _dpiWidthFactor,
                 out _dpiHeightFactor);
-            if (course != null) KioskCourseCode = course.ToString();
+            KioskCourseCode = course?.ToString();
             var windowNotExist = true;
 
             foreach (Window window in Application.Current.Windows.Cast<Window>().Where(window =>
-                         window.Title == "TrainingWindow"))
+                         window.Name == "TrainingWindow"))
                 windowNotExist = false;
 
             if (windowNotExist)
@@ -112,8 +111,8 @@ namespace BriraTix.Player.Commands
                     {
                         Mouse.OverrideCursor = null;
                         _customLogger.LogMessageBox(PlayerSelectFacilitatorMessage,
-                            type3: Category.Warn,
-                            priority_3: Priority.High);
+                            Category.Warn,
+                            Priority.High);
 
 
                         // Clearing this skips the clicker check and window creation below; the
@@ -134,7 +133,7 @@ namespace BriraTix.Player.Commands
                     {
                         Mouse.OverrideCursor = null;
                         var bsNotConnected = _msgFile.getMessage("PlayerBsDisconnected");
-                        _customLogger.LogMessageBox(bsNotConnected, type3: Category.Warn, priority_3: Priority.High);
+                        _customLogger.LogMessageBox(bsNotConnected, Category.Warn, Priority.High);
                         windowNotExist = false;
                     }
 
@@ -282,8 +281,8 @@ namespace BriraTix.Player.Commands
                 else
                 {
                     Mouse.OverrideCursor = null;
-                    _customLogger.LogMessageBox(PlayerPresentationInformationMessage, type3: Category.Warn,
-                        priority_3: Priority.High);
+                    _customLogger.LogMessageBox(PlayerPresentationInformationMessage, Category.Warn,
+                        Priority.High);
 
                     var vmm = _containerProvider.Resolve<IGBTViewModel>();
 
@@ -373,7 +372,7 @@ namespace BriraTix.Player.Commands
             // Blocks and dims the main window while the player runs; win_Closing restores it.
             Application.Current.MainWindow.IsEnabled = false;
             Application.Current.MainWindow.Opacity = Convert.ToDouble(0.4);
-            // May be null or a code from an earlier call; see KioskCourseCode.
+            // Null for a guided session; see KioskCourseCode.
             _containerProvider.Resolve<IPlayerViewModel>().LoadPlayer(KioskCourseCode);
             _containerProvider.Resolve<IPresentationViewModel>().PlayListReady = _msgFile.getMessage("Playing");
 

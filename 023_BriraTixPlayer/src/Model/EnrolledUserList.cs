@@ -104,9 +104,9 @@ public class EnrolledUserList : ObservableCollection<IEnrolledUser>, IEnrolledUs
 
 	public bool CheckIfAllQuestionsAnswered()
 	{
-		// Only the first try of the last question is checked.
+		// Every question needs an answer in one of its tries.
 		return this.Where((IEnrolledUser user) => user.Active)
-			.All((IEnrolledUser user) => !string.IsNullOrEmpty(user.BiAnswerList[user.BiAnswerList.Count - 1].QAnswer[0]));
+			.All((IEnrolledUser user) => user.BiAnswerList.All((IBiAnswerData q) => q.QAnswer.Any((string a) => !string.IsNullOrEmpty(a))));
 	}
 
 	public bool AllUsersBIAnsweredCorrect(int qnum, bool remediationPreventionEnabled)

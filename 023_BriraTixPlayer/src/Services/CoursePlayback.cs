@@ -246,9 +246,9 @@ namespace BriraTix.Player.Services
         }
 
         /// <summary>
-        /// Counts the run of consecutive entries after currentindex whose type contains "LINK",
-        /// stopping at the first one that doesn't. For example, [Course, LINKED-TEST, LINKED-EVAL,
-        /// Course] from index 0 gives 2. LINKED parent courses count too.
+        /// Counts the run of consecutive linked test and evaluation entries after currentindex,
+        /// stopping at the first other one. For example, [Course, LINKED-TEST, LINKED-EVAL,
+        /// Course] from index 0 gives 2.
         /// </summary>
         public int GetLinkCourseCount(IList<IPlylist> courseplaybacklist, int currentindex)
         {
@@ -257,7 +257,7 @@ namespace BriraTix.Player.Services
             {
                 if (i < courseplaybacklist.Count)
                 {
-                    if (!courseplaybacklist[i].CourseType.ToUpper().Contains("LINK"))
+                    if (!CourseTypeIsLinked(courseplaybacklist, i))
                     {
                         break;
                     }

@@ -93,7 +93,8 @@ namespace BriraTix.Player.Services
             // Language becomes null.
             _trainingRecord.Language = _localesList.FirstOrDefault(p => p.Key == _trainingRecord.Locale).Value;
             _trainingRecord.SubtitlesLanguage = GetSubtitleLanguage();
-            _trainingRecord.Worksite = SecurityElement.Escape(_quatetroConfig.getConfigValue("//webservices//location"));
+            // XElement escapes the text when the record is written.
+            _trainingRecord.Worksite = _quatetroConfig.getConfigValue("//webservices//location");
             _trainingRecord.StartTime = _currentCourse.CourseStartTime;
             _trainingRecord.EndTime = _currentCourse.CourseEndTime;
             // Convert.ToInt32 throws if the clicker_type config value is not numeric.
@@ -127,11 +128,11 @@ namespace BriraTix.Player.Services
                     _quatetroConfig.getConfigValue("//training_module//selfservice_mode").Equals("no",
                         StringComparison.InvariantCultureIgnoreCase))
                 {
-                    dataLocation = _quatetroRegistry.DataLocation + "\\QUATETRO_INCOMPLETE\\";
+                    dataLocation = System.IO.Path.Combine(_quatetroRegistry.DataLocation, "QUATETRO_INCOMPLETE");
                 }
                 else
                 {
-                    dataLocation = _quatetroRegistry.DataLocation + "\\QUATETRO_DATA\\";
+                    dataLocation = System.IO.Path.Combine(_quatetroRegistry.DataLocation, "QUATETRO_DATA");
                 }
 
                 //if the data folder does not exist then create it
@@ -141,7 +142,7 @@ namespace BriraTix.Player.Services
                 }
 
                 //build file name for raw xml
-                string filename = dataLocation + _dateTime.ToString("yyyyMMddHHmmss") + ".xml";
+                string filename = System.IO.Path.Combine(dataLocation, _dateTime.ToString("yyyyMMddHHmmss") + ".xml");
                 _xmlLinq.SaveXml(tr, filename);
             }
             catch (Exception e)
@@ -153,7 +154,7 @@ namespace BriraTix.Player.Services
         public XElement CreateTrainingRecordElements(ITrainingRecord trainingRecord)
         {
             var trainingRecordElement = new XElement("TrainingRecord");
-            trainingRecordElement.Add(_trainingRecord.CourseInfo);
+            trainingRecordElement.Add(trainingRecord.CourseInfo);
             trainingRecordElement.Add(trainingRecord.PlayerInfo);
 
 
@@ -163,14 +164,14 @@ namespace BriraTix.Player.Services
                 trainingRecordElement.Add(trainingRecord.QuestionInfo);
             }
 
-            trainingRecordElement.Add(new XElement("Language", _trainingRecord.Language));
+            trainingRecordElement.Add(new XElement("Language", trainingRecord.Language));
             trainingRecordElement.Add(new XElement("SubtitlesLanguage", trainingRecord.SubtitlesLanguage));
-            trainingRecordElement.Add(new XElement("Locale", _trainingRecord.Locale));
+            trainingRecordElement.Add(new XElement("Locale", trainingRecord.Locale));
             trainingRecordElement.Add(new XElement("DateTimestamp", trainingRecord.DateTimeStamp));
             trainingRecordElement.Add(new XElement("Worksite", trainingRecord.Worksite));
-            trainingRecordElement.Add(new XElement("PlayMode", _trainingRecord.Playmode));
-            trainingRecordElement.Add(new XElement("StartTime", _trainingRecord.StartTime));
-            trainingRecordElement.Add(new XElement("EndTime", _trainingRecord.EndTime));
+            trainingRecordElement.Add(new XElement("PlayMode", trainingRecord.Playmode));
+            trainingRecordElement.Add(new XElement("StartTime", trainingRecord.StartTime));
+            trainingRecordElement.Add(new XElement("EndTime", trainingRecord.EndTime));
             trainingRecordElement.Add(trainingRecord.FacilitatorInfo);
 
             foreach (var info in trainingRecord.StudentInfo)
@@ -243,10 +244,12 @@ namespace BriraTix.Player.Services
                     for (int j = 0; j < questionGroups[i].ReportQuestions.Count; j++)
                     {
 
+                        // The learner's answers for this group, found by its id: a learner may
+                        // have no answers for a group.
                         string answer;
                         try
                         {
-                            answer = userAnswers[i].Questions[j].AnswerId;
+                            answer = userAnswers.First(a => a.QuestionGroupId == questionGroups[i].QuestionGroupId).Questions[j].AnswerId;
                         }
                         catch (Exception)
                         {
@@ -482,11 +485,11 @@ namespace BriraTix.Player.Services
         private string GetDateTimeStamp()
         {
             string dateTimeStamp;
-            // A LINKED course takes its timestamp from the course before it in the playback list,
-            // or from the one two back when that earlier course is also LINKED. So three linked
-            // entries at indexes 2, 3 and 4, with the current index at 4, share the start time of
-            // index 2. The index must be at least 1 here, or the lookup at index - 1 throws.
-            if (_currentCourse.CourseType.Contains("LINKED"))
+            // A linked test or evaluation takes its timestamp from the course before it in the
+            // playback list, or from the one two back when that earlier entry is also a linked
+            // test. So a course at index 2 with its test at 3 and evaluation at 4 share the start
+            // time of index 2. A linked test always follows its course, so the index is at least 1.
+            if (IsLinkedTestEval(_currentCourse.CourseType))
             {
                 dateTimeStamp = _coursePlaybackList[_currentPlaybackIndex - 1].CourseStartTime;
                 // With index 1 there is no entry two back, so the start time of index 0 is used as
@@ -496,7 +499,7 @@ namespace BriraTix.Player.Services
                     return dateTimeStamp;
                 }
 
-                if (_coursePlaybackList[_currentPlaybackIndex - 1].CourseType.Contains("LINKED"))
+                if (IsLinkedTestEval(_coursePlaybackList[_currentPlaybackIndex - 1].CourseType))
                 {
                     dateTimeStamp = _coursePlaybackList[_currentPlaybackIndex - 2].CourseStartTime;
                 }
@@ -507,6 +510,12 @@ namespace BriraTix.Player.Services
             }
 
             return dateTimeStamp;
+        }
+
+        private static bool IsLinkedTestEval(string courseType)
+        {
+            return courseType.Equals("LINKED-TEST", StringComparison.InvariantCultureIgnoreCase) ||
+                   courseType.Equals("LINKED-EVAL", StringComparison.InvariantCultureIgnoreCase);
         }
 
         private System.DateTime GetDateTimeNow()

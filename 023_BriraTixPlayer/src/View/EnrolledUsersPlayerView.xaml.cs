@@ -1,4 +1,5 @@
 using BriraTix.Core.Interface;
+using Prism.Ioc;
 
 namespace BriraTix.Player.View
 {
@@ -12,6 +13,18 @@ namespace BriraTix.Player.View
             InitializeComponent();
             // The trainee ListView inherits this, so its bindings resolve against vm.
             DataContext = vm;
+        }
+
+        /// <summary>
+        /// The selection is kept in the "SelectedItemsPlayer" list, which the remove, change and
+        /// identify commands are handed.
+        /// </summary>
+        private void UserEnrolledListView_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        {
+            var selected = ContainerLocator.Container.Resolve<IEnrolledUserList>("SelectedItemsPlayer");
+            selected.Clear();
+            foreach (IEnrolledUser user in UserEnrolledListView.SelectedItems)
+                selected.Add(user);
         }
     }
 }

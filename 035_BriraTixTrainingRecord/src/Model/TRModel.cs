@@ -21,7 +21,7 @@ public class TRModel : ITRModel {
 
     public XDocument LoadTr(FileInfo file) {
         // Only the file name is used; the file is always read from TrWriteLocation.
-        var doc = _xmlLinq.LoadXml(TrWriteLocation + "\\" + file.Name);
+        var doc = _xmlLinq.LoadXml(Path.Combine(TrWriteLocation, file.Name));
         return doc;
     }
 
@@ -43,9 +43,9 @@ public class TRModel : ITRModel {
     public void MoveTrainingRecordToArchive(FileInfo file) {
         try {
             // Overwrites any archived file of the same name, which gets the "ARas" prefix.
-            File.Copy(file.DirectoryName + "\\" + file.Name, TrArchiveLocation + "\\ARas" + file.Name, true);
+            File.Copy(file.FullName, Path.Combine(TrArchiveLocation, "ARas" + file.Name), true);
             // Runs only after the copy succeeds; if the copy fails the source stays.
-            File.Delete(file.DirectoryName + "\\" + file.Name);
+            File.Delete(file.FullName);
         }
         catch (Exception e) {
             _customLogger.LogException(e);
