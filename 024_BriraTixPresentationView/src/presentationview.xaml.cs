@@ -1,4 +1,3 @@
-using BriraTix.Core.Helper;
 using BriraTix.Core.Interface;
 using System.Windows.Controls;
 

@@ -6,7 +6,6 @@ using Prism.Events;
 using Prism.Ioc;
 using Alchemy.WebView.Models;
 using System.Windows;
-using BriraTix.Core.Services;
 
 namespace BriraTix.Player.Commands
 {

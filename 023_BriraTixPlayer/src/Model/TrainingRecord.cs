@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows;
 using System.Xml.Linq;
-using TroubleshootingTools = BriraTix.Core.TroubleshootingTools;
 
 namespace BriraTix.Player.Model;
 
