@@ -203,7 +203,7 @@ public class RealTimeFeedbackViewModel : ObservableObject, IRealTimeFeedbackView
         // question needs at least one point, because First throws otherwise.
         var attemptString = answer.Attempt == "0" ? string.Empty : $".{answer.Attempt}";
         return new MissedQuestion($"{Question} {questionIndex}{attemptString} - {question.Points.First().Text}",
-            $"({Answered} {answer.AnswerId.Last()})");
+            $"({Answered} {answer.AnswerId})");
     }
 
     private void UpdateMissedQuestionSummary(IEnumerable<UserModel> userList)
