@@ -382,7 +382,7 @@ namespace BriraTix.Player.ViewModel
                 if (type == "COMPANY")
                 {
                     // The file or link opens in its own application; the page shows the course's title.
-                    new CompanySpecificModel(_customLogger, _messages, _quatetroRegistry, course)
+                    new Model.CompanySpecificModel(_customLogger, _messages, _quatetroRegistry, course)
                         .OpenCompanyFile(course.CompanyFile.EndsWith(".zip", StringComparison.InvariantCultureIgnoreCase));
                     _webViewControlService.LoadCompanySpecific(course.CourseTitle, locale, course.CourseCode, TemplatesPath,
                         TemplatesPath, PlayMode, 100, activityBar, IsGbt, debug, uiLocale, null);
