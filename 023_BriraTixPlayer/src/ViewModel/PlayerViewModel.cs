@@ -340,7 +340,6 @@ namespace BriraTix.Player.ViewModel
                 if (CurrentCourse != null)
                     _coursePlayback.UpdateCompletedAndNextCourseTaken(EnrolledCourses, null);
 
-                _webViewControlService.LoadSitePage(TemplatesPath);
                 ShowPauseView = Visibility.Hidden;
                 ShowWebView = Visibility.Visible;
                 LoadAndPlayCourse();
@@ -372,6 +371,8 @@ namespace BriraTix.Player.ViewModel
                 PlayerText = course.CourseTitle;
                 _customLogger.Log("QUATETRO tracker -- Load course " + course.CourseCode + " (" + course.CourseType + ")", Category.Info, Priority.None);
 
+                // The player page again: a course that ended left a blank page in its place.
+                _webViewControlService.LoadSitePage(TemplatesPath);
                 var type = course.CourseType.ToUpper();
                 var locale = string.IsNullOrEmpty(course.CourseLocale) ? course.CourseDefaultLocale : course.CourseLocale;
                 var uiLocale = Config("//startup//locale");
