@@ -268,7 +268,7 @@ namespace BriraTix.Connection
                     {
                         // A blank line, or one equal to the fixed placeholder row, sets empty1,
                         // which makes the file get backed up and rewritten.
-                        if (String.IsNullOrEmpty(remonotes.Trim()) || (!String.IsNullOrEmpty(remonotes) && remonotes != "0\tA5A5A5\tA5A5B5\tA5A5C5\tA5A5D5\tA5A5E5\tA5A5F5"))
+                        if (!String.IsNullOrEmpty(remonotes.Trim()) && remonotes != "0\tA5A5A5\tA5A5B5\tA5A5C5\tA5A5D5\tA5A5E5\tA5A5F5")
                         {
 
                             char tabDel = '\t';
