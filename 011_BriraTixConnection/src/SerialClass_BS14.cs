@@ -556,9 +556,8 @@ namespace BriraTix.Connection
 
 
             };
-            // Contains compares by Remote_Answer equality; unless that type overrides Equals, each
-            // new instance is distinct and duplicates are still queued.
-            if (!OtherRemotesQueue.Contains(remote))
+            // A remote already waiting to be switched off is queued once.
+            if (!OtherRemotesQueue.Cast<Remote_Answer>().Any(r => r.RemoteID == remote.RemoteID))
             {
                 OtherRemotesQueue.Enqueue(remote);
             }
