@@ -160,6 +160,7 @@ namespace BriraTix.Remotes.Model
             // This is a one-shot timer: it fires 250 ms later and does not repeat. UpdateCallback
             // re-arms it, so callbacks never overlap. It runs on a thread-pool thread, not the UI
             // thread.
+            TimerOn = true;
             _updateTimer = new Timer(UpdateCallback, null, 250, Timeout.Infinite);
 
         }
@@ -169,8 +170,8 @@ namespace BriraTix.Remotes.Model
             RegisterRemote();
             // Re-armed only after the work returns, so the gap is counted from the end of the
             // work. After a Regisiter call with its 2.5 s sleep, the next poll comes about 2.75 s
-            // later.
-            _updateTimer.Change(250, Timeout.Infinite);
+            // later. Once RegisterClose_Click has disposed the timer, it is not re-armed.
+            if (TimerOn) _updateTimer.Change(250, Timeout.Infinite);
         }
 
         private void RegisterRemote()
@@ -263,6 +264,7 @@ namespace BriraTix.Remotes.Model
         {
             Stage = "Close";
             _connectionobj.SerialObject.Read_Port = false;
+            TimerOn = false;
             _updateTimer?.Dispose();
 
             try
