@@ -67,7 +67,7 @@ public class RemoteIdentifyModel : IRemoteIdentifyModel
             _displayData.Headline = "IDENTIFY REMOTE";
             _displayData.RemoteID = "";
             _displayData.Message = remoteIdentifyMessages.Default;
-            _displayData.Image = "..\regButton.JPG";
+            _displayData.Image = "..\\regButton.JPG";
             _displayData.BackgroundColor = "Hidden";
             _displayData.ButtonEnable = true;
             _msgFile = _containerProvider.Resolve<IMessages>();
