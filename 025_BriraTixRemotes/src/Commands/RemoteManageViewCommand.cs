@@ -56,7 +56,7 @@ namespace BriraTix.Remotes.Commands
             IShowChildWindow _childWindow = _containerProvider.Resolve<IShowChildWindow>();
             try
             {
-                _childWindow.InitializeChildWindow(_containerProvider, height: 400, width: 400, isModeless: true, windowStyle: WindowStyle.SingleBorderWindow);
+                _childWindow.InitializeChildWindow(_containerProvider, height: 400, width: 400, enableShell: true, windowStyle: WindowStyle.SingleBorderWindow);
                 IRegion region = _regionManager.Regions["CPRegionName"];
 
                 // Only the first view is removed. The region is kept to one view, so the popup

@@ -52,7 +52,7 @@ namespace BriraTix.Remotes.Commands
                 if (_remotemodel.CurrentRemote != null)
                 {
                     IShowChildWindow childWindow = _containerProvider.Resolve<IShowChildWindow>();
-                    childWindow.InitializeChildWindow(_containerProvider, height: 220, width: 420, isModeless: true, windowStyle: WindowStyle.SingleBorderWindow);
+                    childWindow.InitializeChildWindow(_containerProvider, height: 220, width: 420, enableShell: true, windowStyle: WindowStyle.SingleBorderWindow);
                     IRegion region = _regionManager.Regions["CPRegionName"];
                     RemoteRemoveView childWindowView = _containerProvider.Resolve<RemoteRemoveView>();
                     // The region is kept to one view, so any earlier popup content is dropped

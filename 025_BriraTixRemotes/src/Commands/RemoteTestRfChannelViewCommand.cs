@@ -54,7 +54,7 @@ namespace BriraTix.Remotes.Commands
 
             try
             {
-                _childWindow.InitializeChildWindow(_unityContainer, height: 300, width: 350, isModeless: true, windowStyle: WindowStyle.SingleBorderWindow);
+                _childWindow.InitializeChildWindow(_unityContainer, height: 300, width: 350, enableShell: true, windowStyle: WindowStyle.SingleBorderWindow);
 
                 IRegion region = _regionManager.Regions["CPRegionName"];
 
