@@ -113,5 +113,10 @@ namespace BriraTix.Remotes.ViewModel
         public bool IsAnswered { get { return _isAnswered; } set { _isAnswered = value; RaisePropertyChanged(nameof(IsAnswered)); } }
         
         public string MessageTitles { get { return _messageTitles; } set { _messageTitles = value; RaisePropertyChanged(nameof(MessageTitles)); } }
+
+        public string RegisterText => _message.getMessage("ActivateRemotes");
+        public string AnswerText => _message.getMessage("TestRFChannel");
+        public string CancelText => _message.getMessage("Cancel");
+        public string ShowAllText => _message.getMessage("ShowAll");
     }
 }
