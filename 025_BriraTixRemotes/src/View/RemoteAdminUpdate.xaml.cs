@@ -1,5 +1,4 @@
 using BriraTix.Core.Interface;
-using BriraTix.Core.Support;
 using System.Windows;
 using System.Windows.Controls;
 

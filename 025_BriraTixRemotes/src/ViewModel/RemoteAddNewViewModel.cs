@@ -1,6 +1,5 @@
 using BriraTix.Core.Infrastructure;
 using BriraTix.Core.Interface;
-using BriraTix.Core.Support;
 using BriraTix.Remotes.Model;
 using Prism.Commands;
 using Prism.Ioc;

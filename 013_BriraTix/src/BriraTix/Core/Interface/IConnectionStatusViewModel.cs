@@ -3,7 +3,7 @@ namespace BriraTix.Core.Interface
     /// <summary>
     /// The footer view of the base station connection.
     /// </summary>
-    public interface IConnectionStatusViewModel
+    public interface IConnectionStatusViewModel : IViewModel
     {
         object View { get; }
     }
