@@ -33,15 +33,24 @@ namespace BriraTix.Core.Infrastructure
             {
                 foreach (NotifyCollectionChangedEventHandler handler in handlers.GetInvocationList())
                 {
-                    if (handler.Target is DispatcherObject dispatcherObject && !dispatcherObject.CheckAccess())
-                    {
-                        dispatcherObject.Dispatcher.Invoke(DispatcherPriority.DataBind, handler, this, e);
-                    }
-                    else
-                    {
-                        handler(this, e);
-                    }
+                    Notify(handler, e);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Apart from OnCollectionChanged, so that a collection nothing listens to needs no WPF
+        /// assembly (the remote lists are read and written off WPF too).
+        /// </summary>
+        private void Notify(NotifyCollectionChangedEventHandler handler, NotifyCollectionChangedEventArgs e)
+        {
+            if (handler.Target is DispatcherObject dispatcherObject && !dispatcherObject.CheckAccess())
+            {
+                dispatcherObject.Dispatcher.Invoke(DispatcherPriority.DataBind, handler, this, e);
+            }
+            else
+            {
+                handler(this, e);
             }
         }
     }
