@@ -285,12 +285,12 @@ namespace BriraTix.Connection
                             // malformed, but the loop keeps reading the lines that follow.
                             if (num && n > 0 && n <= 256)
                             {
-                                RL.AddRemote(new Remote(Convert.ToInt32(splitString[0]), splitString[1].Substring(0,8), splitString[7]));
                                 // Keys here are strings, but addItemToRemoteList and
                                 // FindNextFriendlyAvailable use ints, so these entries do not
                                 // match int lookups. A repeated number throws and is treated as
-                                // malformed.
+                                // malformed, before it reaches the list the file is rewritten from.
                                 validRemotes.Add(splitString[0], new Remote(Convert.ToInt32(splitString[0]), splitString[1].Substring(0, 8), splitString[7]));
+                                RL.AddRemote(new Remote(Convert.ToInt32(splitString[0]), splitString[1].Substring(0,8), splitString[7]));
                                 deleteItemFromAvailableList(availableArray, Convert.ToInt32(splitString[0]));
                             }
                             else
@@ -325,7 +325,7 @@ namespace BriraTix.Connection
                 // silently.
                 if (fileisgood == false)
                 {
-                    WPFMessageBox.Show(_Msg.getMessage("RemoteRfCodesMalFormed"));
+                    ShowMalformedMessage();
                 }
             }
             catch (Exception ex)
@@ -333,6 +333,14 @@ namespace BriraTix.Connection
                 _containerProvider.Resolve<ICustomLogger>().LogException(ex);
             }
         }
+        /// <summary>
+        /// Apart from ReadCodesFile, so that reading the file needs no WPF assembly.
+        /// </summary>
+        private void ShowMalformedMessage()
+        {
+            WPFMessageBox.Show(_Msg.getMessage("RemoteRfCodesMalFormed"));
+        }
+
         public void FindNextFriendlyAvailable()
         {
             // Returns the lowest number not used as an int key. The loop has no upper bound.
