@@ -10,6 +10,7 @@ using Alchemy.Player.Infrastructure.Dapper;
 using BriraTix.EvviVan.ViewModel;
 using BriraTix.Core.Infrastructure;
 using BriraTix.Webservice.Services;
+using BriraTix.Webservice.Model;
 using Prism.Ioc;
 using Prism.Modularity;
 using System;
@@ -23,7 +24,7 @@ namespace BriraTix.Modes.Module
     /// Registers the kiosk and guided screens, builds the SOAP client from config and loads user
     /// lists, then navigates to one screen.
     /// </summary>
-    [Module(ModuleName = "ModesModule")]
+    [Prism.Modularity.Module(ModuleName = "ModesModule")]
     [ViewSortHint("04")]
     public class ModesModule : IModule
     {
@@ -31,7 +32,7 @@ namespace BriraTix.Modes.Module
         {
             containerRegistry.RegisterSingleton<IKioskViewModel, KioskViewModel>();
             containerRegistry.RegisterSingleton<IGBTViewModel, GbtViewModel>();
-            containerRegistry.Register<object, Kiosk>("Kiosk");
+            containerRegistry.Register<object, View.Kiosk>("Kiosk");
             containerRegistry.Register<object, GBT>("GBT");
             containerRegistry.Register<object, KioskSyncView>("KioskSyncView");
             containerRegistry.Register<ISelfServiceNewUserViewCommand, SelfServiceNewUserViewCommand>();
@@ -89,39 +90,8 @@ namespace BriraTix.Modes.Module
             var tempStudentRepository = ContainerLocator.Container.Resolve<IStudentRepository>();
             containerRegistry.RegisterInstance(typeof(IDbUser), new DbUser(ContainerLocator.Container.Resolve<IFacilitatorRepository>(), tempStudentRepository), "DBuser");
 
-            var logger = ContainerLocator.Container.Resolve<ICustomLogger>();
-
-            ObservableCollection<IDbUser> tempCoursesList;
-
-            // A failed database read yields an empty list so startup continues; the error is only
-            // logged.
-            try
-            {
-                tempCoursesList = ContainerLocator.Container.Resolve<IDbUser>("DBuser").GetUsersFromDB();
-            }
-            catch (Exception ex)
-            {
-                tempCoursesList = new ObservableCollection<IDbUser>();
-                logger.LogException(ex);
-            }
-
-            containerRegistry.RegisterInstance(tempCoursesList, "UserList");
-
-            ObservableCollection<IDbUser> tempManageUserList;
-
-            // A second, separate read so "ManageUserList" is its own collection object, not shared
-            // with "UserList".
-            try
-            {
-                tempManageUserList = ContainerLocator.Container.Resolve<IDbUser>("DBuser").GetUsersFromDB();
-            }
-            catch (Exception ex)
-            {
-                tempManageUserList = new ObservableCollection<IDbUser>();
-                logger.LogException(ex);
-            }
-
-            containerRegistry.RegisterInstance(tempManageUserList, "ManageUserList");
+            // "UserList" and "ManageUserList" are the user module's, which loads before this one: its
+            // group tree and sorted view are built on those instances, so they are not replaced here.
 
             // Registered last so the singleton returns this fully configured instance rather than
             // a new one.
