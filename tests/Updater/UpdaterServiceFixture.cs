@@ -86,12 +86,12 @@ public sealed class UpdaterServiceFixture : IAsyncLifetime
         _service.BeginErrorReadLine();
 
         Http = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{port}/") };
-        await WaitFor(async () => (await Http.GetAsync("api/v1/status")).IsSuccessStatusCode, TimeSpan.FromSeconds(60));
 
+        // Listen on the hub as soon as the service answers, well before the workers' first passes.
         _hub = new HubConnectionBuilder().WithUrl($"http://127.0.0.1:{port}/hub/updates").Build();
         _hub.On<AuthenticatedMessage<UpdateStatus>>("UpdateAvailable", m => UpdateAvailable.TrySetResult(m));
         _hub.On<AuthenticatedMessage<BlackboxReady>>("BlackboxUpdateReady", m => BlackboxUpdateReady.TrySetResult(m));
-        await _hub.StartAsync();
+        await WaitFor(async () => { await _hub.StartAsync(); return true; }, TimeSpan.FromSeconds(60));
 
         // The Player update workers' first passes (10 s after start), before any test changes state.
         await Task.WhenAny(UpdateAvailable.Task, Task.Delay(TimeSpan.FromSeconds(40)));
