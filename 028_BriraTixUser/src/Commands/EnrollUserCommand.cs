@@ -68,8 +68,8 @@ namespace BriraTix.User.Commands
                     uvm.GroupName = "UNTITLED";
                 }
 
-                // Matches "LAST GROUP" entries in any letter case; with none found, the method
-                // returns and GroupName keeps the value set above.
+                // Matches "LAST GROUP" entries in any letter case; unless they match the enrolled
+                // list, GroupName keeps the value set above.
                 var groups = ((ObservableCollection<IDbGroup>)_containerProvider.Resolve<IGroupList>("GroupList")).Where(p => p.GroupName.ToUpper() == ("LAST GROUP".ToUpper()));
                 var recentGroups = groups as IList<IDbGroup> ?? groups.ToList();
 
@@ -90,12 +90,14 @@ namespace BriraTix.User.Commands
                     break;
                 }
 
+                // The session is the last group again only when it holds exactly its members.
                 if (bAllMembersFound)
                 {
                     int nNumberOfUserMembersEnrolled = enrolUsers.Count();
                     int nNumberOfGroupMembers = recentGroups.Count();
+                    if (nNumberOfUserMembersEnrolled == nNumberOfGroupMembers)
+                        uvm.GroupName = "Last Group";
                 }
-                uvm.GroupName = "Last Group"; //sets group name back to "Last Group" no matter what.
             }
             catch (Exception exc)
             {

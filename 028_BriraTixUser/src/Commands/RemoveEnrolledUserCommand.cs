@@ -88,11 +88,9 @@ namespace BriraTix.User.Commands
                 while (localUserList.Count > 0)
                 {
                     var enrolledUser = localUserList.First();
-                    // A learner with Remote "M" sets the flag for the rest of this call. All later
-                    // learners are then removed locally without being unenrolled from the base
-                    // station.
-                    if (enrolledUser.Remote == "M")
-                        basestationDisconnected = true;
+                    // A learner with Remote "M" has no clicker, so it is removed locally without
+                    // the base station; each clicker learner needs the base station connected.
+                    basestationDisconnected = enrolledUser.Remote == "M";
                     if (basestationDisconnected || _basestationConnected.IsConnected)
                     {
                         enrolledUser.UserEnrolled = false;

@@ -99,7 +99,7 @@ namespace BriraTix.User.Module;
             // start.
             if (FeatureService.IsFeatureEnabled(FeatureService.Keys.PiiEncryption))
             {
-                containerRegistry.Register<IDataEncryptionService, Core.Infrastructure.DataEncryptionService>();
+                containerRegistry.Register<IDataEncryptionService, DataEncryptionService>();
             }
             else
             {
