@@ -1,3 +1,4 @@
+using BriraTix.Core.Infrastructure;
 using BriraTix.Core.Interface;
 using System.Collections.ObjectModel;
 using System.Linq;
