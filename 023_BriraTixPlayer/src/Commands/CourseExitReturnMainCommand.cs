@@ -6,7 +6,6 @@ using Prism.Events;
 using Prism.Ioc;
 using Alchemy.WebView.Models;
 using System.Windows;
-using BriraTix.Core.Services;
 
 namespace BriraTix.Player.Commands
 {
@@ -78,6 +77,10 @@ namespace BriraTix.Player.Commands
         {
             try
             {
+                // Answers are scored first, as in CreateTrainingRecord, so the check and the
+                // record see them.
+                _playerViewModel.ScoreUsersBiAnswers();
+
                 // When every question is answered, the record is saved as COMPLETE without
                 // prompting the user.
                 if (_playerViewModel.CheckIfAllQuestionsAnswered())
