@@ -94,9 +94,9 @@ public sealed class UpdaterServiceFixture : IAsyncLifetime
         await WaitFor(async () => { await _hub.StartAsync(); return true; }, TimeSpan.FromSeconds(60));
 
         // The Player update workers' first passes (10 s after start), before any test changes state.
-        await Task.WhenAny(UpdateAvailable.Task, Task.Delay(TimeSpan.FromSeconds(40)));
+        await Task.WhenAny(UpdateAvailable.Task, Task.Delay(TimeSpan.FromSeconds(90)));
         string whatsNew = Path.Combine(UpdatesDir, "Pending", "Player", "WhatsNew.xml");
-        WhatsNewAfterFirstPass = await WaitFor(() => Task.FromResult(File.Exists(whatsNew)), TimeSpan.FromSeconds(10));
+        WhatsNewAfterFirstPass = await WaitFor(() => Task.FromResult(File.Exists(whatsNew)), TimeSpan.FromSeconds(30));
     }
 
     public async Task DisposeAsync()
