@@ -12,5 +12,7 @@ public partial class ProxyAuthenticationView : UserControl
 		// model from the start.
 		base.DataContext = vm;
 		InitializeComponent();
+		// A PasswordBox's password cannot be bound, so it is handed to the view model as typed.
+		txtPassword.PasswordChanged += (sender, e) => vm.ProxyPassword = txtPassword.Password;
 	}
 }
