@@ -45,6 +45,8 @@ public sealed class VendorCloudServer : IAsyncDisposable
         var app = builder.Build();
         app.MapUpdateFiles(dataFolder);
         app.MapConfigs(dataFolder);
+        app.MapPlayerApi(dataFolder);
+        app.MapSoap(dataFolder);
         await app.StartAsync();
 
         string address = app.Services.GetRequiredService<IServer>().Features

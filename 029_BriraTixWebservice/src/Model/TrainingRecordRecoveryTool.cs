@@ -22,13 +22,12 @@ namespace BriraTix.Webservice.Model
     /// <summary>
     /// Puts archived training records the server does not hold back into the upload folder, so the
     /// next upload sends them again. The server's answer lists the training IDs it holds, one per
-    /// element; a record's ID is its file name (the yyyyMMddHHmmss it was written at), and its
-    /// archived copy is ARas&lt;ID&gt;.xml.
+    /// element; a record's ID is its DateTimestamp (the session's start), read from the archived
+    /// copy (ARas&lt;file&gt;.xml), which goes back under its own file name.
     /// </summary>
     public class TrainingRecordRecoveryTool
     {
         private const string ArchivePrefix = "ARas";
-        private const string IdFormat = "yyyyMMddHHmmss";
         private readonly IContainerProvider _containerProvider;
         private readonly string _xml;
         private readonly int _max;
@@ -48,7 +47,8 @@ namespace BriraTix.Webservice.Model
 
         /// <summary>
         /// At most max records are put back, oldest first, from the days start to end inclusive;
-        /// the result is complete when no other missing record is left behind.
+        /// the result is complete when no other missing record is left behind. A record that cannot
+        /// be read is not counted.
         /// </summary>
         public TrReturnValues ProcessTrainingRecords()
         {
@@ -63,36 +63,28 @@ namespace BriraTix.Webservice.Model
                     .Select(e => e.Value.Trim())
                     .Where(v => v.Length > 0));
 
-                var missing = new List<string>();
+                var missing = new List<(DateTime Written, string File)>();
                 if (Directory.Exists(archive))
                 {
                     foreach (var file in Directory.GetFiles(archive, ArchivePrefix + "*.xml"))
                     {
-                        var id = Path.GetFileNameWithoutExtension(file).Substring(ArchivePrefix.Length);
-                        if (!DateTime.TryParseExact(id, IdFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out var written)
-                            || written.Date < _start.Date || written.Date > _end.Date || held.Contains(id))
+                        var id = _xmlLinq.LoadXml(file)?.Root?.Element("DateTimestamp")?.Value?.Trim();
+                        if (string.IsNullOrEmpty(id) || held.Contains(id)
+                            || !DateTime.TryParse(id, CultureInfo.InvariantCulture, DateTimeStyles.None, out var written)
+                            || written.Date < _start.Date || written.Date > _end.Date)
                         {
                             continue;
                         }
 
-                        missing.Add(id);
+                        missing.Add((written, file));
                     }
                 }
 
-                missing.Sort(StringComparer.Ordinal);
                 Directory.CreateDirectory(upload);
                 var restored = 0;
-                var failed = 0;
-                foreach (var id in missing.Take(_max))
+                foreach (var record in missing.OrderBy(r => r.Written).Take(_max))
                 {
-                    var record = _xmlLinq.LoadXml(Path.Combine(archive, ArchivePrefix + id + ".xml"));
-                    if (record?.Root == null)
-                    {
-                        failed++;
-                        continue;
-                    }
-
-                    _xmlLinq.SaveXml(record.Root, Path.Combine(upload, id + ".xml"));
+                    File.Copy(record.File, Path.Combine(upload, Path.GetFileName(record.File).Substring(ArchivePrefix.Length)), true);
                     restored++;
                 }
 
@@ -100,8 +92,8 @@ namespace BriraTix.Webservice.Model
                 customLogger.Log("QUATETRO tracker -- " + message, Category.Info, Priority.High);
                 return new TrReturnValues
                 {
-                    isSuccess = failed == 0,
-                    isComplete = failed == 0 && missing.Count <= _max,
+                    isSuccess = true,
+                    isComplete = missing.Count <= _max,
                     returnMessage = message
                 };
             }
