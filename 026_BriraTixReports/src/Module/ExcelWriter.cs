@@ -110,8 +110,8 @@ public class ExcelWriter : IExcelWriter
             //Expand the area of the existing AutoFilter
             var start = new CellReference(START_ROW-1, 0);
             // After the loop, i is one past the last written row. For example, with two rows, rows
-            // 3 and 4 are written, i is 5, and the area becomes A3:K5.
-            var end = new CellReference(i-1, 10);
+            // 3 and 4 are written, i is 5, and the area becomes A3:J5, the columns written.
+            var end = new CellReference(i-1, CellMap.Count - 1);
             var range = new AreaReference(start, end);
 
             wb.GetTable(TABLE_NAME).GetCTTable().@ref = range.FormatAsString();

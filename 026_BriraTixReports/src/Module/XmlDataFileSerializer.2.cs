@@ -125,6 +125,9 @@ namespace BriraTix.Reports.Module
             TrainingRecord xmlDataFile;
 
             var xmlDoc = _xmlLinq.LoadXml(path);
+            // A file that cannot be read or decrypted gives no rows instead of ending the report.
+            if (xmlDoc?.Root == null)
+                yield break;
             var mySerializer = new XmlSerializer(typeof(TrainingRecord));
             // The whole document is loaded first and the root element is then deserialized.
             using (var reader = xmlDoc.Root.CreateReader())

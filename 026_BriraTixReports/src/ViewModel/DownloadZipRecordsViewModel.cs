@@ -15,7 +15,7 @@ public class DownloadZipRecordsViewModel : ObservableObject, IDownloadZipRecords
     private readonly IMessages _messages;
     private readonly IShowChildWindow _showChildWindow;
     /// <summary>
-    /// Set through LinkThread; stays null if no thread was linked, and OnClose checks for that.
+    /// Set through LinkThread; stays null if no thread was linked.
     /// </summary>
     private Thread zippingThread;
 
@@ -53,42 +53,39 @@ public class DownloadZipRecordsViewModel : ObservableObject, IDownloadZipRecords
     }
 
     /// <summary>
-    /// The three state setters write the backing fields directly, so no change notification is
-    /// raised for BodyText or ButtonText; the view only shows these values if they are set before
-    /// it binds.
+    /// The three state setters go through BodyText and ButtonText, so a view already bound shows
+    /// them.
     /// </summary>
     public void SetLoading()
     {
         _showChildWindow.SetIcon(_containerProvider, "BriraTix.Shell;component/Images/Icons-48/check-48.png");
         _showChildWindow.SetTitle(_containerProvider, _messages.getMessage("Loading"));
-        _bodyText   = _messages.getMessage("LoadingPleaseWait");
-        _buttonText = _messages.getMessage("Cancel");
+        BodyText   = _messages.getMessage("LoadingPleaseWait");
+        ButtonText = _messages.getMessage("Cancel");
     }
 
     public void SetSuccess()
     {
         _showChildWindow.SetIcon(_containerProvider, "BriraTix.Shell;component/Images/Icons-48/check-48.png");
         _showChildWindow.SetTitle(_containerProvider, _messages.getMessage("Success"));
-        _bodyText   = _messages.getMessage("DownloadFinished");
-        _buttonText = _messages.getMessage("OK");
+        BodyText   = _messages.getMessage("DownloadFinished");
+        ButtonText = _messages.getMessage("OK");
     }
 
     public void SetFailure()
     {
         _showChildWindow.SetIcon(_containerProvider, "BriraTix.Shell;component/Images/Icons-48/error message-48.png");
         _showChildWindow.SetTitle(_containerProvider, _messages.getMessage("Error"));
-        _bodyText   = _messages.getMessage("DownloadFailed");
-        _buttonText = _messages.getMessage("OK");
+        BodyText   = _messages.getMessage("DownloadFailed");
+        ButtonText = _messages.getMessage("OK");
     }
 
     /// <summary>
-    /// Stops the linked worker first, then removes only the first view in the region before closing
-    /// the child window.
+    /// Removes only the first view in the region before closing the child window. A linked worker
+    /// still zipping runs to its end: threads cannot be aborted on this runtime.
     /// </summary>
     public void OnClose()
     {
-        if(zippingThread != null) zippingThread.Abort();
-        
         if(_regionManager.Regions.ContainsRegionWithName("CPRegionName")){
             var region =  _regionManager.Regions["CPRegionName"];
 
