@@ -152,8 +152,9 @@ public class CompressSupportFiles : ICompressSupportFiles
             // Records are written with false so the DBF can be added for support. The finally
             // block always writes them again with true, whether or not the add succeeded.
             _studentRepository.WriteEncryptedRecords(false, students);
-            // The DBF is read from tempPath, which is the copy taken before WriteEncryptedRecords
-            // ran, not the file it has just rewritten.
+            // The DBF just rewritten is copied into tempPath again, so the zip holds the records
+            // written with false.
+            File.Copy(Path.Combine(dirLocation, DBF), Path.Combine(tempPath, DBF), true);
             zipFile.Add(Path.Combine(tempPath, DBF), DBF);
             zipFile.CommitUpdate();
 

@@ -40,8 +40,9 @@ namespace BriraTix.Zip.Model
         {
             using (var archive = ZipFile.OpenRead(filePath))
             {
-                // o nome da pasta base do pacote
-                var basePackFolderName = archive.Entries.ElementAt(0).FullName.Replace("/", "");
+                // o nome da pasta base do pacote: the first entry's first path segment, whether that
+                // entry is the folder itself or a file in it
+                var basePackFolderName = archive.Entries.ElementAt(0).FullName.Split('/')[0];
 
                 //// Extrai todos os arquivos da pasta xml e também da pasta locale
                 foreach (var entry in archive.Entries)
