@@ -13,7 +13,7 @@ namespace BriraTix.Core.Infrastructure
     /// </summary>
     public static class FileUtils
     {
-        private static readonly SecurityIdentifier Users = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
+        private static SecurityIdentifier Users => new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
 
         /// <summary>
         /// The grant is inherited by everything in the folder, including what is put there later.
