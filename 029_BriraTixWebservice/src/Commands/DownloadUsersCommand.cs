@@ -1,4 +1,3 @@
-using BriraTix.Core.Command;
 using BriraTix.Core.Events;
 using BriraTix.Core.Infrastructure;
 using BriraTix.Core.Interface;

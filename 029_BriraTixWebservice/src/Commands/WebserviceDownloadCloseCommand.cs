@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using BriraTix.Core.Infrastructure;
 using BriraTix.Core.Interface;
-using BriraTix.Webservice.Views;
 using Prism.Ioc;
 using Prism.Regions;
 

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using BriraTix.Core.Infrastructure;
 using BriraTix.Core.Interface;
 using BriraTix.Webservice.Commands;
-using BriraTix.Webservice.Views;
 using Alchemy.Player.Domain.Interfaces.Repositories;
 using Prism.Ioc;
 using Prism.Regions;

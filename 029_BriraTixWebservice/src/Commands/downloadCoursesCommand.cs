@@ -10,7 +10,6 @@ using System.Windows.Threading;
 using BriraTix.Core.Events;
 using BriraTix.Core.Infrastructure;
 using BriraTix.Core.Interface;
-using BriraTix.Core.View;
 using BriraTix.Webservice.View;
 using Prism.Ioc;
 using Prism.Regions;

@@ -10,5 +10,7 @@ namespace BriraTix.Core.Interface
         string TrWriteLocation { get; set; }
         string TrArchiveLocation { get; set; }
         FileInfo[] GetTrainingRecords();
+        System.Xml.Linq.XDocument LoadTr(FileInfo file);
+        void MoveTrainingRecordToArchive(FileInfo file);
     }
 }

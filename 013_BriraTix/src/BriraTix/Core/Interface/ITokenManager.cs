@@ -9,7 +9,7 @@ namespace BriraTix.Core.Interface
         string GetWorksiteManagerToken();
         void SetWorksiteManagerToken(string token);
         string GetQuatetroRoleToken();
-        string GetQuatetroRoleAuthenticationToken();
+        Alchemy.RestApi.Interfaces.IAuthenticationToken GetQuatetroRoleAuthenticationToken();
         bool GetIsSignedIn();
         void ClearSession();
         void SetManagerURL(string url);

@@ -5,5 +5,6 @@ namespace BriraTix.Core.Interface
     /// </summary>
     public interface IUnCompressContentPlayer
     {
+        bool Extract(string tempZipPath, string contentPlayerPath);
     }
 }

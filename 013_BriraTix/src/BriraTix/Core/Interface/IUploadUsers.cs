@@ -1,10 +1,10 @@
 namespace BriraTix.Core.Interface
 {
     /// <summary>
-    /// Uploads the users created on this player.
+    /// Uploads the users created on this player; returns how many the server took.
     /// </summary>
     public interface IUploadUsers
     {
-        void Upload();
+        int Upload();
     }
 }
