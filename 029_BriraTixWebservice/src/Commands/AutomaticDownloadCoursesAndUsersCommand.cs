@@ -48,8 +48,6 @@ namespace BriraTix.Webservice.Commands
             _ws = simpleSoap;
             _sisConfig = sisConfig;
             _eventAggregator = eventAggregator;
-            // The flag starts true only here. Execute does not reset it, so a false from an
-            // earlier run carries over unless the course check assigns a new value.
             _isDownloadSuccess = true;
             if (_backgroundWorker == null)
             {
@@ -108,12 +106,13 @@ namespace BriraTix.Webservice.Commands
         private void _backgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
 
+            // Each run starts out successful, and any failing step clears the flag.
+            _isDownloadSuccess = true;
             try
             {
-                // Local users are uploaded before any user list is fetched. The course check runs
-                // last, and its outcome sets the flag published on completion.
+                // Local users are uploaded before the user list is fetched (once, in UploadUsers).
+                // The course check runs last.
                 UploadUsers();
-                DownloadUsers();
                 CheckForNewCourses();
             }
             catch (Exception exception)
@@ -178,10 +177,9 @@ namespace BriraTix.Webservice.Commands
         {
             try
             {
-                // The result is assigned rather than combined. A false set earlier in this run is
-                // replaced by whatever GetCourses returns, unless it throws. The worker is passed
-                // by ref so GetCourses can report progress on it.
-                _isDownloadSuccess = _downloadCourses.GetCourses(ref _backgroundWorker);
+                // Combined with the earlier steps' result, so a failed learner step stays a
+                // failure. The worker is passed by ref so GetCourses can report progress on it.
+                _isDownloadSuccess &= _downloadCourses.GetCourses(ref _backgroundWorker);
 
             }
             catch (Exception e)

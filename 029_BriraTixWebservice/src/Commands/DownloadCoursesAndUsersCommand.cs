@@ -254,9 +254,8 @@ namespace BriraTix.Webservice.Commands
         {
             try
             {
-                // The return value replaces _isDownloadSuccess, so a step that failed earlier no
-                // longer decides the final status unless this call throws.
-                _isDownloadSuccess = _downloadCourses.GetCourses(ref _backgroundWorker);
+                // Combined with the earlier steps' result, so a failed learner step stays a failure.
+                _isDownloadSuccess &= _downloadCourses.GetCourses(ref _backgroundWorker);
             }
             catch (Exception ex)
             {

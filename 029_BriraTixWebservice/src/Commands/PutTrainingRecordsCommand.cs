@@ -260,7 +260,7 @@ namespace BriraTix.Webservice.Commands
                 // UPLOAD USER files
                 if (_upUsers.Upload() > 0)
                 {
-                  _objChildWindow.Dispatcher.BeginInvoke(new Action(() => _downUsers.GetUsers()));
+                  Application.Current.Dispatcher.BeginInvoke(new Action(() => _downUsers.GetUsers()));
                 }
                 _webViewModel.SimpleBackgroundWorker.ReportProgress(0,_sisMsg.getMessage("UploadingNewUsers"));
 

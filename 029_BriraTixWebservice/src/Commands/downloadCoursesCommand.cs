@@ -213,23 +213,13 @@ namespace BriraTix.Webservice.Commands
             }
             _objChildWindow.Closed += objChildWindow_Closed;
 
-            // Both posts go to the same dispatcher in order, so Hide runs before Show.
+            // The close button stays hidden while the courses download; it is shown again when
+            // the dialog is finished (UpdateDialogCompletionStatus) or the download fails.
             _objChildWindow.Dispatcher.BeginInvoke(() =>
             {
                 _objHideorShowCloseButton = new CloseButtonHider(_objChildWindow);
                 _objHideorShowCloseButton.Hide();
             });
-
-            if (_objChildWindow != null)
-            {
-                _objChildWindow.Dispatcher.BeginInvoke(() =>
-                {
-                    if (_objHideorShowCloseButton != null)
-                    {
-                        _objHideorShowCloseButton.Show();
-                    }
-                });
-            }
         }
 
         /// <summary>
@@ -355,6 +345,7 @@ namespace BriraTix.Webservice.Commands
             catch(Exception ex) { _customLogger.LogException(ex); }
             finally
             {
+                ShowCloseButton();
                 _webViewModel.ButtonVisible = "Visible";
                 _webViewModel.CompleteImageVisible = "Visible";
                 // Continue is offered only when content download was requested.

@@ -43,7 +43,7 @@ namespace BriraTix.Webservice.Model
                 _ws.MacAddress = _ws.GetMACAddress();
                 _ws.MachineName = Environment.MachineName;
                 _ws.OperatingSystem = GetRegistry.GetWindowsVersion();  
-                _ws.QuatetroVersion = reg.Version;
+                _ws.QuatetroVersion = reg.PlayerVersion;
                 _ws.WebserviceVersion = "6.0";
                 _ws.Proxy = _sisConfig.getConfigValue("//webservices//proxy");
                 _ws.ProxyPort = _sisConfig.getConfigValue("//webservices//proxy_port");

@@ -164,8 +164,8 @@ public partial class WebservicePoll
                         }
                         else
                         {
-                            // With no endDateTime, the end date becomes DateTime.MinValue.
-                            endDateTime = "01-01-0001";
+                            // With no endDateTime, the range runs to today.
+                            endDateTime = DateTime.Now.ToString("dd-MM-yyyy");
                         }
 
                         // Date parameters are parsed day-first with '-' separators. "05-03-2020"

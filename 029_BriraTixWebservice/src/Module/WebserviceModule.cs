@@ -152,6 +152,9 @@ namespace BriraTix.Webservice.Module
             // Registered under the name "WS". Every factory below resolves ISimpleSoap by this
             // exact name, so the two must stay in step.
             containerRegistry.RegisterInstance<ISimpleSoap>(ws, "WS");
+            // The same connection for the classes that take ISimpleSoap without a name, so proxy
+            // credentials and settings refreshes reach them too.
+            containerRegistry.RegisterInstance<ISimpleSoap>(ws);
 
 
             ////***************Create Services needed for content/course queuing and Background Syncing***************

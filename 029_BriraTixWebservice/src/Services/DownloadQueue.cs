@@ -1,4 +1,3 @@
-using MyDownloader.Core;
 using Prism.Events;
 using Prism.Ioc;
 using Alchemy.Player.Domain.Interfaces.Repositories;
@@ -107,6 +106,12 @@ namespace BriraTix.Webservice.Services
 
         public void Start()
         {
+            // One timer loop serves the queue; later calls find it running.
+            if (_queueRunning)
+            {
+                return;
+            }
+
             _lastActivityTime = DateTime.Now;
             var updateProgressTimer = new Timer
             {
