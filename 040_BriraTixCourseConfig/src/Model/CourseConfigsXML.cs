@@ -246,7 +246,7 @@ namespace BriraTix.CourseConfig.Model
                         Name = localeConfig.Element("name")?.Value ?? cc.Name,
                         ReadingLevel = localeConfig.Element("reading")?.Value ?? "",
                         Audience = localeConfig.Element("audience")?.Value ?? "",
-                        Level = config?.Element("level")?.Value ?? "",
+                        Level = localeConfig.Element("level")?.Value ?? "",
                         Count = localeConfig.Element("count")?.Value ?? "",
                         Duration = localeConfig.Element("duration")?.Value ?? "",
                         Description = localeConfig.Element("description")?.Value ?? ""

@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Collections.Generic;
+using System.Linq;
 using BriraTix.Core.Interface;
 
 namespace BriraTix.CourseConfig.Services
@@ -26,7 +27,8 @@ namespace BriraTix.CourseConfig.Services
         {
             if (courseIdsToRegister == null) return;
 
-            var courses = _courseConfigsXml.LoadConfigs(courseIdsToRegister);
+            // LoadConfigs gives null when the module folder cannot be read; nothing is registered.
+            var courses = _courseConfigsXml.LoadConfigs(courseIdsToRegister) ?? Enumerable.Empty<Icourse_config>();
             foreach (var course in courses)
             {
                 foreach (var registeredCourse in _builtInCourseList)

@@ -58,8 +58,8 @@ namespace BriraTix.CourseConfig.Services
             
             try
             {
-                // The shared temp folder is emptied for every course, so it only ever holds the
-                // current archive's extracted configs.
+                // This registrar's own temp folder is emptied for every course, so it only ever
+                // holds the current archive's extracted configs.
                 var tempPath = PrepareTempFolder();
 
                 var courseCode = DecompressAndGetCourseCode(linkrCoursePath, tempPath);
@@ -71,7 +71,7 @@ namespace BriraTix.CourseConfig.Services
                 if (!File.Exists(filesConfigs.First())) return;
 
                 // The config is read from the folder named by the first archive entry. For
-                // example, the entry "ABC/locale/" gives TEMP\Alchemy\ABC.
+                // example, the entry "ABC/locale/" gives TEMP\Alchemy\CreatorConfigs\ABC.
                 var filepath = tempPath + "\\" + courseCode;
 
                 var courseConfig = _courseConfigsXml.ReadConfig(false, filepath);
@@ -103,7 +103,8 @@ namespace BriraTix.CourseConfig.Services
 
         private static string PrepareTempFolder()
         {
-            var basedir = (Environment.GetEnvironmentVariable("TEMP") + "\\Alchemy");
+            // A folder of its own under TEMP\Alchemy, where course downloads wait to be moved.
+            var basedir = (Environment.GetEnvironmentVariable("TEMP") + "\\Alchemy\\CreatorConfigs");
 
             if (!Directory.Exists(basedir)) //verify path to create a subfolder                
             {
