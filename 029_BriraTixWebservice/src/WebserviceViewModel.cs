@@ -201,9 +201,9 @@ public class WebserviceViewModel : ObservableObject, IWebserviceViewModel
 		}
 	}
 
-	public ObservableCollection<Course> CoursesToDownload => _containerProvider.Resolve<ObservableCollection<Course>>("CoursesToDownload");
+	public ObservableCollection<IDbCourse> CoursesToDownload => _containerProvider.Resolve<ObservableCollection<IDbCourse>>("CoursesToDownload");
 
-	public ObservableCollection<Alchemy.RestApi.Models.Category> CategoriesToDownload => _containerProvider.Resolve<ObservableCollection<Alchemy.RestApi.Models.Category>>("CategoriesToDownload");
+	public ObservableCollection<IDbCategory> CategoriesToDownload => _containerProvider.Resolve<ObservableCollection<IDbCategory>>("CategoriesToDownload");
 
 	/// <summary>
 	/// Set by the status view model before the download or proxy commands run. It raises no change
