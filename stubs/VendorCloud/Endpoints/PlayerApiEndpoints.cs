@@ -7,7 +7,8 @@
 //   /api/user/ (the signed-in account's entry of users.json by username), /api/employer_info/ and
 //   /api/capabilities/ serve the matching entry or file.
 // - POST /api/users/unvalidated/ and /api/event_logs/ append what they are given, with an id, to
-//   unvalidated_users.json and event_logs.json, and answer with it.
+//   unvalidated_users.json and event_logs.json, and answer with it (the user with its worksite as an
+//   object: the entry of worksites.json of that name, else just the name).
 // A file that is missing is an empty list; a wrong sign-in or token is a 401 with {id, message}.
 using System.Collections.Concurrent;
 using System.Text.Json.Nodes;
@@ -81,7 +82,15 @@ public static class PlayerApiEndpoints
             Signed(request, tokens) ? Results.Json(ReadObject(FileOf("capabilities"))) : Unauthorized());
 
         app.MapPost("/api/users/unvalidated/", (HttpRequest request, JsonObject body) =>
-            Signed(request, tokens) ? Results.Json(Append(FileOf("unvalidated_users"), body, writeLock)) : Unauthorized());
+        {
+            if (!Signed(request, tokens)) return Unauthorized();
+            var stored = Append(FileOf("unvalidated_users"), body, writeLock);
+            string worksite = (string)stored["worksite"];
+            var user = stored.DeepClone().AsObject();
+            user["worksite"] = Read(FileOf("worksites")).FirstOrDefault(w => (string)w?["name"] == worksite)?.DeepClone()
+                ?? new JsonObject { ["type"] = "worksite", ["name"] = worksite };
+            return Results.Json(user);
+        });
 
         app.MapPost("/api/event_logs/", (HttpRequest request, JsonObject body) =>
             Signed(request, tokens) ? Results.Json(Append(FileOf("event_logs"), body, writeLock)) : Unauthorized());

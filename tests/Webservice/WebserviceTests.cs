@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text.Json.Nodes;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using Alchemy.Player.Domain;
+using Alchemy.Player.Domain.Interfaces.Repositories;
+using BriraTix.Core.Interface;
+using BriraTix.Webservice.Events;
+using BriraTix.Webservice.Model;
+using BriraTix.Webservice.Services;
+using Prism.Ioc;
+using Xunit;
+
+namespace BriraTix.Tests.Webservice
+{
+    /// <summary>The webservice jobs through the webservice module's registrations, against the vendor cloud stand-in.</summary>
+    [Collection("ContainerLocator")]
+    public sealed class WebserviceTests
+    {
+        [Theory]
+        [InlineData(PlayerCloud.Password, 1)]
+        [InlineData("wrong", 0)]
+        public async Task Learners_added_here_are_sent_to_the_server_as_unvalidated_users(string password, int uploaded)
+        {
+            await using var player = await WebservicePlayer.StartAsync();
+            player.Settings(player.Cloud.Host + "/none", player.Cloud.Host + "/", password);
+            player.Get<IStudentRepository>().AddStudent(new Student { StudentNumber = "E100", FirstName = "Bo", LastName = "Ng", New = 1 });
+            player.Get<IStudentRepository>().AddStudent(new Student { StudentNumber = "E200", FirstName = "Cy", LastName = "Ho", New = 0 });
+
+            Assert.Equal(uploaded, player.Get<IUploadUsers>().Upload());
+
+            var sent = File.Exists(Path.Combine(player.Cloud.Data, "unvalidated_users.json"))
+                ? JsonNode.Parse(player.Cloud.Read("unvalidated_users.json")).AsArray() : new JsonArray();
+            Assert.Equal(uploaded, sent.Count);
+            Assert.All(sent, u => Assert.Equal(("E100", "North Plant"), ((string)u["user_id"], (string)u["worksite"])));
+        }
+
+        [Fact]
+        public async Task The_machine_analytics_are_posted_as_an_event_log()
+        {
+            await using var player = await WebservicePlayer.StartAsync();
+
+            player.Get<IUploadEventLogs>().Upload();
+
+            var log = Assert.Single(JsonNode.Parse(player.Cloud.Read("event_logs.json")).AsArray());
+            Assert.Equal("player", (string)log["product"]);
+            Assert.Equal(Environment.MachineName, (string)log["details"]["machine name"]);
+        }
+
+        [Theory]
+        [InlineData(true, "3.2.0")]
+        [InlineData(false, "3.1.0")]
+        public async Task Content_player_of_a_newer_version_is_installed_when_its_md5_matches(bool md5Matches, string installed)
+        {
+            await using var player = await WebservicePlayer.StartAsync();
+            player.Config.Values["//training_module//course_player_version"] = "3.1.0";
+            player.Cloud.Write("configs.json", $"[{{\"id\":\"PLAYER_AUTO_UPDATE_URL\",\"category\":\"player\",\"value\":\"{player.Cloud.Server.BaseUrl}updates/Player/\"}}]");
+            player.Cloud.Write("updates/ContentPlayer/Version.txt", "3.2.0\n");
+            var zip = ZipTests.MakeZip(Path.Combine(player.Cloud.Data, "updates", "ContentPlayer", "ContentPlayer.zip"), false, ("index.html", "<html>3.2.0</html>"));
+            var md5 = Convert.ToHexString(MD5.HashData(File.ReadAllBytes(zip))).ToLowerInvariant();
+            player.Cloud.Write("updates/ContentPlayer/ContentPlayer.zip.md5", md5Matches ? md5 : new string('0', 32));
+
+            Assert.Equal(installed, player.Get<IDownloadContentPlayer>().GetContentPlayer());
+
+            Assert.Equal(installed, player.Config.getConfigValue("//training_module//course_player_version"));
+            Assert.Equal(md5Matches, File.Exists(Path.Combine(player.DataLocation, "COURSEPLAYER", "index.html")));
+        }
+
+        /// <summary>A training record as the player writes it, named by its DateTimestamp.</summary>
+        private static XElement Record(string dateTimestamp) =>
+            new XElement("TrainingRecord", new XElement("QuatetroModule", new XElement("CourseCode", "UABC")),
+                new XElement("DateTimestamp", dateTimestamp), new XElement("StartTime", dateTimestamp));
+
+        [Fact]
+        public async Task Polled_resend_command_puts_the_archived_records_the_server_lacks_back_for_upload()
+        {
+            await using var player = await WebservicePlayer.StartAsync();
+            player.Cloud.Write("soap/poll.xml", "<Commands><item><id>41</id><command>RESENDTRS</command>" +
+                "<parms>max=5;startDateTime=01-01-2024;endDateTime=31-01-2024</parms></item></Commands>");
+            player.Cloud.Write("soap/training_records/held.xml", Record("2024-01-05 09:00:00").ToString());
+            var archive = Path.Combine(player.DataLocation, "QUATETRO_ARCHIVE");
+            Record("2024-01-05 09:00:00").Save(Path.Combine(archive, "ARas20240105091500.xml"));
+            Record("2024-01-06 10:00:00").Save(Path.Combine(archive, "ARas20240106101500.xml"));
+            Record("2024-03-01 10:00:00").Save(Path.Combine(archive, "ARas20240301101500.xml"));
+
+            new WebservicePoll(player.Container).GetPollCommands();
+
+            Assert.Equal(new[] { "20240106101500.xml" },
+                Directory.GetFiles(Path.Combine(player.DataLocation, "QUATETRO_DATA")).Select(Path.GetFileName));
+            var result = XElement.Load(Directory.GetFiles(Path.Combine(player.Cloud.Data, "soap", "report_results")).Single());
+            Assert.Equal(("41", "true", "true"), ((string)result.Element("id"), (string)result.Element("success"), (string)result.Element("complete")));
+        }
+
+        private static string Course(string code, string type, string file, string hash) =>
+            $"{{\"id\":1,\"code\":\"{code}\",\"version\":\"2.0\",\"name\":\"{code} course\",\"locale\":\"en-US\",\"type\":\"{type}\"," +
+            $"\"company_specific\":{(type == "alchemy" ? "false" : "true")},\"estimated_duration\":30,\"passing_percent\":80," +
+            $"\"media\":{{\"id\":9,\"name\":\"{file}\",\"size\":1024,\"hash\":\"{hash}\",\"url\":\"https://127.0.0.1/media/{file}\",\"upload_date\":\"2024-02-01T00:00:00\"}}," +
+            "\"parent\":{\"id\":3,\"code\":\"P3\",\"name\":\"Safety\",\"categories\":[{\"id\":5,\"name\":\"Warehouse\"}],\"translated_names\":[]}}";
+
+        private sealed class Registrations
+        {
+            public List<string> Registered { get; } = new();
+            public int MenuReloads;
+        }
+
+        /// <summary>
+        /// The course list's services from modules that need WPF here (menus, course configs, the download queue)
+        /// are recording doubles.
+        /// </summary>
+        private static Registrations CourseListServices(WebservicePlayer player)
+        {
+            var calls = new Registrations();
+            var c = player.Container;
+            Func<object[], object> register = args => { calls.Registered.AddRange((IEnumerable<string>)args[0]); return null; };
+            c.RegisterInstance(typeof(IPlaybookCourseRegistrar), Double<IPlaybookCourseRegistrar>.With(("UpdateCourseRegistrations", register)));
+            c.RegisterInstance(typeof(ICreatorCourseRegistrar), Double<ICreatorCourseRegistrar>.With(("UpdateCourseRegistrations", register)));
+            c.RegisterInstance(typeof(IAlchemyCourseRegistrar), Double<IAlchemyCourseRegistrar>.With(("UpdateCourseRegistrations", register)));
+            c.RegisterInstance(typeof(ILibraryMenu), Double<ILibraryMenu>.With());
+            c.RegisterInstance(typeof(IMenuTreeBuilding), Double<IMenuTreeBuilding>.With(("ReloadCourseMenuTrees", _ => calls.MenuReloads++)), "TreeBuilding");
+            c.RegisterInstance(typeof(ICourseConfigsXML), Double<ICourseConfigsXML>.With());
+            c.RegisterInstance(typeof(IAutomaticCourseUpdates), Double<IAutomaticCourseUpdates>.With());
+            c.RegisterInstance(typeof(ObservableCollection<IMenuCourseItem>), new ObservableCollection<IMenuCourseItem>(), "MenuCourseList");
+            c.RegisterInstance(typeof(ObservableCollection<IMenuCourseItem>), new ObservableCollection<IMenuCourseItem>(), "CoursesEnrolledList");
+            c.RegisterInstance(typeof(ObservableCollection<IDbUser>), new ObservableCollection<IDbUser>(), "UsersEnrolledList");
+            foreach (var list in new[] { "parent_courses", "categories", "tests", "evaluations", "learning_plans" })
+                player.Cloud.Write(list + ".json", "[]");
+            player.Cloud.Write("worksites.json", "[{\"id\":7,\"name\":\"North Plant\"}]");
+            return calls;
+        }
+
+        [Fact]
+        public async Task Course_list_is_stored_and_its_files_listed_with_those_already_on_disk_downloaded()
+        {
+            await using var player = await WebservicePlayer.StartAsync();
+            var calls = CourseListServices(player);
+            player.Cloud.Write("parent_courses.json", "[{\"id\":3,\"code\":\"P3\",\"name\":\"Safety\",\"translated_names\":[]}]");
+            player.Cloud.Write("categories.json", "[{\"id\":5,\"name\":\"Warehouse\",\"order\":1,\"translated_names\":[]}]");
+            player.Cloud.Write("courses.json", "[" + Course("UABC-en-US", "alchemy", "UABC-en-US.zip", "a1") + "," +
+                Course("LOTO:en", "scb", "LOTO_2.0_en-US.scb", "b2") + "," + Course("CR7", "creator", "CR7.zip", "c3") + "]");
+            File.WriteAllText(Path.Combine(player.Registry.ClientMediaLocation, "LOTO_2.0_en-US.scb"), "playbook");
+
+            Assert.True(player.Get<IDownloadCourses>().GetCourses());
+
+            Assert.Equal(new[] { "CR7", "LOTO:en", "UABC-en-US" }, player.Get<ICourseRepository>().GetAllCourseIds().OrderBy(id => id));
+            var files = player.Container.Resolve<ObservableCollection<IDbCourse>>("CoursesToDownload").ToDictionary(c => c.CourseID);
+            Assert.Equal(new[] { "CR7", "LOTO:en", "UABC-en-US" }, files.Keys.OrderBy(id => id));
+            Assert.Equal(("https://127.0.0.1/media/UABC-en-US.zip", "a1", "Warehouse"), (files["UABC-en-US"].Url, files["UABC-en-US"].FileHash, files["UABC-en-US"].Category));
+            Assert.Equal(new[] { false, true, false }, new[] { "CR7", "LOTO:en", "UABC-en-US" }.Select(id => files[id].FileDownloaded));
+            Assert.Equal(new[] { "LOTO:en" }, player.Get<ICourseRepository>().GetDownloadedCourses().Select(c => c.CourseID));
+            Assert.Equal(9, calls.Registered.Count);
+            Assert.Equal(1, calls.MenuReloads);
+        }
+
+        [Theory]
+        [InlineData("wrong", "[{\"id\":1,\"code\":\"UABC-en-US\"}]")]
+        [InlineData(PlayerCloud.Password, null)]
+        public async Task Course_list_refused_or_not_served_changes_nothing(string password, string courses)
+        {
+            await using var player = await WebservicePlayer.StartAsync();
+            var calls = CourseListServices(player);
+            player.Settings(player.Cloud.Host + "/none", player.Cloud.Host + "/", password);
+            if (courses != null) player.Cloud.Write("courses.json", courses);
+            player.Get<ICourseRepository>().AddCoursesIncludeFiles(new[] { new Course { CourseID = "OLD", Type = "scb", Name = "Old", ParentID = 1 } });
+            var before = player.Get<ICourseRepository>().GetAllCourseIds().ToList();
+
+            var served = player.Get<IDownloadCourses>().GetCourses();
+
+            Assert.Equal(courses == null, served);
+            Assert.Equal(courses == null ? new List<string>() : before, player.Get<ICourseRepository>().GetAllCourseIds().ToList());
+            Assert.Empty(player.Container.Resolve<ObservableCollection<IDbCourse>>("CoursesToDownload"));
+            Assert.Equal(courses == null ? 1 : 0, calls.MenuReloads);
+        }
+
+        [Theory]
+        [InlineData("updates/ContentPlayer/Version.txt", "3.2.0", null)]
+        [InlineData("updates/missing.zip", null, typeof(System.Net.Http.HttpRequestException))]
+        public async Task Course_file_is_downloaded_with_its_progress_or_its_error(string path, string content, Type error)
+        {
+            await using var player = await WebservicePlayer.StartAsync();
+            player.Cloud.Write("updates/ContentPlayer/Version.txt", "3.2.0");
+            var downloader = new HttpClientDownloader();
+            var completed = new TaskCompletionSource<DownloadCompletedEvent>();
+            var progress = new List<int>();
+            downloader.DownloadProgressChanged += (_, e) => progress.Add(e.ProgressPercentage);
+            downloader.DownloadCompleted += (_, e) => completed.SetResult(e);
+            var target = Path.Combine(player.DataLocation, "download.tmp");
+
+            downloader.DownloadFileAsync(new Uri(player.Cloud.Server.BaseUrl + path), target);
+            var result = await completed.Task.WaitAsync(TimeSpan.FromSeconds(30));
+
+            Assert.Equal(error, result.Error?.GetType());
+            Assert.False(result.Cancelled || downloader.IsBusy);
+            Assert.Equal(content, File.Exists(target) ? File.ReadAllText(target) : null);
+            Assert.Equal(content == null ? new int[0] : new[] { 100 }, progress.Distinct().Where(p => p == 100));
+        }
+
+        [Fact]
+        public async Task Server_is_reachable_only_at_its_configured_address()
+        {
+            await using var player = await WebservicePlayer.StartAsync();
+            var connection = player.Get<INetConnection>();
+            Assert.True(connection.CheckNetConnectivity());
+
+            await player.Cloud.Server.DisposeAsync();
+
+            Assert.False(connection.CheckNetConnectivity());
+        }
+    }
+}
