@@ -14,8 +14,10 @@ using Alchemy.Player.Domain.Interfaces.Repositories;
 using BriraTix.Core.Interface;
 using BriraTix.Webservice.Events;
 using BriraTix.Webservice.Model;
+using BriraTix.TrainingRecord.Module;
 using BriraTix.Webservice.Services;
 using Prism.Ioc;
+using VendorCloud.Endpoints;
 using Xunit;
 
 namespace BriraTix.Tests.Webservice
@@ -96,6 +98,32 @@ namespace BriraTix.Tests.Webservice
                 Directory.GetFiles(Path.Combine(player.DataLocation, "QUATETRO_DATA")).Select(Path.GetFileName));
             var result = XElement.Load(Directory.GetFiles(Path.Combine(player.Cloud.Data, "soap", "report_results")).Single());
             Assert.Equal(("41", "true", "true"), ((string)result.Element("id"), (string)result.Element("success"), (string)result.Element("complete")));
+        }
+
+        [Theory]
+        [InlineData(PlayerCloud.Password, true)]
+        [InlineData("wrong", false)]
+        public async Task Training_records_are_uploaded_one_by_one_and_archived_once_the_server_accepts_them(string password, bool accepted)
+        {
+            await using var player = await WebservicePlayer.StartAsync();
+            player.Settings(player.Cloud.Host + SoapEndpoints.Path, player.Cloud.Host + "/", password);
+            new LmsAdminRefreshSimpleSoap().RefreshLmsSettings(player.Container);
+            var module = new TrainingRecordModule();
+            module.RegisterTypes(player.Container);
+            module.OnInitialized(player.Container);
+            var records = Path.Combine(player.DataLocation, "QUATETRO_DATA");
+            Record("2024-01-05 09:00:00").Save(Path.Combine(records, "20240105091500.xml"));
+            Record("2024-01-06 10:00:00").Save(Path.Combine(records, "20240106101500.xml"));
+
+            player.Get<ITrainingRecordUpload>().UploadTRs();
+
+            var stored = Path.Combine(player.Cloud.Data, "soap", "training_records");
+            Assert.Equal(accepted ? new[] { "2024-01-05 09:00:00", "2024-01-06 10:00:00" } : new string[0],
+                (Directory.Exists(stored) ? Directory.GetFiles(stored) : new string[0]).Select(f => (string)XElement.Load(f).Element("DateTimestamp")).OrderBy(t => t));
+            Assert.Equal(accepted ? 0 : 2, Directory.GetFiles(records).Length);
+            Assert.Equal(accepted ? new[] { "ARas20240105091500.xml", "ARas20240106101500.xml" } : new string[0],
+                Directory.GetFiles(Path.Combine(player.DataLocation, "QUATETRO_ARCHIVE")).Select(Path.GetFileName).OrderBy(n => n));
+            Assert.Equal(accepted ? "2" : "", player.Config.getConfigValue("//training_module//no_of_records_uploaded"));
         }
 
         private static string Course(string code, string type, string file, string hash) =>
