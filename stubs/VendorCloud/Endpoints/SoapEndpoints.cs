@@ -9,7 +9,8 @@
 // - <GetTrainingIDs><start/><end/></GetTrainingIDs> answers the DateTimestamp of each stored record
 //   whose DateTimestamp falls in that range, one <id> each.
 // - <ReportResult>..</ReportResult> is stored in soap/report_results/ and answered XML OK.
-// - An empty body (the player's reachability probe) is answered with an empty envelope.
+// - An empty body (the player's reachability probe) and a GET (its proxy check) are answered with an
+//   empty envelope.
 using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
@@ -26,6 +27,8 @@ public static class SoapEndpoints
     public static void MapSoap(this IEndpointRouteBuilder app, string dataFolder)
     {
         string soap = System.IO.Path.Combine(dataFolder, "soap");
+
+        app.MapGet(Path, () => Xml("<Envelope />"));
 
         app.MapPost(Path, async (HttpRequest request) =>
         {
