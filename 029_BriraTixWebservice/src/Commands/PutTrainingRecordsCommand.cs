@@ -13,9 +13,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using BriraTix.Core.Infrastructure;
 using BriraTix.Core.Interface;
-using BriraTix.Models.NonDatabaseModels.Config;
 using System.Windows.Threading;
-using BriraTix.Models.NonDatabaseModels.Courses;
 using Prism.Ioc;
 using Prism.Regions;
 using BriraTix.Webservice.Model;
@@ -262,7 +260,7 @@ namespace BriraTix.Webservice.Commands
                 // UPLOAD USER files
                 if (_upUsers.Upload() > 0)
                 {
-                  _objChildWindow.Dispatcher.BeginInvoke(new Action(() => _downUsers.GetUsers()));
+                  Application.Current.Dispatcher.BeginInvoke(new Action(() => _downUsers.GetUsers()));
                 }
                 _webViewModel.SimpleBackgroundWorker.ReportProgress(0,_sisMsg.getMessage("UploadingNewUsers"));
 
