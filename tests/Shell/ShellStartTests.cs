@@ -17,6 +17,8 @@ using BriraTix.Core.Service;
 using BriraTix.Shell.Model;
 using BriraTix.Tests.Core;
 using BriraTix.Tests.Data;
+using Alchemy.Player.Infrastructure.Dapper;
+using Microsoft.Data.Sqlite;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Modularity;
@@ -57,56 +59,108 @@ namespace BriraTix.Tests.Shell
             Assert.Empty(modulesOfTheirAssemblies.Except(types));
         }
 
-        /// <summary>
-        /// Each module's RegisterTypes, in catalog order, against the application's container holding what the
-        /// Shell registers before the modules (PlayerApplication.RegisterTypes). A module resolving something no
-        /// module before it registered throws here. Registrations that need WPF while registering are made as the
-        /// module makes them, named below.
-        /// </summary>
-        private static readonly string[] Wpf = { "PresentationFramework", "PresentationCore", "WindowsBase", "System.Xaml" };
+        private static string Dll(string assembly) => Path.Combine(AppContext.BaseDirectory, assembly + ".dll");
 
+        private static (string Assembly, string Type) Split(ModuleInfo module) =>
+            (module.ModuleType.Split(',')[1].Trim(), module.ModuleType.Split(',')[0].Trim());
+
+        /// <summary>An interface by the code's naming (what the container cannot build unregistered).</summary>
+        private static bool IsContract(string name) => !name.Contains('<') && System.Text.RegularExpressions.Regex.IsMatch(name.Split('.').Last(), "^I[A-Z]");
+
+        /// <summary>What is registered before the modules: the framework's own types and the Shell's.</summary>
+        private static HashSet<string> RegisteredBeforeTheModules()
+        {
+            var registered = new HashSet<string> { "Prism.Ioc.IContainerProvider", "Prism.Ioc.IContainerExtension", "Prism.Ioc.IContainerRegistry" };
+            registered.UnionWith(RegistrationScan.Scan(Dll("Prism"), "Prism.Unity.PrismApplication", "RegisterRequiredTypes").Registered);
+            registered.UnionWith(RegistrationScan.Scan(Dll("BriraTix.Shell"), "BriraTix.Shell.PlayerApplication", "RegisterTypes").Registered);
+            return registered;
+        }
+
+        /// <summary>
+        /// Read from the code of every module's RegisterTypes (WPF-bound ones too): each module, in catalog order,
+        /// resolves while registering only what the Shell or a module before it has registered.
+        /// </summary>
         [Fact]
         public void Each_module_finds_what_it_resolves_while_registering_in_catalog_order()
         {
-            using var database = new PlayerDatabase(new ReversingEncryption()).Created();
-            using var folder = new Libs.TempFolder();
-            var container = database.Container;
-            ContainerLocator.SetContainerExtension(() => container);
-            container.RegisterSingleton<IEventAggregator, EventAggregator>();
-            container.RegisterInstance<IAppState>(new AppState());
-            container.RegisterInstance<IQuatetroRegistry>(new FixedRegistry { DataLocation = folder.Path, PlayerVersion = "8.4.0" });
-
-            // SisConfigModule's QuatetroConfig holds a WPF message box for a missing file: the configuration is
-            // registered as the module registers it, on a file of the data folder.
-            var cannotRunHere = new Dictionary<string, Action>
-            {
-                ["SisConfigModule"] = () => container.RegisterInstance<IQuatetroConfig>(new MemoryConfig { xmlFileName = folder.Write("quatetro_specific.xml", "<quatetro />") }),
-            };
-
-            var ran = new List<string>();
+            var registered = RegisteredBeforeTheModules();
+            var missing = new List<string>();
             foreach (var module in Catalog())
             {
-                if (cannotRunHere.TryGetValue(module.ModuleName, out var register))
-                {
-                    register();
-                    continue;
-                }
-                var instance = (IModule)container.Resolve(module.LoadType());
-                var exception = Record.Exception(() => instance.RegisterTypes(container));
-                if (exception is FileNotFoundException { FileName: var file } && Wpf.Any(file.StartsWith))
-                {
-                    // Its registrations name views: it cannot run without WPF.
-                    continue;
-                }
-                Assert.True(exception == null, $"{module.ModuleName}: {exception}");
-                ran.Add(module.ModuleName);
+                var (assembly, type) = Split(module);
+                var scan = RegistrationScan.Scan(Dll(assembly), type, "RegisterTypes");
+                missing.AddRange(scan.Resolved.Where(IsContract).Except(registered).Except(scan.Registered).Select(t => module.ModuleName + " resolves " + t));
+                registered.UnionWith(scan.Registered);
             }
+            Assert.True(missing.Count == 0, string.Join("\n", missing));
+            Assert.Contains("BriraTix.Core.Interface.IMessages", registered);
+        }
 
-            Assert.Subset(ran.ToHashSet(), new HashSet<string> { "MessageFileModule", "XmlLinqModule", "AlgorithmModule", "HelpModule" });
+        private static readonly string[] Wpf = { "PresentationFramework", "PresentationCore", "WindowsBase", "System.Xaml" };
 
-            // What the Shell's own classes resolve at start is there.
-            Assert.NotNull(container.Resolve<IMessages>());
-            Assert.NotNull(container.Resolve<IViewHelpCommand>());
+        /// <summary>
+        /// Each module's RegisterTypes run in catalog order against the application's container, holding what the
+        /// Shell registers before the modules. A module whose registrations name views (WPF) cannot run here, nor can
+        /// one that resolves what only such a module registers; the configuration is registered as SisConfigModule
+        /// registers it (its QuatetroConfig holds a WPF message box).
+        /// </summary>
+        [Fact]
+        public void The_modules_that_touch_no_WPF_type_register_against_the_real_container()
+        {
+            // The player finds its data folder and database through the registry's DataPath; off Windows that is
+            // its default, a folder of the working folder.
+            var dataFolder = new GetRegistry(null).DataLocation;
+            Directory.CreateDirectory(dataFolder);
+            try
+            {
+                using var database = new PlayerDatabase(new ReversingEncryption());
+                var container = database.Container;
+                container.Register<IDatabaseConnectionProvider>(() => new SqliteConnectionProvider(new DynamicDatabaseConnection().ConnectionString));
+                database.Created();
+                ContainerLocator.SetContainerExtension(() => container);
+                container.RegisterSingleton<IEventAggregator, EventAggregator>();
+                container.RegisterInstance<IAppState>(new AppState());
+                container.RegisterInstance<IQuatetroRegistry>(new FixedRegistry { DataLocation = dataFolder, PlayerVersion = "8.4.0" });
+                var config = new MemoryConfig { xmlFileName = Path.Combine(dataFolder, "quatetro_specific.xml"), DBConnectionString_OS = new DynamicDatabaseConnection().ConnectionString };
+                config.Values["//webservices//training_records_timeout"] = config.Values["//webservices//database_sync_timeout"] = "30";
+
+                var notRegistered = new HashSet<string>();
+                var ran = new List<string>();
+                foreach (var module in Catalog())
+                {
+                    var (assembly, type) = Split(module);
+                    var scan = RegistrationScan.Scan(Dll(assembly), type, "RegisterTypes");
+                    if (module.ModuleName == "SisConfigModule")
+                    {
+                        container.RegisterInstance<IQuatetroConfig>(config);
+                        continue;
+                    }
+                    if (scan.Resolved.Overlaps(notRegistered))
+                    {
+                        notRegistered.UnionWith(scan.Registered);
+                        continue;
+                    }
+                    var instance = (IModule)container.Resolve(module.LoadType());
+                    var exception = Record.Exception(() => instance.RegisterTypes(container));
+                    if (exception is FileNotFoundException { FileName: var file } && Wpf.Any(file.StartsWith))
+                    {
+                        notRegistered.UnionWith(scan.Registered);
+                        continue;
+                    }
+                    Assert.True(exception == null, $"{module.ModuleName}: {exception}");
+                    ran.Add(module.ModuleName);
+                }
+
+                Assert.Subset(ran.ToHashSet(), new HashSet<string> { "MessageFileModule", "XmlLinqModule", "AlgorithmModule", "ZipModule", "TrainingRecordModule", "HelpModule" });
+                // What the Shell's own classes resolve at start is there.
+                Assert.NotNull(container.Resolve<IMessages>());
+                Assert.NotNull(container.Resolve<IViewHelpCommand>());
+            }
+            finally
+            {
+                SqliteConnection.ClearAllPools();
+                Directory.Delete(dataFolder, true);
+            }
         }
 
         [Fact]
