@@ -30,6 +30,7 @@ public class DisplayModule : IModule
 
         containerRegistry.Register<IDisplayAdminUpdateViewModel, DisplayAdminUpdateViewModel>();
         containerRegistry.Register<IDisplayPresentationOptionsAdminUpdateViewModel, DisplayPresentationOptionsAdminUpdateViewModel>();
+        containerRegistry.Register<IClickCheckBoxFromOtherControlCommand, BriraTix.Core.Commands.ClickCheckBoxFromOtherControlCommand>();
     }
 
     /// <summary>

@@ -139,7 +139,8 @@ namespace BriraTix.Display.ViewModel
         {
             get
             {
-                // The same list instance is passed to BindUnansweredValues on every read.
+                // The same list instance is refilled on every read.
+                _displayUnansweredValues.Clear();
                 objUnansweredValues.BindUnansweredValues(_msgFile, _displayUnansweredValues);
                 return _displayUnansweredValues;
             }

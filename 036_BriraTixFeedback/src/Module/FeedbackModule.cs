@@ -24,6 +24,7 @@ namespace BriraTix.Feedback.Module
             containerRegistry.Register<IFeedbackAdminUpdateCloseCommand, FeedbackAdminUpdateCloseCommand>();
             containerRegistry.Register<IFeedbackAdminUpdateViewControlPanelCommand, FeedbackAdminUpdateViewControlPanelCommand>();
             containerRegistry.Register<IFeedbackLinkCommand, FeedbackLinkCommand>();
+            containerRegistry.Register<IClickCheckBoxFromOtherControlCommand, BriraTix.Core.Commands.ClickCheckBoxFromOtherControlCommand>();
         }
 
         public void OnInitialized(IContainerProvider containerProvider)
