@@ -27,6 +27,8 @@ namespace BriraTix.Authentication.Commands
             {
                 _sisMsg.Advanced = string.Empty;
                 var viewControlPanelCommand = _containerProvider.Resolve<IViewControlPanelCommand>();
+                // Leaving the prompt is no sign-in: in kiosk mode the control panel asks again.
+                viewControlPanelCommand.KioskControlPanelAuthenticationComplete = false;
                 viewControlPanelCommand.Execute(null);
             }
             catch (Exception ex)

@@ -42,7 +42,7 @@ namespace BriraTix.Authentication.Commands
                 _containerProvider.Resolve<IMessages>().Advanced = String.Empty;
                 if (_regionManager.Regions.ContainsRegionWithName("CPRegionName"))
                 {
-                    IRegion región = _regionManager.Regions["AuthenticationRegionName"];
+                    IRegion región = _regionManager.Regions["CPRegionName"];
                     // To avoid duplicates we will remove existing content
                     if (región.Views.Any())
                     {

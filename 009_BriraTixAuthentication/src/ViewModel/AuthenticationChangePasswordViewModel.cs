@@ -1,7 +1,5 @@
-using BriraTix.Core.Gestures;
 using BriraTix.Core.Infrastructure;
 using BriraTix.Core.Interface;
-using BriraTix.Core.Services;
 using Prism.Ioc;
 using System.Windows;
 using System.Windows.Controls;

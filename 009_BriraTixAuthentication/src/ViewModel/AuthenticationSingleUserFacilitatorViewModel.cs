@@ -256,7 +256,7 @@ namespace BriraTix.Authentication.ViewModel
         {
             // When the dialog was opened from the self-service settings, cancelling turns the
             // facilitator requirement back off there before closing.
-            if (_containerProvider.Resolve<bool>("ReturnToSelfServiceSettingsAfterSelectFacilitator") == true)
+            if (_containerProvider.Resolve<IAppState>().ReturnToSelfServiceSettingsAfterSelectFacilitator)
             {
                 _containerProvider.Resolve<ISelfServiceSettingsViewModel>().SelfServiceRequireFacilitator = false;
             }

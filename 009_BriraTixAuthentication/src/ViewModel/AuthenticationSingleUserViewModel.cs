@@ -1,6 +1,4 @@
 using BriraTix.Authentication.View;
-using BriraTix.Core.CommonServices;
-using BriraTix.Core.Driver;
 using BriraTix.Core.Events;
 using BriraTix.Core.Infrastructure;
 using BriraTix.Core.Interface;

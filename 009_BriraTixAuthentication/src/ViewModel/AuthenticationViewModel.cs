@@ -1,5 +1,4 @@
 using BriraTix.Authentication.Model;
-using BriraTix.Core.CommonServices;
 using BriraTix.Core.Events;
 using BriraTix.Core.Infrastructure;
 using BriraTix.Core.Interface;
