@@ -37,11 +37,14 @@ public class LmsProxyUpdateViewControlPanelCommand : ILmsProxyUpdateViewControlP
             // below skips every later step.
             var lmsProxyUpdateViewModel = (vm as LMSProxyUpdateViewModel);
             lmsProxyUpdateViewModel.SaveData(vm);
+            // A password mismatch leaves its message on the view model and the window open.
+            if (!string.IsNullOrEmpty(lmsProxyUpdateViewModel.Message))
+            {
+                return;
+            }
 
             LmsAdminRefreshSimpleSoap _lmsAdminRefreshSimpleSoap = new LmsAdminRefreshSimpleSoap();
 
-            // No save result gates this; the refresh runs whenever SaveData returns without
-            // throwing.
             _lmsAdminRefreshSimpleSoap.RefreshLmsSettings(_containerProvider);
             //remove
             if (_regionManager.Regions.ContainsRegionWithName("CPRegionName"))
