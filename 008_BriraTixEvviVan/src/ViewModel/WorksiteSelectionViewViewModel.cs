@@ -15,6 +15,7 @@ using System.Text.RegularExpressions;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using Category = BriraTix.Core.Interface.Category;
 
 namespace BriraTix.EvviVan.ViewModel
 {

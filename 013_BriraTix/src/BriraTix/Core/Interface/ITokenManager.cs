@@ -9,7 +9,7 @@ namespace BriraTix.Core.Interface
         string GetWorksiteManagerToken();
         void SetWorksiteManagerToken(string token);
         string GetQuatetroRoleToken();
-        string GetQuatetroRoleAuthenticationToken();
+        Alchemy.RestApi.Interfaces.IAuthenticationToken GetQuatetroRoleAuthenticationToken();
         bool GetIsSignedIn();
         void ClearSession();
         void SetManagerURL(string url);
@@ -31,5 +31,13 @@ namespace BriraTix.Core.Interface
         void SetErrorMessage(string message);
         bool GetIsErrorPromptShown();
         void SetIsErrorPromptShown(bool isShown);
+
+        /// <summary>
+        /// What the sign-in window reads and records: the manager address it signs in to, whether
+        /// the sign-in is for the worksite selection, and the token a facilitator sign-in returns.
+        /// </summary>
+        string GetManagerURL();
+        bool GetIsWorksiteLogin();
+        void SetManagerToken(Alchemy.RestApi.Interfaces.IAuthenticationToken token);
     }
 }
