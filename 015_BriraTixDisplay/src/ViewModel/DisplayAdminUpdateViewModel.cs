@@ -139,8 +139,7 @@ namespace BriraTix.Display.ViewModel
         {
             get
             {
-                // The same list instance is refilled on every read.
-                _displayUnansweredValues.Clear();
+                // The same list instance is passed to BindUnansweredValues on every read.
                 objUnansweredValues.BindUnansweredValues(_msgFile, _displayUnansweredValues);
                 return _displayUnansweredValues;
             }
