@@ -33,7 +33,8 @@ namespace BriraTix.EvviVan.Commands
             try
             {
                 var objData = new EvviVanaveData();
-                objData.EvviVanaveDataValues(sisRegistry, vm, msgCofig, sisConfig, sisAuthentication);
+                // A failed check (for example passwords that differ) keeps the settings open.
+                if (!objData.EvviVanaveDataValues(sisRegistry, vm, msgCofig, sisConfig, sisAuthentication)) return;
                 ((ICommand)_containerProvider.Resolve<IViewControlPanelCommand>()).Execute(null);
             }
             catch (Exception ex)

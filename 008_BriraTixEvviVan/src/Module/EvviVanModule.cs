@@ -53,6 +53,18 @@ namespace BriraTix.EvviVan.Module
             containerRegistry.Register<IChangeAutoCourseDownloadsViewCommand, ChangeAutoCourseDownloadsViewCommand>();
             containerRegistry.Register<ICourseDownloadSettingsSaveCommand, CourseDownloadSettingsSaveCommand>();
             containerRegistry.Register<ICourseDownloadSettingsCloseCommand, CourseDownloadSettingsCloseCommand>();
+
+            /* Register the barcode settings the control panel and the EvviVan screen open (no module of their own) */
+            containerRegistry.Register<IAdminUpdateBarcodeCommand, BriraTix.Barcode.Commands.AdminUpdateBarcodeCommand>();
+            containerRegistry.Register<IAdminSaveUpdateBarcodeCommand, BriraTix.Barcode.Commands.AdminSaveUpdateBarcodeCommand>();
+            containerRegistry.Register<IAdminBarcodeControlPanelViewCommand, BriraTix.Barcode.Commands.AdminBarcodeControlPanelViewCommand>();
+            containerRegistry.Register<IAdminCloseUpdateBarcodeCommand, BriraTix.Barcode.Commands.AdminCloseUpdateBarcodeCommand>();
+            containerRegistry.Register<IAdminSUUpdateBarcodeCommand, BriraTix.Barcode.Commands.AdminSUUpdateBarcodeCommand>();
+            containerRegistry.Register<IAdminSUSaveUpdateBarcodeCommand, BriraTix.Barcode.Commands.AdminSUSaveUpdateBarcodeCommand>();
+            containerRegistry.Register<IAdminSUControlPanelViewCommand, BriraTix.Barcode.Commands.AdminSUControlPanelViewCommand>();
+            containerRegistry.Register<IAdminSUCloseUpdateBarcodeCommand, BriraTix.Barcode.Commands.AdminSUCloseUpdateBarcodeCommand>();
+            containerRegistry.Register<IAdminUpdateBarcodeViewModel, BriraTix.Barcode.ViewModel.AdminUpdateBarcodeViewModel>();
+            containerRegistry.Register<IAdminSUUpdateBarcodeViewModel, BriraTix.Barcode.ViewModel.AdminSUUpdateBarcodeViewModel>();
         }
 
         /// <summary>

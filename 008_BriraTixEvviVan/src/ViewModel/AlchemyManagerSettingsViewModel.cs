@@ -29,6 +29,10 @@ namespace BriraTix.EvviVan.ViewModel
         private readonly IQuatetroConfig _sisConfig;
         private IAuthenicateWorksiteWebsiteViewCommand _authenicateWorksiteWebsiteViewCommand;
         public ICommand AuthenicateWorksiteWebsiteViewCommand => _authenicateWorksiteWebsiteViewCommand ??= _containerProvider.Resolve<IAuthenicateWorksiteWebsiteViewCommand>();
+        /// <summary>
+        /// Opens the course-download schedule; the name is the one the settings links bind to.
+        /// </summary>
+        public ICommand ChangeAutoCourseDownloadsViewCommand => _containerProvider.Resolve<IChangeAutoCourseDownloadsViewCommand>();
         public string ShowAll { get { return _sisMsg.getMessage("ShowAll"); } }
         private readonly List<ILmsAdminWorkSiteValues> _lmsWorkSiteValues = new();
         private readonly LmsAdminWorkSiteValues objLmsWorkSiteValues = new();

@@ -12,7 +12,7 @@ namespace BriraTix.EvviVan.ViewModel
     /// View model for the result window shown after saving the worksite picks. It holds a success
     /// or failure message, title and icon, and these change only through SetIsSuccess.
     /// </summary>
-    public class WorksiteSelectionResultViewModel: Core.Infrastructure.ObservableObject, IWorksiteSelectionResultViewModel
+    public class WorksiteSelectionResultViewModel: Core.Infrastructure.ObservableObject, IWorksiteSelectionResultViewModel, INotifyPropertyChanged
     {
         private readonly IMessages _sisMsg;
         private readonly IQuatetroConfig _sisConfig;
