@@ -36,6 +36,20 @@ namespace BriraTix.Authentication.Module
 
             var sisRoles = new QuatetroRoles();
             containerRegistry.RegisterInstance<IQuatetroRoles>(sisRoles);
+
+            /* The facilitator sign-in session, its windows and the facilitator settings (no module of their own) */
+            containerRegistry.RegisterSingleton<ITokenManager, BriraTix.Facilitator.Model.TokenManager>();
+            containerRegistry.Register<IFacilitatorLoginRequirementCommand, BriraTix.Facilitator.Commands.FacilitatorLoginRequirementCommand>();
+            containerRegistry.Register<IFacilitatorLoginSetupViewCommand, BriraTix.Facilitator.Commands.FacilitatorLoginSetupViewCommand>();
+            containerRegistry.Register<IFacilitatorLoginViewCommand, BriraTix.Facilitator.Commands.FacilitatorLoginViewCommand>();
+            containerRegistry.Register<IFacilitatorLoginErrorCommand, BriraTix.Facilitator.Commands.FacilitatorLoginErrorCommand>();
+            containerRegistry.Register<IFacilitatorLoginLangaugeCommand, BriraTix.Facilitator.Commands.FacilitatorLoginLangaugeCommand>();
+            containerRegistry.Register<IFacilitatorLoginSignOutConfirmCommand, BriraTix.Facilitator.Commands.FacilitatorLoginSignOutConfirmCommand>();
+            containerRegistry.Register<IFacilitatorAdminViewCommand, BriraTix.Facilitator.Commands.FacilitatorAdminViewCommand>();
+            containerRegistry.Register<IFacilitatorAdminSaveCommand, BriraTix.Facilitator.Commands.FacilitatorAdminSaveCommand>();
+            containerRegistry.Register<IFacilitatorAdminCloseCommand, BriraTix.Facilitator.Commands.FacilitatorAdminCloseCommand>();
+            containerRegistry.Register<IFacilitatorAdminUpdateViewControlPanelCommand, BriraTix.Facilitator.Commands.FacilitatorAdminUpdateViewControlPanelCommand>();
+            containerRegistry.Register<IFacilitatorAdminUpdateViewModel, BriraTix.Facilitator.ViewModel.FacilitatorAdminUpdateViewModel>();
         }
 
         public void OnInitialized(IContainerProvider containerProvider)

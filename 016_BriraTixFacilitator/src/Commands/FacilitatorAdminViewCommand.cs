@@ -2,7 +2,6 @@ using BriraTix.Core.Interface;
 using Prism.Ioc;
 using Prism.Regions;
 using BriraTix.Facilitator.View;
-using BriraTix.User.ViewModels;
 using System.Windows;
 using System.Linq;
 using System;

@@ -1,5 +1,4 @@
 using BriraTix.Core.Interface;
-using BriraTix.Main;
 using Microsoft.Win32;
 using Prism.Ioc;
 using System.Windows;
