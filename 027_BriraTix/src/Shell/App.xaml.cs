@@ -7,6 +7,10 @@ using BriraTix.Core.Infrastructure;
 using BriraTix.Core.Interface;
 using BriraTix.Core.Model;
 using BriraTix.Core.Service;
+using BriraTix.Main;
+using BriraTix.Main.Commands;
+using BriraTix.Main.View;
+using BriraTix.Main.ViewModel;
 using BriraTix.Shell.Model;
 using BriraTix.Shell.ViewModel;
 using Prism.Ioc;
@@ -144,6 +148,16 @@ namespace BriraTix.Shell
 
             // EvviVan
             containerRegistry.RegisterSingleton<ISignalRBackgroundService, SignalRBackgroundService>();
+
+            // Main (020) has no module: its home view is the first view of the main content region
+            // and the guided screens' "MainView" step; its view model and commands go with it.
+            containerRegistry.Register<IMainViewModel, MainViewModel>();
+            containerRegistry.Register<object, MainView>("MainView");
+            Container.Resolve<IRegionViewRegistry>().RegisterViewWithRegion("MainContentRegionName", typeof(MainView));
+            containerRegistry.Register<IMediaElementMediaOpenedCommand, MediaElementMediaOpenedCommand>();
+            containerRegistry.Register<IMediaElementPlayMediaCommand, MediaElementPlayMediaCommand>();
+            containerRegistry.Register<IMediaElementPauseMediaCommand, MediaElementPauseMediaCommand>();
+            containerRegistry.Register<IGetManagerTunableForAutomaticDownload, GetManagerTunableForAutomaticDownloadCommand>();
 
             // Instantiate the class for the Global Registry class
             var registryInstance = new GetRegistry(Container.Resolve<ICustomLogger>());
