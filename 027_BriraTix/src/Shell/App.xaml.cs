@@ -366,7 +366,7 @@ namespace BriraTix.Shell
                         "es-MX" => "QUATETRO Player ha detectado un problema y se reiniciará para solucionarlo. Es posible que algunos ajustes del reproductor se restablezcan a sus valores predeterminados.",
                         "pt-BR" => "QUATETRO Player encontrou um problema e irá reiniciar para corrigir este problema. Certas configurações do Player podem ser redefinidas para seus valores padrão.",
                         "de-DE" => "QUATETRO Player ist auf ein Problem gestoßen und wird neu gestartet, um dieses Problem zu beheben. Bestimmte Player-Einstellungen werden möglicherweise auf ihre Standardwerte zurückgesetzt.",
-                        "fr-CA" or "fr-FR" => "SYSTEM Player a rencontré un problème et redémarrera pour résoudre ce problème. Certains paramètres du lecteur va être réinitialisés à leurs valeurs par défaut.",
+                        "fr-CA" or "fr-FR" => "QUATETRO Player a rencontré un problème et redémarrera pour résoudre ce problème. Certains paramètres du lecteur va être réinitialisés à leurs valeurs par défaut.",
                         _ => "QUATETRO Player has encountered a problem and will restart to fix this issue. Certain Player settings may be reset to their default values."
                     };
             }
