@@ -3,10 +3,8 @@ using Alchemy.Player.Infrastructure.Dapper;
 using BriraTix.EvviVan;
 using BriraTix.EvviVan.Services;
 using BriraTix.Core.Commands;
-using BriraTix.Core.Config;
 using BriraTix.Core.Infrastructure;
 using BriraTix.Core.Interface;
-using BriraTix.Core.Internals;
 using BriraTix.Core.Model;
 using BriraTix.Core.Service;
 using BriraTix.Shell.Model;
@@ -49,19 +47,23 @@ namespace BriraTix.Shell
 
         protected override Window CreateShell()
         {
-            return Container.Resolve<Shell>();
+            return Container.Resolve<Views.Shell>();
         }
 
         protected override void RegisterTypes(IContainerRegistry containerRegistry)
         {
+            // This must run before any setting is read, such as those below, because a corrupt user
+            // config throws on first access.
+            CheckUserConfig();
+
             // DataPath is the data folder beside the executable's folder and ends in a backslash,
             // so callers can append file names directly.
             var settings = new Settings
             {
-                AppendToLogFile = Properties.Settings.Default.AppendToLogfile,
+                AppendToLogFile = Shell.Properties.Settings.Default.AppendToLogfile,
                 DataPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\..\data\",
-                LogCategory = Properties.Settings.Default.LogCategory,
-                ThreadOption = Properties.Settings.Default.ThreadOption,
+                LogCategory = Shell.Properties.Settings.Default.LogCategory,
+                ThreadOption = Shell.Properties.Settings.Default.ThreadOption,
             };
 
             containerRegistry.RegisterInstance((ISettings)settings);
@@ -181,10 +183,6 @@ namespace BriraTix.Shell
                 return;
             }
 
-            // This must run before any user setting is read, such as Fullscreen below, because a
-            // corrupt user config throws on first access.
-            CheckUserConfig();
-
             // MainWindow is the Shell built by CreateShell.
             System.Windows.Application.Current.MainWindow = MainWindow;
             var eventAggregator = Container.Resolve<IEventAggregator>();
@@ -248,7 +246,7 @@ namespace BriraTix.Shell
             else
             {
                 _customLogger.Log("QUATETRO tracker -- Loading QUATETRO Player in Normal Mode", Category.Warn, Priority.Medium, GetType());
-                if (Properties.Settings.Default.Fullscreen)
+                if (Shell.Properties.Settings.Default.Fullscreen)
                 {
                     System.Windows.Application.Current.MainWindow.WindowStyle = WindowStyle.SingleBorderWindow;
                     System.Windows.Application.Current.MainWindow.WindowState = WindowState.Maximized;
@@ -368,9 +366,9 @@ namespace BriraTix.Shell
         {
             try
             {
-                if (Properties.Settings.Default != null)
+                if (Shell.Properties.Settings.Default != null)
                 {
-                    _ = Properties.Settings.Default.Expender;
+                    _ = Shell.Properties.Settings.Default.Expender;
                 }
             }
             catch (ConfigurationErrorsException ex)
