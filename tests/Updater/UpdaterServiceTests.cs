@@ -145,7 +145,8 @@ public class UpdaterServiceTests : IClassFixture<UpdaterServiceFixture>
     [Fact]
     public async Task Update_worker_tells_the_players_of_an_available_update()
     {
-        var message = await _f.UpdateAvailable.Task.WaitAsync(Timeout);
+        Assert.True(await UpdaterServiceFixture.WaitFor(() => Task.FromResult(_f.UpdateAvailable.Task.IsCompleted), Timeout), _f.Output.ToString());
+        var message = await _f.UpdateAvailable.Task;
 
         Assert.True(_f.Auth.ValidateAuthenticatedMessage(message, 5));
         Assert.True(message.Payload.UpdateAvailable);
