@@ -96,6 +96,34 @@ namespace BriraTix.Tests.Shell
             Assert.Contains("BriraTix.Core.Interface.IMessages", registered);
         }
 
+        /// <summary>
+        /// Each button of the screen runs the command its binding names: the view model's property resolves the
+        /// command's interface, which the Shell or a module of the catalog registers.
+        /// </summary>
+        [Theory]
+        [InlineData("012_BriraTixControlPanel/src/View/ControlPanelView.xaml", "BriraTix.ControlPanel", "BriraTix.ControlPanel.ViewModel.ControlPanelViewModel")]
+        [InlineData("020_BriraTixMain/src/View/MainMenuIconsView.xaml", "BriraTix.Main", "BriraTix.Main.ViewModel.MainViewModel")]
+        [InlineData("020_BriraTixMain/src/View/MainView.xaml", "BriraTix.Main", "BriraTix.Main.ViewModel.MainViewModel")]
+        public void Every_button_of_the_screen_runs_a_command_that_is_registered(string view, string assembly, string viewModel)
+        {
+            var registered = RegisteredBeforeTheModules();
+            foreach (var module in Catalog())
+            {
+                registered.UnionWith(RegistrationScan.Scan(Dll(Split(module).Assembly), Split(module).Type, "RegisterTypes").Registered);
+            }
+            var root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "BriraTix.slnx"))) root = Path.GetDirectoryName(root);
+            var bound = XDocument.Load(Path.Combine(root, view)).Descendants().Select(e => (string)e.Attribute("Command"))
+                .Where(c => c != null).Select(c => c.Replace("{Binding", "").Trim(' ', '}')).ToList();
+
+            Assert.NotEmpty(bound);
+            Assert.All(bound, property =>
+            {
+                var commands = RegistrationScan.Scan(Dll(assembly), viewModel, "get_" + property).Resolved;
+                Assert.True(commands.Count == 1 && registered.IsSupersetOf(commands), property + ": " + string.Join(", ", commands));
+            });
+        }
+
         private static readonly string[] Wpf = { "PresentationFramework", "PresentationCore", "WindowsBase", "System.Xaml" };
 
         /// <summary>
