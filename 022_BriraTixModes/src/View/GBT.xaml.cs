@@ -36,7 +36,8 @@ namespace BriraTix.Modes.View
         }
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-           
+            // The back step looks up the main content region, which exists once this view is in the shell.
+            BackButton.GetBindingExpression(Button.CommandProperty)?.UpdateTarget();
         }
     }
 }
