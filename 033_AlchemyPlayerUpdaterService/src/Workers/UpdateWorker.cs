@@ -23,21 +23,28 @@ public class UpdateWorker : BackgroundService
     private readonly IServiceScopeFactory _scopeFactory;
     private readonly IHubContext<UpdateNotificationHub> _hubContext;
     private readonly SignalRAuthenticationHelper _authHelper;
+    private readonly IHostApplicationLifetime _lifetime;
 
     public UpdateWorker(
         ICustomLogger logger,
         IServiceScopeFactory scopeFactory,
-        IHubContext<UpdateNotificationHub> hubContext)
+        IHubContext<UpdateNotificationHub> hubContext,
+        IHostApplicationLifetime lifetime)
     {
         _logger = logger;
         _scopeFactory = scopeFactory;
         _hubContext = hubContext;
+        _lifetime = lifetime;
         _authHelper = new SignalRAuthenticationHelper(new SignalRLoggerAdapter(_logger));
     }
 
     protected override async Task ExecuteAsync(CancellationToken stoppingToken)
     {
         _logger.Log("UpdateWorker.ExecuteAsync starting", Category.Application, Priority.Important);
+        // The first check counts from the moment the hub listens, so the Players have time to connect.
+        var started = new TaskCompletionSource();
+        using (_lifetime.ApplicationStarted.Register(() => started.TrySetResult()))
+            await started.Task.WaitAsync(stoppingToken);
         await Task.Delay(FirstCheckDelay, stoppingToken);
 
         while (!stoppingToken.IsCancellationRequested)
