@@ -42,7 +42,7 @@ namespace BriraTix.Tests.Shell
         }
 
         [Fact]
-        public void The_catalog_names_each_module_once_and_every_IModule_class_of_its_assemblies()
+        public void The_catalog_names_each_module_once_and_every_module_beside_the_player()
         {
             var catalog = Catalog();
             var types = catalog.Select(m => m.LoadType()).ToList();
@@ -53,10 +53,13 @@ namespace BriraTix.Tests.Shell
             // A module's [Module] name, where it has one, is the name the catalog gives it.
             Assert.All(catalog.Zip(types), p => Assert.Equal(
                 ((ModuleAttribute)Attribute.GetCustomAttribute(p.Second, typeof(ModuleAttribute)))?.ModuleName ?? p.First.ModuleName, p.First.ModuleName));
-            var modulesOfTheirAssemblies = types.Select(t => t.Assembly).Distinct()
+            // Every module beside the player (the assemblies the Shell references) is in its catalog.
+            var modulesBesideThePlayer = Directory.GetFiles(AppContext.BaseDirectory, "*.dll")
+                .Where(f => Path.GetFileName(f).StartsWith("BriraTix.") || Path.GetFileName(f).StartsWith("Alchemy."))
+                .Select(f => System.Reflection.Assembly.Load(System.Reflection.AssemblyName.GetAssemblyName(f)))
                 .SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
                 .Where(t => t.IsClass && !t.IsAbstract && typeof(IModule).IsAssignableFrom(t));
-            Assert.Empty(modulesOfTheirAssemblies.Except(types));
+            Assert.Empty(modulesBesideThePlayer.Except(types));
         }
 
         private static string Dll(string assembly) => Path.Combine(AppContext.BaseDirectory, assembly + ".dll");
