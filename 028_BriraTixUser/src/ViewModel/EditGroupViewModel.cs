@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using BriraTix.Core.Infrastructure;
 using BriraTix.Core.Interface;
 using Prism.Ioc;
 
@@ -9,32 +8,14 @@ namespace BriraTix.User.ViewModel;
 /// The copy and rename group popups: SelectedGroupTree is the group acted on, NewGroupName the
 /// name typed for the copy or the new name.
 /// </summary>
-public class EditGroupViewModel : ObservableObject, IEditGroupViewModel
+public class EditGroupViewModel : GroupNamePopupViewModel, IEditGroupViewModel
 {
-    private readonly IContainerProvider _containerProvider;
-    private readonly IMessages _msgFile;
-    private bool _isFocused;
-    private string _msgs = "";
     private string _newGroupName = "";
     private string _selectedGroupName = "";
     private IUserTreeItem _selectedGroupTree;
 
-    public EditGroupViewModel(IContainerProvider containerProvider)
+    public EditGroupViewModel(IContainerProvider containerProvider) : base(containerProvider)
     {
-        _containerProvider = containerProvider;
-        _msgFile = Resolve<IMessages>(containerProvider);
-    }
-
-    public bool IsFocused
-    {
-        get => _isFocused;
-        set { _isFocused = value; RaisePropertyChanged("IsFocused"); }
-    }
-
-    public string Msgs
-    {
-        get => _msgs;
-        set { _msgs = value; RaisePropertyChanged("Msgs"); }
     }
 
     public string NewGroupName
@@ -65,10 +46,7 @@ public class EditGroupViewModel : ObservableObject, IEditGroupViewModel
 
     public string CopyGroupTitle => _msgFile.getMessage("CopyGroup");
     public string RenameGroupTitle => _msgFile.getMessage("RenameGroup");
-    public string SaveText => _msgFile.getMessage("Save");
-    public string CancelText => _msgFile.getMessage("Cancel");
 
-    public ICommand CloseViewCommand => Resolve<IClosePopupViewsCommand>(_containerProvider);
     public ICommand CopyGroupCommand => Resolve<ICopyGroupCommand>(_containerProvider);
     public ICommand RenameGroupCommand => Resolve<IRenameGroupCommand>(_containerProvider);
 }

@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using BriraTix.Core.Infrastructure;
 using BriraTix.Core.Interface;
 using Prism.Ioc;
 
@@ -9,30 +8,12 @@ namespace BriraTix.User.ViewModel;
 /// The save-group popup of the manage dialog: the learners checked there are saved under the
 /// typed name, then the manage dialog opens again.
 /// </summary>
-public class ManageSaveGroupViewModel : ObservableObject, IManageSaveGroupViewModel
+public class ManageSaveGroupViewModel : GroupNamePopupViewModel, IManageSaveGroupViewModel
 {
-    private readonly IContainerProvider _containerProvider;
-    private readonly IMessages _msgFile;
-    private bool _isFocused;
-    private string _msgs = "";
     private string _manageSaveGroupName = "";
 
-    public ManageSaveGroupViewModel(IContainerProvider containerProvider)
+    public ManageSaveGroupViewModel(IContainerProvider containerProvider) : base(containerProvider)
     {
-        _containerProvider = containerProvider;
-        _msgFile = Resolve<IMessages>(containerProvider);
-    }
-
-    public bool IsFocused
-    {
-        get => _isFocused;
-        set { _isFocused = value; RaisePropertyChanged("IsFocused"); }
-    }
-
-    public string Msgs
-    {
-        get => _msgs;
-        set { _msgs = value; RaisePropertyChanged("Msgs"); }
     }
 
     public string ManageSaveGroupName
@@ -42,9 +23,6 @@ public class ManageSaveGroupViewModel : ObservableObject, IManageSaveGroupViewMo
     }
 
     public string SaveGroupTitle => _msgFile.getMessage("SaveGroup");
-    public string SaveText => _msgFile.getMessage("Save");
-    public string CancelText => _msgFile.getMessage("Cancel");
 
-    public ICommand CloseViewCommand => Resolve<IClosePopupViewsCommand>(_containerProvider);
     public ICommand ManageSaveGroupCommand => Resolve<IManageSaveGroupCommand>(_containerProvider);
 }
