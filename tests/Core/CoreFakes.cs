@@ -1,5 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using BriraTix.Core.Interface;
 
 namespace BriraTix.Tests.Core
@@ -57,5 +61,39 @@ namespace BriraTix.Tests.Core
         public Dictionary<string, string> Tunables { get; } = new Dictionary<string, string>();
         public bool CreateClient(string restUrl) { RestUrl = restUrl; return ClientCreated; }
         public string GetTunable(string tunable) => Tunables.TryGetValue(tunable, out var value) ? value : "";
+    }
+
+    /// <summary>Serves the given texts by path over HTTP on 127.0.0.1; any other path, or a null text, is 404.</summary>
+    internal sealed class FileHost : IDisposable
+    {
+        private readonly HttpListener _listener = new HttpListener();
+
+        public FileHost(Dictionary<string, string> files)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            BaseUrl = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+            probe.Stop();
+            _listener.Prefixes.Add(BaseUrl);
+            _listener.Start();
+            Task.Run(async () =>
+            {
+                while (_listener.IsListening)
+                {
+                    HttpListenerContext context;
+                    try { context = await _listener.GetContextAsync(); }
+                    catch (Exception) { return; }
+                    var found = files.TryGetValue(context.Request.Url.AbsolutePath, out var text) && text != null;
+                    context.Response.StatusCode = found ? 200 : 404;
+                    var body = Encoding.UTF8.GetBytes(found ? text : "not found");
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }
+            });
+        }
+
+        public string BaseUrl { get; }
+
+        public void Dispose() => _listener.Close();
     }
 }

@@ -4,8 +4,6 @@ using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -162,7 +160,7 @@ namespace BriraTix.Tests.Core
         [InlineData(null, false)]
         public async Task A_later_player_is_found_in_the_Version_file_the_update_host_serves(string served, bool later)
         {
-            using var host = new VersionHost("/updates/Player/Version.txt", served);
+            using var host = new FileHost(new Dictionary<string, string> { ["/updates/Player/Version.txt"] = served == null ? null : served + "\r\n" });
             var logger = new RecordingLogger();
             var versions = new PlayerVersionService(new DownloadService(logger), new FixedRegistry { PlayerVersion = "9.0.5" });
 
@@ -190,41 +188,6 @@ namespace BriraTix.Tests.Core
             // The logger writes only the categories it switches on.
             Assert.Equal(Category.Info, Category.Information);
             Assert.Equal(Category.Warn, Category.Warning);
-        }
-
-        /// <summary>Serves one file over HTTP on 127.0.0.1; every other path, or a null text, is 404.</summary>
-        private sealed class VersionHost : IDisposable
-        {
-            private readonly HttpListener _listener = new HttpListener();
-
-            public VersionHost(string path, string text)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                BaseUrl = $"http://127.0.0.1:{port}/";
-                _listener.Prefixes.Add(BaseUrl);
-                _listener.Start();
-                Task.Run(async () =>
-                {
-                    while (_listener.IsListening)
-                    {
-                        HttpListenerContext context;
-                        try { context = await _listener.GetContextAsync(); }
-                        catch (Exception) { return; }
-                        var found = text != null && context.Request.Url.AbsolutePath == path;
-                        context.Response.StatusCode = found ? 200 : 404;
-                        var body = Encoding.ASCII.GetBytes(found ? text + "\r\n" : "not found");
-                        context.Response.OutputStream.Write(body, 0, body.Length);
-                        context.Response.Close();
-                    }
-                });
-            }
-
-            public string BaseUrl { get; }
-
-            public void Dispose() => _listener.Close();
         }
     }
 }

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -281,40 +279,6 @@ namespace BriraTix.Tests.Shell
             {
                 if (Directory.Exists(DownloadService.PENDING_PATH)) Directory.Delete(DownloadService.PENDING_PATH, true);
             }
-        }
-
-        /// <summary>Serves the given texts by path over HTTP on 127.0.0.1; any other path, or a null text, is 404.</summary>
-        private sealed class FileHost : IDisposable
-        {
-            private readonly HttpListener _listener = new HttpListener();
-
-            public FileHost(Dictionary<string, string> files)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                BaseUrl = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-                probe.Stop();
-                _listener.Prefixes.Add(BaseUrl);
-                _listener.Start();
-                Task.Run(async () =>
-                {
-                    while (_listener.IsListening)
-                    {
-                        HttpListenerContext context;
-                        try { context = await _listener.GetContextAsync(); }
-                        catch (Exception) { return; }
-                        var found = files.TryGetValue(context.Request.Url.AbsolutePath, out var text) && text != null;
-                        context.Response.StatusCode = found ? 200 : 404;
-                        var body = Encoding.UTF8.GetBytes(found ? text : "not found");
-                        context.Response.OutputStream.Write(body, 0, body.Length);
-                        context.Response.Close();
-                    }
-                });
-            }
-
-            public string BaseUrl { get; }
-
-            public void Dispose() => _listener.Close();
         }
     }
 }
