@@ -17,6 +17,7 @@ using BriraTix.Tests.Libs;
 using BriraTix.TrainingRecord.Model;
 using BriraTix.XmlLinq.Model;
 using Prism.Events;
+using BriraTix.Tests.Core;
 using Xunit;
 
 namespace BriraTix.Tests.Player
@@ -45,14 +46,25 @@ namespace BriraTix.Tests.Player
 
         private readonly PlayerDatabase _db = new PlayerDatabase(new ReversingEncryption()).Created();
         private readonly TempFolder _folder = new();
-        private readonly Registry _registry;
-        private readonly Config _config = new();
+        private readonly FixedRegistry _registry;
+        private readonly MemoryConfig _config = new()
+        {
+            Values =
+            {
+                ["//training_module//clicker_type"] = "6",
+                ["//training_module//selfservice_mode"] = "no",
+                ["//webservices//location"] = "North",
+            }
+        };
         private readonly EventAggregator _events = new();
         private readonly XmlLinqIO _xml;
 
         public TrainingRecordTests()
         {
-            _registry = new Registry(_folder.Combine("data"));
+            _registry = new FixedRegistry
+            {
+                DataLocation = _folder.Combine("data"), PlayerVersion = "8.4", ModuleVersion = "2", TemplatesVersion = "3", Version = "8.4"
+            };
             _xml = new XmlLinqIO(_db.Logger, new ReversingEncryption());
         }
 
@@ -195,44 +207,6 @@ namespace BriraTix.Tests.Player
             Assert.Empty(model.GetTrainingRecords());
             Assert.Equal("ARas" + record.Name, Path.GetFileName(Assert.Single(Directory.GetFiles(model.TrArchiveLocation))));
             Assert.Empty(new TRModel(_db.Logger, _xml) { TrWriteLocation = _folder.Combine("none") }.GetTrainingRecords());
-        }
-
-        private sealed class Registry : IQuatetroRegistry
-        {
-            public Registry(string dataLocation) => DataLocation = dataLocation;
-
-            public string DataLocation { get; }
-            public string ClientMediaLocation => null;
-            public string ModuleLocation => null;
-            public string QuatetroLocation => null;
-            public string PlayerVersion => "8.4";
-            public string ModuleVersion => "2";
-            public string TemplatesVersion => "3";
-            public string Version => "8.4";
-            public string ManagerQuatetroToken => null;
-        }
-
-        private sealed class Config : IQuatetroConfig
-        {
-            public Dictionary<string, string> Values { get; } = new()
-            {
-                ["//training_module//clicker_type"] = "6",
-                ["//training_module//selfservice_mode"] = "no",
-                ["//webservices//location"] = "North",
-            };
-
-            public string xmlFileName { get; set; }
-            public string DBConnectionString_OS { get; set; }
-            public bool IsConnectedToInternet { get; set; }
-            public string IsRestart { get; set; }
-            public bool SuppressUpdate { get; set; }
-            public bool BlackboxWillTriggerRestart { get; set; }
-            public string StartupLocale { get; set; }
-            public string getConfigValue(string strToFind) => Values.TryGetValue(strToFind, out var value) ? value : string.Empty;
-            public bool UpdateConfigValue(string strToFind, string strValue) => (Values[strToFind] = strValue) != null;
-            public bool UpdateConfigValueWithChildren(string strToFind, List<string> strValues, string childElementName) => false;
-            public bool AddNewNode(string strToFind, string strChildNodeName, string strValues) => false;
-            public string GetConfigValueOfChildNodes(string strToFind) => string.Empty;
         }
     }
 }
