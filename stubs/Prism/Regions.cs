@@ -346,6 +346,9 @@ namespace Prism.Regions
         /// <summary>Elements named as regions whose region is not yet made or not yet registered.</summary>
         private static readonly List<WeakReference<DependencyObject>> PendingElements = new List<WeakReference<DependencyObject>>();
 
+        /// <summary>Elements whose region is registered with a region manager.</summary>
+        private static readonly List<WeakReference<DependencyObject>> RegisteredElements = new List<WeakReference<DependencyObject>>();
+
         private static readonly ConditionalWeakTable<DependencyObject, IRegion> CreatedRegions = new ConditionalWeakTable<DependencyObject, IRegion>();
 
         public RegionManager()
@@ -364,8 +367,9 @@ namespace Prism.Regions
         public static IRegionManager GetRegionManager(DependencyObject target) => (IRegionManager)target.GetValue(RegionManagerProperty);
 
         /// <summary>
-        /// Makes the regions of the elements named so far and registers each with the region manager
-        /// found up its element tree; one with none found yet is tried again later.
+        /// Drops the regions whose element no longer reaches their region manager, then makes the
+        /// regions of the elements named so far and registers each with the region manager found up
+        /// its element tree; one with none found yet is tried again later.
         /// </summary>
         public static void UpdateRegions()
         {
@@ -374,6 +378,7 @@ namespace Prism.Regions
             {
                 return;
             }
+            DropUnreachableRegions();
             foreach (var weakElement in PendingElements.ToList())
             {
                 if (!weakElement.TryGetTarget(out var element))
@@ -454,7 +459,11 @@ namespace Prism.Regions
             if (element is FrameworkElement frameworkElement)
             {
                 // A region whose element never meets a region manager is still made once shown.
-                frameworkElement.Loaded += (s, args) => TryCreateRegion(frameworkElement, true);
+                frameworkElement.Loaded += (s, args) =>
+                {
+                    DropUnreachableRegions();
+                    TryCreateRegion(frameworkElement, true);
+                };
             }
         }
 
@@ -487,6 +496,30 @@ namespace Prism.Regions
         {
             PendingElements.RemoveAll(w => !w.TryGetTarget(out var target) || target == element);
             regionManager.Regions.Add(region);
+            RegisteredElements.Add(new WeakReference<DependencyObject>(element));
+        }
+
+        /// <summary>
+        /// Unregisters each region whose element can no longer reach the region manager that holds it
+        /// (its view was removed or replaced), so that a new copy of the view can register its regions
+        /// under the same names; the element waits for a region manager again. A region the code
+        /// removed itself stays removed.
+        /// </summary>
+        private static void DropUnreachableRegions()
+        {
+            foreach (var weakElement in RegisteredElements.ToList())
+            {
+                if (!weakElement.TryGetTarget(out var element) || !CreatedRegions.TryGetValue(element, out var region) || region.RegionManager == null)
+                {
+                    RegisteredElements.Remove(weakElement);
+                }
+                else if (element.CheckAccess() && FindRegionManager(element) != region.RegionManager)
+                {
+                    region.RegionManager.Regions.Remove(region.Name);
+                    RegisteredElements.Remove(weakElement);
+                    PendingElements.Add(weakElement);
+                }
+            }
         }
 
         private static IRegionManager FindRegionManager(DependencyObject element)
