@@ -149,9 +149,9 @@ namespace BriraTix.Player.Commands
                         }
 
                         var win = new Window { Content = new PlayerView(_containerProvider.Resolve<IPlayerViewModel>()) };
-                        // If the player regions are still registered from an earlier window, both
-                        // are removed so the new PlayerView can register them again under the same
-                        // names.
+                        // If the player regions are still registered from an earlier window (it
+                        // keeps its region manager), all six are removed so the new PlayerView can
+                        // register them again under the same names.
                         if (!_containerProvider.Resolve<IRegionManager>().Regions
                                 .ContainsRegionWithName("PlayerHtmlRegion"))
                             RegionManager.SetRegionManager(win, _containerProvider.Resolve<IRegionManager>());
@@ -159,6 +159,10 @@ namespace BriraTix.Player.Commands
                         {
                             _containerProvider.Resolve<IRegionManager>().Regions.Remove("PlayerHtmlRegion");
                             _containerProvider.Resolve<IRegionManager>().Regions.Remove("PlayerPauseRegion");
+                            _containerProvider.Resolve<IRegionManager>().Regions.Remove("UserMid-PlayerRegion");
+                            _containerProvider.Resolve<IRegionManager>().Regions.Remove("EnrolledUser-PlayerCommandRegion");
+                            _containerProvider.Resolve<IRegionManager>().Regions.Remove("EnrolledUser-PlayerRegion");
+                            _containerProvider.Resolve<IRegionManager>().Regions.Remove("EnrolledUser-PlayerCourseRegion");
                             RegionManager.SetRegionManager(win,
                                 _containerProvider.Resolve<IRegionManager>());
                         }
