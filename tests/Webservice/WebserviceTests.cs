@@ -45,25 +45,30 @@ namespace BriraTix.Tests.Webservice
             Assert.All(sent, u => Assert.Equal(("E100", "North Plant"), ((string)u["user_id"], (string)u["worksite"])));
         }
 
-        [Theory]
-        [InlineData(PlayerCloud.Password, true)]
-        [InlineData("wrong", false)]
-        public async Task Worksite_learners_are_downloaded_into_the_database_and_the_user_lists(string password, bool served)
+        /// <summary>What the user module registers (the learner record and the two learner lists), and two learners served.</summary>
+        private static async Task<WebservicePlayer> LearnersPlayer(string password)
         {
-            await using var player = await WebservicePlayer.StartAsync();
+            var player = await WebservicePlayer.StartAsync();
             player.Settings(player.Cloud.Host + SoapEndpoints.Path, player.Cloud.Host + "/", password);
             new LmsAdminRefreshSimpleSoap().RefreshLmsSettings(player.Container);
-            // What the user module registers: the learner record and the two learner lists.
             player.Container.RegisterInstance(typeof(IDbUser), new DbUser(player.Get<IFacilitatorRepository>(), player.Get<IStudentRepository>()), "DBuser");
             player.Container.RegisterInstance(typeof(ObservableCollection<IDbUser>), new ObservableCollection<IDbUser>(), "UserList");
             player.Container.RegisterInstance(typeof(ObservableCollection<IDbUser>), new ObservableCollection<IDbUser>(), "ManageUserList");
             player.Cloud.Write("soap/students.xml", "<Students>" +
                 "<Student><StudentNumber>E1</StudentNumber><FirstName>Bo</FirstName><LastName>Ng</LastName><Worksite>North & South</Worksite></Student>" +
                 "<Student><StudentNumber>E2</StudentNumber><FirstName>Cy</FirstName><LastName>Ho</LastName><Worksite>North &amp; South</Worksite></Student></Students>");
-            var download = player.Get<IDownloadUsers>();
+            return player;
+        }
 
-            if (served) download.GetUsers();
-            else Assert.Throws<System.Net.WebException>(download.GetUsers);
+        [Theory]
+        [InlineData(PlayerCloud.Password, true)]
+        [InlineData("wrong", false)]
+        public async Task Worksite_learners_are_downloaded_into_the_database_and_the_user_lists(string password, bool served)
+        {
+            await using var player = await LearnersPlayer(password);
+
+            // A refusal is logged and the download returns, as the kiosk sign-out expects.
+            player.Get<IDownloadUsers>().GetUsers();
 
             var stored = player.Get<IStudentRepository>().GetStudents().OrderBy(s => s.StudentNumber).ToList();
             Assert.Equal(served ? new[] { "E1", "E2" } : new string[0], stored.Select(s => s.StudentNumber));

@@ -40,8 +40,8 @@ namespace BriraTix.Webservice.Services
         }
 
         /// <summary>
-        /// Without a connection nothing happens. A server error or fault throws, after it is
-        /// logged, so callers can count the download as failed.
+        /// Without a connection nothing happens. A server error or fault is logged and leaves the
+        /// stored learners and the lists as they were.
         /// </summary>
         public void GetUsers()
         {
@@ -58,7 +58,7 @@ namespace BriraTix.Webservice.Services
             {
                 _quatetroConfig.IsConnectedToInternet = false;
                 _customLogger.Log("QUATETRO tracker -- Download Users failed: " + soapResponse, Category.Exception, Priority.High);
-                throw new WebException(soapResponse);
+                return;
             }
 
             // Control characters are dropped and each Worksite value is decoded and escaped again,
@@ -73,7 +73,7 @@ namespace BriraTix.Webservice.Services
             if (fault != null)
             {
                 _customLogger.Log("QUATETRO tracker -- Download Users fault: " + fault.InnerText, Category.Exception, Priority.High);
-                throw new WebException(fault.InnerText);
+                return;
             }
 
             SaveUsers(usersXmlDocument);
