@@ -78,6 +78,19 @@ namespace BriraTix.Tests.Webservice
         }
 
         [Fact]
+        public async Task The_stored_facilitator_stays_marked_after_a_learners_download()
+        {
+            await using var player = await LearnersPlayer(PlayerCloud.Password);
+            player.Get<IStudentRepository>().AddStudent(new Student { StudentNumber = "E2", FirstName = "Cy", LastName = "Ho", New = 0 });
+            player.Container.Resolve<IDbUser>("DBuser").GetUsersFromDB().Single().UpdateFacilitatorEnrollment(true);
+
+            player.Get<IDownloadUsers>().GetUsers();
+
+            Assert.Equal(new[] { ("E1", false), ("E2", true) }, player.Container.Resolve<ObservableCollection<IDbUser>>("UserList")
+                .Select(u => (u.StudentNumber, u.IsFacilitator)).OrderBy(u => u.StudentNumber));
+        }
+
+        [Fact]
         public async Task The_machine_analytics_are_posted_as_an_event_log()
         {
             await using var player = await WebservicePlayer.StartAsync();

@@ -28,6 +28,7 @@ namespace BriraTix.User.Commands
         private readonly IContainerProvider _containerProvider;
         private readonly ICustomLogger _customLogger;
         private readonly IStudentRepository _studentRepository;
+        private readonly IFacilitatorRepository _facilitatorRepository;
         private readonly IQuatetroConfig _sisConfig;
         private readonly IMessages _sisMsg;
 
@@ -42,6 +43,7 @@ namespace BriraTix.User.Commands
             _sisMsg = _containerProvider.Resolve<IMessages>();
             _customLogger = _containerProvider.Resolve<ICustomLogger>();
             _studentRepository = _containerProvider.Resolve<IStudentRepository>();
+            _facilitatorRepository = _containerProvider.Resolve<IFacilitatorRepository>();
         }
         #endregion Constructor
 
@@ -158,7 +160,7 @@ namespace BriraTix.User.Commands
                             newU.SaveButton = _sisMsg.getMessage("Save");
                             // The same learner goes into two lists as separate objects. Changing
                             // one does not change the other.
-                            var newRecord = new DbUser
+                            var newRecord = new DbUser(_facilitatorRepository, _studentRepository)
                                                 {
                                                     FirstName = firstName,
                                                     LastName = lastName,
@@ -166,7 +168,7 @@ namespace BriraTix.User.Commands
                                                 };
                             localStudentList.Add(newRecord);
                             var newLM = _containerProvider.Resolve<ObservableCollection<IDbUser>>("ManageUserList");
-                            newLM.Add(new DbUser
+                            newLM.Add(new DbUser(_facilitatorRepository, _studentRepository)
                                           {
                                               FirstName = firstName,
                                               LastName = lastName,

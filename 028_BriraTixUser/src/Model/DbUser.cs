@@ -26,8 +26,7 @@ public class DbUser : ObservableObject, IDbUser
     private bool _isFacilitator;
 
     /// <summary>
-    /// A learner made on screen (a new user) has no repositories: its facilitator flag is kept in
-    /// memory only until the list is loaded again.
+    /// A learner without repositories keeps its facilitator flag in memory only.
     /// </summary>
     public DbUser()
     {
@@ -115,10 +114,12 @@ public class DbUser : ObservableObject, IDbUser
     public ObservableCollection<IDbUser> GetUsersFromDB()
     {
         var users = new ObservableCollection<IDbUser>();
+        var facilitator = _facilitatorRepository.GetStudentFacilitator()?.StudentNumber;
         foreach (var student in _studentRepository.GetStudents())
         {
             var user = new DbUser(_facilitatorRepository, _studentRepository);
             user.PopulateFromStudent(student);
+            user.IsFacilitator = user.StudentNumber == facilitator;
             users.Add(user);
         }
         return users;
