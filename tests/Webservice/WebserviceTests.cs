@@ -126,22 +126,24 @@ namespace BriraTix.Tests.Webservice
             new XElement("TrainingRecord", new XElement("QuatetroModule", new XElement("CourseCode", "UABC")),
                 new XElement("DateTimestamp", dateTimestamp), new XElement("StartTime", dateTimestamp));
 
-        [Fact]
-        public async Task Polled_resend_command_puts_the_archived_records_the_server_lacks_back_for_upload()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public async Task Polled_resend_command_puts_the_archived_records_the_server_lacks_back_for_upload(bool lastDayHeld)
         {
             await using var player = await WebservicePlayer.StartAsync();
             player.Cloud.Write("soap/poll.xml", "<Commands><item><id>41</id><command>RESENDTRS</command>" +
                 "<parms>max=5;startDateTime=01-01-2024;endDateTime=31-01-2024</parms></item></Commands>");
-            player.Cloud.Write("soap/training_records/held.xml", Record("2024-01-05 09:00:00").ToString());
+            if (lastDayHeld) player.Cloud.Write("soap/training_records/held.xml", Record("2024-01-31 09:00:00").ToString());
             var archive = Path.Combine(player.DataLocation, "QUATETRO_ARCHIVE");
-            Record("2024-01-05 09:00:00").Save(Path.Combine(archive, "ARas20240105091500.xml"));
+            Record("2024-01-31 09:00:00").Save(Path.Combine(archive, "ARas20240131091500.xml"));
             Record("2024-01-06 10:00:00").Save(Path.Combine(archive, "ARas20240106101500.xml"));
             Record("2024-03-01 10:00:00").Save(Path.Combine(archive, "ARas20240301101500.xml"));
 
             new WebservicePoll(player.Container).GetPollCommands();
 
-            Assert.Equal(new[] { "20240106101500.xml" },
-                Directory.GetFiles(Path.Combine(player.DataLocation, "QUATETRO_DATA")).Select(Path.GetFileName));
+            Assert.Equal(lastDayHeld ? new[] { "20240106101500.xml" } : new[] { "20240106101500.xml", "20240131091500.xml" },
+                Directory.GetFiles(Path.Combine(player.DataLocation, "QUATETRO_DATA")).Select(Path.GetFileName).Order());
             var result = XElement.Load(Directory.GetFiles(Path.Combine(player.Cloud.Data, "soap", "report_results")).Single());
             Assert.Equal(("41", "true", "true"), ((string)result.Element("id"), (string)result.Element("success"), (string)result.Element("complete")));
         }

@@ -6,8 +6,8 @@
 // - <TrainingRecords><TrainingRecord>..</TrainingRecord></TrainingRecords> stores the record in
 //   soap/training_records/ and answers XML OK.
 // - <Poll /> answers soap/poll.xml (the commands waiting for this player), else no items.
-// - <GetTrainingIDs><start/><end/></GetTrainingIDs> answers the DateTimestamp of each stored record
-//   whose DateTimestamp falls in that range, one <id> each.
+// - <GetTrainingIDs><start/><end/></GetTrainingIDs> answers, inside an envelope, the DateTimestamp of
+//   each stored record whose day falls in that range of days, one <id> each.
 // - <ReportResult>..</ReportResult> is stored in soap/report_results/ and answered XML OK.
 // - An empty body (the player's reachability probe) and a GET (its proxy check) are answered with an
 //   empty envelope.
@@ -91,14 +91,14 @@ public static class SoapEndpoints
             foreach (string file in Directory.GetFiles(folder, "*.xml").Order())
             {
                 string id = (string)XElement.Load(file).Element("DateTimestamp");
-                if (DateTime.TryParse(id, CultureInfo.InvariantCulture, DateTimeStyles.None, out var at) && at >= from && at <= to)
+                if (DateTime.TryParse(id, CultureInfo.InvariantCulture, DateTimeStyles.None, out var at) && at.Date >= from.Date && at.Date <= to.Date)
                 {
                     ids.Add(new XElement("id", id));
                 }
             }
         }
 
-        return Xml(ids.ToString());
+        return Xml(Envelope(ids.ToString()));
     }
 
     private static void Store(string folder, XElement element)
@@ -120,6 +120,9 @@ public static class SoapEndpoints
 
     private static IResult Xml(string xml) => Results.Text("<?xml version=\"1.0\" encoding=\"UTF-8\"?>" + xml, "text/xml", Encoding.UTF8);
 
+    private static string Envelope(string body) =>
+        $"<SOAP-ENV:Envelope xmlns:SOAP-ENV=\"http://schemas.xmlsoap.org/soap/envelope/\"><SOAP-ENV:Body>{body}</SOAP-ENV:Body></SOAP-ENV:Envelope>";
+
     private static IResult Fault(string message) =>
-        Xml($"<SOAP-ENV:Envelope xmlns:SOAP-ENV=\"http://schemas.xmlsoap.org/soap/envelope/\"><SOAP-ENV:Body><SOAP-ENV:Fault><faultcode>SOAP-ENV:Client</faultcode><faultstring>{System.Security.SecurityElement.Escape(message)}</faultstring></SOAP-ENV:Fault></SOAP-ENV:Body></SOAP-ENV:Envelope>");
+        Xml(Envelope($"<SOAP-ENV:Fault><faultcode>SOAP-ENV:Client</faultcode><faultstring>{System.Security.SecurityElement.Escape(message)}</faultstring></SOAP-ENV:Fault>"));
 }
