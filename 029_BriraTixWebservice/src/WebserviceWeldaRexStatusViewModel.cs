@@ -159,7 +159,7 @@ public class WebserviceWeldaRexStatusViewModel : ObservableObject, IWebserviceWe
 			_sisConfig.IsConnectedToInternet = false;
 			// 407 is the HTTP status for proxy authentication required. It is detected from the
 			// message text.
-			if (ex2.Status == System.Net.WebExceptionStatus.ProtocolError && ex2.Message.Contains("407"))
+			if (ex2.Message.Contains("407"))
 			{
 				isProxyConnected = false;
 				isRemoteServer = true;

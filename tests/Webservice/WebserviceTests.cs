@@ -4,7 +4,10 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography;
+using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
@@ -12,6 +15,7 @@ using System.Xml.Linq;
 using Alchemy.Player.Domain;
 using Alchemy.Player.Domain.Interfaces.Repositories;
 using BriraTix.Core.Interface;
+using BriraTix.Webservice;
 using BriraTix.Webservice.Events;
 using BriraTix.Webservice.Model;
 using BriraTix.TrainingRecord.Module;
@@ -275,6 +279,35 @@ namespace BriraTix.Tests.Webservice
             Assert.False(result.Cancelled || downloader.IsBusy);
             Assert.Equal(content, File.Exists(target) ? File.ReadAllText(target) : null);
             Assert.Equal(content == null ? new int[0] : new[] { 100 }, progress.Distinct().Where(p => p == 100));
+        }
+
+        [Fact]
+        public async Task A_proxy_asking_for_credentials_is_told_apart_from_an_unreachable_server()
+        {
+            await using var player = await WebservicePlayer.StartAsync();
+            var proxy = new TcpListener(IPAddress.Loopback, 0);
+            proxy.Start();
+            _ = Task.Run(async () =>
+            {
+                for (var i = 0; i < 4; i++)
+                {
+                    using var client = await proxy.AcceptTcpClientAsync();
+                    var stream = client.GetStream();
+                    await stream.ReadAsync(new byte[4096]);
+                    await stream.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 407 Proxy Authentication Required\r\nProxy-Authenticate: Basic realm=\"office\"\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"));
+                }
+            });
+            player.Config.Values["//webservices//proxy"] = "127.0.0.1";
+            player.Config.Values["//webservices//proxy_port"] = ((IPEndPoint)proxy.LocalEndpoint).Port.ToString();
+            new LmsAdminRefreshSimpleSoap().RefreshLmsSettings(player.Container);
+            player.Container.RegisterInstance(typeof(IFacilitatorLoginSetupViewCommand), Double<IFacilitatorLoginSetupViewCommand>.With());
+            var status = (WebserviceWeldaRexStatusViewModel)player.Get<IWebserviceWeldaRexStatusViewModel>();
+
+            Assert.False(status.CheckNetConnectivity());
+
+            // What opens the proxy sign-in.
+            Assert.Equal((false, true), (status.isProxyConnected, status.isRemoteServer));
+            proxy.Stop();
         }
 
         [Fact]
