@@ -4,7 +4,10 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography;
+using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
@@ -12,6 +15,7 @@ using System.Xml.Linq;
 using Alchemy.Player.Domain;
 using Alchemy.Player.Domain.Interfaces.Repositories;
 using BriraTix.Core.Interface;
+using BriraTix.Webservice;
 using BriraTix.Webservice.Events;
 using BriraTix.Webservice.Model;
 using BriraTix.TrainingRecord.Module;
@@ -45,31 +49,49 @@ namespace BriraTix.Tests.Webservice
             Assert.All(sent, u => Assert.Equal(("E100", "North Plant"), ((string)u["user_id"], (string)u["worksite"])));
         }
 
-        [Theory]
-        [InlineData(PlayerCloud.Password, true)]
-        [InlineData("wrong", false)]
-        public async Task Worksite_learners_are_downloaded_into_the_database_and_the_user_lists(string password, bool served)
+        /// <summary>What the user module registers (the learner record and the two learner lists), and two learners served.</summary>
+        private static async Task<WebservicePlayer> LearnersPlayer(string password)
         {
-            await using var player = await WebservicePlayer.StartAsync();
+            var player = await WebservicePlayer.StartAsync();
             player.Settings(player.Cloud.Host + SoapEndpoints.Path, player.Cloud.Host + "/", password);
             new LmsAdminRefreshSimpleSoap().RefreshLmsSettings(player.Container);
-            // What the user module registers: the learner record and the two learner lists.
             player.Container.RegisterInstance(typeof(IDbUser), new DbUser(player.Get<IFacilitatorRepository>(), player.Get<IStudentRepository>()), "DBuser");
             player.Container.RegisterInstance(typeof(ObservableCollection<IDbUser>), new ObservableCollection<IDbUser>(), "UserList");
             player.Container.RegisterInstance(typeof(ObservableCollection<IDbUser>), new ObservableCollection<IDbUser>(), "ManageUserList");
             player.Cloud.Write("soap/students.xml", "<Students>" +
                 "<Student><StudentNumber>E1</StudentNumber><FirstName>Bo</FirstName><LastName>Ng</LastName><Worksite>North & South</Worksite></Student>" +
                 "<Student><StudentNumber>E2</StudentNumber><FirstName>Cy</FirstName><LastName>Ho</LastName><Worksite>North &amp; South</Worksite></Student></Students>");
-            var download = player.Get<IDownloadUsers>();
+            return player;
+        }
 
-            if (served) download.GetUsers();
-            else Assert.Throws<System.Net.WebException>(download.GetUsers);
+        [Theory]
+        [InlineData(PlayerCloud.Password, true)]
+        [InlineData("wrong", false)]
+        public async Task Worksite_learners_are_downloaded_into_the_database_and_the_user_lists(string password, bool served)
+        {
+            await using var player = await LearnersPlayer(password);
+
+            // A refusal is logged and the download returns, as the kiosk sign-out expects.
+            player.Get<IDownloadUsers>().GetUsers();
 
             var stored = player.Get<IStudentRepository>().GetStudents().OrderBy(s => s.StudentNumber).ToList();
             Assert.Equal(served ? new[] { "E1", "E2" } : new string[0], stored.Select(s => s.StudentNumber));
             Assert.All(stored, s => Assert.Equal("North & South", s.Worksite));
             Assert.Equal(stored.Count, player.Container.Resolve<ObservableCollection<IDbUser>>("UserList").Count);
             Assert.Equal(stored.Count, player.Container.Resolve<ObservableCollection<IDbUser>>("ManageUserList").Count);
+        }
+
+        [Fact]
+        public async Task The_stored_facilitator_stays_marked_after_a_learners_download()
+        {
+            await using var player = await LearnersPlayer(PlayerCloud.Password);
+            player.Get<IStudentRepository>().AddStudent(new Student { StudentNumber = "E2", FirstName = "Cy", LastName = "Ho", New = 0 });
+            player.Container.Resolve<IDbUser>("DBuser").GetUsersFromDB().Single().UpdateFacilitatorEnrollment(true);
+
+            player.Get<IDownloadUsers>().GetUsers();
+
+            Assert.Equal(new[] { ("E1", false), ("E2", true) }, player.Container.Resolve<ObservableCollection<IDbUser>>("UserList")
+                .Select(u => (u.StudentNumber, u.IsFacilitator)).OrderBy(u => u.StudentNumber));
         }
 
         [Fact]
@@ -108,22 +130,24 @@ namespace BriraTix.Tests.Webservice
             new XElement("TrainingRecord", new XElement("QuatetroModule", new XElement("CourseCode", "UABC")),
                 new XElement("DateTimestamp", dateTimestamp), new XElement("StartTime", dateTimestamp));
 
-        [Fact]
-        public async Task Polled_resend_command_puts_the_archived_records_the_server_lacks_back_for_upload()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public async Task Polled_resend_command_puts_the_archived_records_the_server_lacks_back_for_upload(bool lastDayHeld)
         {
             await using var player = await WebservicePlayer.StartAsync();
             player.Cloud.Write("soap/poll.xml", "<Commands><item><id>41</id><command>RESENDTRS</command>" +
                 "<parms>max=5;startDateTime=01-01-2024;endDateTime=31-01-2024</parms></item></Commands>");
-            player.Cloud.Write("soap/training_records/held.xml", Record("2024-01-05 09:00:00").ToString());
+            if (lastDayHeld) player.Cloud.Write("soap/training_records/held.xml", Record("2024-01-31 09:00:00").ToString());
             var archive = Path.Combine(player.DataLocation, "QUATETRO_ARCHIVE");
-            Record("2024-01-05 09:00:00").Save(Path.Combine(archive, "ARas20240105091500.xml"));
+            Record("2024-01-31 09:00:00").Save(Path.Combine(archive, "ARas20240131091500.xml"));
             Record("2024-01-06 10:00:00").Save(Path.Combine(archive, "ARas20240106101500.xml"));
             Record("2024-03-01 10:00:00").Save(Path.Combine(archive, "ARas20240301101500.xml"));
 
             new WebservicePoll(player.Container).GetPollCommands();
 
-            Assert.Equal(new[] { "20240106101500.xml" },
-                Directory.GetFiles(Path.Combine(player.DataLocation, "QUATETRO_DATA")).Select(Path.GetFileName));
+            Assert.Equal(lastDayHeld ? new[] { "20240106101500.xml" } : new[] { "20240106101500.xml", "20240131091500.xml" },
+                Directory.GetFiles(Path.Combine(player.DataLocation, "QUATETRO_DATA")).Select(Path.GetFileName).Order());
             var result = XElement.Load(Directory.GetFiles(Path.Combine(player.Cloud.Data, "soap", "report_results")).Single());
             Assert.Equal(("41", "true", "true"), ((string)result.Element("id"), (string)result.Element("success"), (string)result.Element("complete")));
         }
@@ -255,6 +279,35 @@ namespace BriraTix.Tests.Webservice
             Assert.False(result.Cancelled || downloader.IsBusy);
             Assert.Equal(content, File.Exists(target) ? File.ReadAllText(target) : null);
             Assert.Equal(content == null ? new int[0] : new[] { 100 }, progress.Distinct().Where(p => p == 100));
+        }
+
+        [Fact]
+        public async Task A_proxy_asking_for_credentials_is_told_apart_from_an_unreachable_server()
+        {
+            await using var player = await WebservicePlayer.StartAsync();
+            var proxy = new TcpListener(IPAddress.Loopback, 0);
+            proxy.Start();
+            _ = Task.Run(async () =>
+            {
+                for (var i = 0; i < 4; i++)
+                {
+                    using var client = await proxy.AcceptTcpClientAsync();
+                    var stream = client.GetStream();
+                    await stream.ReadAsync(new byte[4096]);
+                    await stream.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 407 Proxy Authentication Required\r\nProxy-Authenticate: Basic realm=\"office\"\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"));
+                }
+            });
+            player.Config.Values["//webservices//proxy"] = "127.0.0.1";
+            player.Config.Values["//webservices//proxy_port"] = ((IPEndPoint)proxy.LocalEndpoint).Port.ToString();
+            new LmsAdminRefreshSimpleSoap().RefreshLmsSettings(player.Container);
+            player.Container.RegisterInstance(typeof(IFacilitatorLoginSetupViewCommand), Double<IFacilitatorLoginSetupViewCommand>.With());
+            var status = (WebserviceWeldaRexStatusViewModel)player.Get<IWebserviceWeldaRexStatusViewModel>();
+
+            Assert.False(status.CheckNetConnectivity());
+
+            // What opens the proxy sign-in.
+            Assert.Equal((false, true), (status.isProxyConnected, status.isRemoteServer));
+            proxy.Stop();
         }
 
         [Fact]
