@@ -230,20 +230,12 @@ namespace BriraTix.Tests.Data
 
             var tables = _db.Column("select name from sqlite_master where type = 'table'");
             var groupNumbers = _db.Column("select StudentNumber from Is_In_Group");
-            if (OperatingSystem.IsWindows())
-            {
-                Assert.Equal(new[] { "8.4.0" }, _db.Column("select VersionNumber from Version"));
-                Assert.Contains("DownloadedCourses", tables);
-                Assert.Equal(new[] { "E100" }, groupNumbers);
-            }
-            else
-            {
-                // 8.4.0 re-encrypts through the Windows machine key container, absent here: every step is undone.
-                Assert.Equal(new[] { "8.02.017" }, _db.Column("select VersionNumber from Version"));
-                Assert.DoesNotContain("DownloadedCourses", tables);
-                Assert.Equal(new string[] { null }, groupNumbers);
-                Assert.Contains(_db.Logger.Events, e => e.Contains("Rollbacking update"));
-            }
+            // 8.4.0 decrypts and re-encrypts the learner details: the seeded plain values are no ciphertext, and off
+            // Windows the machine key container is absent too. Its failure undoes every step.
+            Assert.Equal(new[] { "8.02.017" }, _db.Column("select VersionNumber from Version"));
+            Assert.DoesNotContain("DownloadedCourses", tables);
+            Assert.Equal(new string[] { null }, groupNumbers);
+            Assert.Contains(_db.Logger.Events, e => e.Contains("Rollbacking update"));
         }
     }
 }
