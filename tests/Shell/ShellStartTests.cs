@@ -60,41 +60,49 @@ namespace BriraTix.Tests.Shell
             Assert.Empty(modulesBesideThePlayer.Except(types));
         }
 
-        private static string Dll(string assembly) => Path.Combine(AppContext.BaseDirectory, assembly + ".dll");
-
         private static (string Assembly, string Type) Split(ModuleInfo module) =>
             (module.ModuleType.Split(',')[1].Trim(), module.ModuleType.Split(',')[0].Trim());
 
-        /// <summary>An interface by the code's naming (what the container cannot build unregistered).</summary>
-        private static bool IsContract(string name) => !name.Contains('<') && System.Text.RegularExpressions.Regex.IsMatch(name.Split('.').Last(), "^I[A-Z]");
+        private static string Root()
+        {
+            var root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "BriraTix.slnx"))) root = Path.GetDirectoryName(root);
+            return root;
+        }
 
         /// <summary>What is registered before the modules: the framework's own types and the Shell's.</summary>
         private static HashSet<string> RegisteredBeforeTheModules()
         {
-            var registered = new HashSet<string> { "Prism.Ioc.IContainerProvider", "Prism.Ioc.IContainerExtension", "Prism.Ioc.IContainerRegistry" };
-            registered.UnionWith(RegistrationScan.Scan(Dll("Prism"), "Prism.Unity.PrismApplication", "RegisterRequiredTypes").Registered);
-            registered.UnionWith(RegistrationScan.Scan(Dll("BriraTix.Shell"), "BriraTix.Shell.PlayerApplication", "RegisterTypes").Registered);
+            var registered = RegistrationScan.Scan("Prism.Unity.PrismApplication", "RegisterRequiredTypes").Registered;
+            registered.UnionWith(RegistrationScan.Scan("BriraTix.Shell.PlayerApplication", "RegisterTypes").Registered);
             return registered;
         }
 
         /// <summary>
-        /// Read from the code of every module's RegisterTypes (WPF-bound ones too): each module, in catalog order,
-        /// resolves while registering only what the Shell or a module before it has registered.
+        /// The start as PlayerApplication runs it, read from the code (WPF-bound modules too): the Shell's registrations
+        /// and window, each module of the catalog registering and initializing, then the main window shown. Nothing a
+        /// step builds (what it resolves or makes, the views it navigates to or puts into a region, and so on through
+        /// their constructors) needs what a later module or none registers.
         /// </summary>
         [Fact]
-        public void Each_module_finds_what_it_resolves_while_registering_in_catalog_order()
+        public void The_start_builds_nothing_that_a_later_module_registers()
         {
-            var registered = RegisteredBeforeTheModules();
-            var missing = new List<string>();
-            foreach (var module in Catalog())
+            var regions = Directory.GetFiles(Root(), "*.xaml", SearchOption.AllDirectories).Where(f => !f.Contains("/bin/") && !f.Contains("/obj/"))
+                .Select(XDocument.Load).SelectMany(x => x.Descendants().Attributes(XName.Get("RegionManager.RegionName", "http://prismlibrary.com/"))
+                    .Select(a => (View: (string)x.Root.Attribute(XName.Get("Class", "http://schemas.microsoft.com/winfx/2006/xaml")), Region: a.Value)))
+                .ToLookup(r => r.View, r => r.Region);
+            var steps = new List<(string, string[], RegistrationScan.Method[])>
             {
-                var (assembly, type) = Split(module);
-                var scan = RegistrationScan.Scan(Dll(assembly), type, "RegisterTypes");
-                missing.AddRange(scan.Resolved.Where(IsContract).Except(registered).Except(scan.Registered).Select(t => module.ModuleName + " resolves " + t));
-                registered.UnionWith(scan.Registered);
-            }
-            Assert.True(missing.Count == 0, string.Join("\n", missing));
-            Assert.Contains("BriraTix.Core.Interface.IMessages", registered);
+                ("the Shell", [], [RegistrationScan.Find("Prism.Unity.PrismApplication", "RegisterRequiredTypes"),
+                    RegistrationScan.Find("BriraTix.Shell.PlayerApplication", "RegisterTypes"), RegistrationScan.Find("BriraTix.Shell.PlayerApplication", "CreateShell")])
+            };
+            steps.AddRange(Catalog().Select(m => (m.ModuleName, new[] { Split(m).Type },
+                new[] { RegistrationScan.Find(Split(m).Type, "RegisterTypes"), RegistrationScan.Find(Split(m).Type, "OnInitialized") })));
+            steps.Add(("the main window", [], [RegistrationScan.Find("BriraTix.Shell.PlayerApplication", "OnInitialized")]));
+
+            var faults = RegistrationScan.BuiltBeforeRegistered(steps, regions);
+
+            Assert.True(faults.Count == 0, string.Join("\n", faults.Distinct()));
         }
 
         /// <summary>
@@ -102,25 +110,23 @@ namespace BriraTix.Tests.Shell
         /// command's interface, which the Shell or a module of the catalog registers.
         /// </summary>
         [Theory]
-        [InlineData("012_BriraTixControlPanel/src/View/ControlPanelView.xaml", "BriraTix.ControlPanel", "BriraTix.ControlPanel.ViewModel.ControlPanelViewModel")]
-        [InlineData("020_BriraTixMain/src/View/MainMenuIconsView.xaml", "BriraTix.Main", "BriraTix.Main.ViewModel.MainViewModel")]
-        [InlineData("020_BriraTixMain/src/View/MainView.xaml", "BriraTix.Main", "BriraTix.Main.ViewModel.MainViewModel")]
-        public void Every_button_of_the_screen_runs_a_command_that_is_registered(string view, string assembly, string viewModel)
+        [InlineData("012_BriraTixControlPanel/src/View/ControlPanelView.xaml", "BriraTix.ControlPanel.ViewModel.ControlPanelViewModel")]
+        [InlineData("020_BriraTixMain/src/View/MainMenuIconsView.xaml", "BriraTix.Main.ViewModel.MainViewModel")]
+        [InlineData("020_BriraTixMain/src/View/MainView.xaml", "BriraTix.Main.ViewModel.MainViewModel")]
+        public void Every_button_of_the_screen_runs_a_command_that_is_registered(string view, string viewModel)
         {
             var registered = RegisteredBeforeTheModules();
             foreach (var module in Catalog())
             {
-                registered.UnionWith(RegistrationScan.Scan(Dll(Split(module).Assembly), Split(module).Type, "RegisterTypes").Registered);
+                registered.UnionWith(RegistrationScan.Scan(Split(module).Type, "RegisterTypes").Registered);
             }
-            var root = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "BriraTix.slnx"))) root = Path.GetDirectoryName(root);
-            var bound = XDocument.Load(Path.Combine(root, view)).Descendants().Select(e => (string)e.Attribute("Command"))
+            var bound = XDocument.Load(Path.Combine(Root(), view)).Descendants().Select(e => (string)e.Attribute("Command"))
                 .Where(c => c != null).Select(c => c.Replace("{Binding", "").Trim(' ', '}')).ToList();
 
             Assert.NotEmpty(bound);
             Assert.All(bound, property =>
             {
-                var commands = RegistrationScan.Scan(Dll(assembly), viewModel, "get_" + property).Resolved;
+                var commands = RegistrationScan.Scan(viewModel, "get_" + property).Resolved;
                 Assert.True(commands.Count == 1 && registered.IsSupersetOf(commands), property + ": " + string.Join(", ", commands));
             });
         }
@@ -157,8 +163,7 @@ namespace BriraTix.Tests.Shell
                 var ran = new List<string>();
                 foreach (var module in Catalog())
                 {
-                    var (assembly, type) = Split(module);
-                    var scan = RegistrationScan.Scan(Dll(assembly), type, "RegisterTypes");
+                    var scan = RegistrationScan.Scan(Split(module).Type, "RegisterTypes");
                     if (module.ModuleName == "SisConfigModule")
                     {
                         container.RegisterInstance<IQuatetroConfig>(config);

@@ -149,11 +149,11 @@ namespace BriraTix.Shell
             // EvviVan
             containerRegistry.RegisterSingleton<ISignalRBackgroundService, SignalRBackgroundService>();
 
-            // Main (020) has no module: its home view is the first view of the main content region
-            // and the guided screens' "MainView" step; its view model and commands go with it.
+            // Main (020) has no module: its home view is the guided screens' "MainView" step, shown
+            // in the main content region once the modules are loaded (OnInitialized); its view model
+            // and commands go with it.
             containerRegistry.Register<IMainViewModel, MainViewModel>();
             containerRegistry.Register<object, MainView>("MainView");
-            Container.Resolve<IRegionViewRegistry>().RegisterViewWithRegion("MainContentRegionName", typeof(MainView));
             containerRegistry.Register<IMediaElementMediaOpenedCommand, MediaElementMediaOpenedCommand>();
             containerRegistry.Register<IMediaElementPlayMediaCommand, MediaElementPlayMediaCommand>();
             containerRegistry.Register<IMediaElementPauseMediaCommand, MediaElementPauseMediaCommand>();
@@ -235,6 +235,11 @@ namespace BriraTix.Shell
                     }
                 }
             , ThreadOption.UIThread);
+
+            // The home view is built here, once every module has registered and initialized and
+            // after the subscriptions above, since its view model starts the update check. In kiosk
+            // mode there is no such region and nothing is built.
+            Container.Resolve<IRegionManager>().RequestNavigate("MainContentRegionName", new Uri("MainView", UriKind.Relative));
 
             // Instanciate the Quatetro.specific Class to get values from
             var registryInstance = Container.Resolve<IQuatetroRegistry>();
