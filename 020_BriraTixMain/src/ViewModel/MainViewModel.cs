@@ -317,7 +317,7 @@ namespace BriraTix.Main.ViewModel
         /// </summary>
         public string MainLatestClassRecordsClickHereText => _mainLatestClassRecordsClickHereText ?? (_mainLatestClassRecordsClickHereText = " " + _msgFile.getMessage("MainLatestClassRecordsClickHereText",CommandNames.UpdateFacilitator));
 
-        public string DownloadRecordsText => _downloadRecordsText??(_downloadRecordsText = " " + _msgFile.getMessage("DownloadRecords", CommandNames.Sessions));
+        public string DownloadRecordsText => _downloadRecordsText??(_downloadRecordsText = " " + _msgFile.getMessage("DownloadRecords", CommandNames.DownloadZipRecordsCommand));
         
         public string MainQuatetroFeaturesVideoClickHereText => _mainQuatetroFeaturesVideoClickHereText ?? (_mainQuatetroFeaturesVideoClickHereText = _msgFile.getMessage("MainQUATETROFeaturesVideoClickHereText", CommandNames.Help));
         #endregion
