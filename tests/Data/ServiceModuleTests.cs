@@ -4,6 +4,7 @@ using System.Linq;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using System.Xml;
 using System.Xml.Linq;
 using Alchemy.Player.Infrastructure.Dapper;
@@ -14,6 +15,7 @@ using BriraTix.MessageFile.Module;
 using BriraTix.SisConfig.Model;
 using BriraTix.Tests.Libs;
 using BriraTix.XmlLinq.Module;
+using Prism.Events;
 using Prism.Ioc;
 using Prism.Unity;
 using Xunit;
@@ -130,13 +132,34 @@ namespace BriraTix.Tests.Data
             var messages = _container.Resolve<IMessages>();
 
             Assert.Same(messages, _container.Resolve<IMessages>());
-            Assert.Equal("Cancel", messages.getMessage("Cancel"));
-            Assert.Equal("Are you sure?", messages.getMessage("AreYouSure", "es-MX"));
+            Assert.Equal("Annuler", messages.getMessage("Cancel"));
+            Assert.Equal("Are you sure?", messages.getMessage("AreYouSure", "en-GB"));
             Assert.Equal("NoSuchText", messages.getMessage("NoSuchText"));
-            Assert.Equal("<a href='{Binding Path=DownloadZipRecordsCommand}' >Download records</a>",
+            Assert.Equal("<a href='{Binding Path=DownloadZipRecordsCommand}' >Télécharger les enregistrements</a>",
                 messages.getMessage("DownloadRecords", CommandNames.DownloadZipRecordsCommand));
             Assert.Contains("{Binding Path=MainPlayVideoCommand}#{Binding Path=DataContext.AlchemyVideoURL",
                 messages.getMessage("MainQUATETROFeaturesVideoClickHereText", CommandNames.MainPlayVideoCommand));
+        }
+
+        [Fact]
+        public void A_language_switched_to_gives_the_views_their_texts_in_that_language()
+        {
+            _container.RegisterInstance(typeof(IQuatetroConfig), Config());
+            new MessageFileModule().RegisterTypes(_container);
+            var localization = new LocalizationService(new EventAggregator(), _container.Resolve<IMessages>());
+            var ui = Thread.CurrentThread.CurrentUICulture;
+            var culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                localization.ChangeLanguage("de-DE");
+
+                Assert.Equal("Herunterladen", localization.GetLocalizedString("Download"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentUICulture = ui;
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
