@@ -25,7 +25,9 @@ namespace BriraTix.Kiosk.Module
             containerRegistry.RegisterSingleton<IUserLogoutTimerViewModel, UserLogoutTimerViewModel>();
             containerRegistry.Register<object, MyCoursesView>("MyCoursesView");
             containerRegistry.RegisterSingleton<IUserLogoutTimer, UserLogoutTimer>();            
-            containerRegistry.Register<IDownloadContentPlayerCommand, DownloadContentPlayerCommand>();
+            // One download for the player: the sign-in starts it, the administrator exit asks whether
+            // it runs and cancels it.
+            containerRegistry.RegisterSingleton<IDownloadContentPlayerCommand, DownloadContentPlayerCommand>();
             // Named bool instances default to false. The logged-off state itself is the IAppState
             // flag that the timeout sets and the timer's Closing handler reads.
             containerRegistry.RegisterInstance<bool>(false, "ReturnToSelfServiceSettingsAfterSelectFacilitator");
