@@ -758,6 +758,12 @@ public class MyCoursesViewModel : ObservableObject, IMyCoursesViewModel, IRegion
             SetPlaylistItems();
             SetLearningPlanItems();
             SetAllCoursesItems();
+            // The assignments are enrolled afresh, so the ones enrolled before and their time go
+            // first, as in SetMyAssignments.
+            _containerProvider.Resolve<ObservableCollection<IAssignmentItem>>("AssignmentsEnrolledList").Clear();
+            _containerProvider.Resolve<ObservableCollection<IMenuCourseItem>>("CoursesEnrolledList").Clear();
+            _containerProvider.Resolve<ObservableCollection<KeyValuePair<string, string>>>("GlobalCourseLocales").Clear();
+            _timeFormatHelper.ResetEstimatedTime();
             SetAssignments();
             SetUserNameText();
             SetFacilitatorText();
