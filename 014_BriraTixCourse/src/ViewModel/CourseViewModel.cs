@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.Globalization;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -223,7 +222,7 @@ namespace BriraTix.Course.ViewModel
             }
 
             var durations = durationTime.Values
-                .Select(d => TimeSpan.TryParse(d, CultureInfo.InvariantCulture, out var time) ? time : TimeSpan.Zero)
+                .Select(d => TimeFormatHelper.TryParseDuration(d, out var time) ? time : TimeSpan.Zero)
                 .ToList();
             var sign = operation == "-" ? -1 : 1;
             TotalTimeMin += sign * durations.Min();

@@ -1596,7 +1596,7 @@ public class MyCoursesViewModel : ObservableObject, IMyCoursesViewModel, IRegion
                                 }).ToList()
                             };
                             // The parent shows the longest child CourseTime, compared as times.
-                            parent.CourseTime = parent.ChildrenCourses.MaxBy(c => TimeSpan.TryParse(c.CourseTime, CultureInfo.InvariantCulture, out var time) ? time : TimeSpan.Zero)?.CourseTime;
+                            parent.CourseTime = parent.ChildrenCourses.MaxBy(c => TimeFormatHelper.TryParseDuration(c.CourseTime, out var time) ? time : TimeSpan.Zero)?.CourseTime;
                             parent.LearningPlanDueDate = x.TreeItem.LearningPlanEndDate;
                             // SingleOrDefault throws if two enabled parents in the same learning
                             // plan share this ParentName. If none matches, the priority is the

@@ -7,7 +7,7 @@ namespace BriraTix.Core.Infrastructure
 {
     /// <summary>
     /// Adds up the durations of the courses a kiosk user has chosen. A course duration is given per
-    /// locale as "h:mm" or "h:mm:ss"; the first one is counted.
+    /// locale in its stored form (see TryParseDuration); the first one is counted.
     /// </summary>
     public class TimeFormatHelper
     {
@@ -59,21 +59,32 @@ namespace BriraTix.Core.Infrastructure
                 return TimeSpan.Zero;
             }
 
-            var parts = duration.Split(':');
-            if (parts.Length >= 2 && parts.Length <= 3 &&
-                int.TryParse(parts[0], out var hours) && int.TryParse(parts[1], out var minutes))
+            if (TryParseDuration(duration, out var time))
             {
-                var seconds = 0;
-                if (parts.Length == 3 && !int.TryParse(parts[2], out seconds))
-                {
-                    seconds = 0;
-                }
-
-                return new TimeSpan(hours, minutes, seconds);
+                return time;
             }
 
             _customLogger?.Log("Course duration not understood: " + duration, Category.Warn, Priority.Low, GetType());
             return TimeSpan.Zero;
+        }
+
+        /// <summary>
+        /// Reads a course duration as the player keeps it: the course list download stores the
+        /// course's estimated minutes and the library menu puts ":00" seconds after them, so
+        /// "30:00" is 30 minutes and "7.5:00" seven and a half.
+        /// </summary>
+        public static bool TryParseDuration(string duration, out TimeSpan time)
+        {
+            time = TimeSpan.Zero;
+            var parts = duration?.Split(':');
+            if (parts == null || parts.Length != 2 ||
+                !double.TryParse(parts[0], out var minutes) || !int.TryParse(parts[1], out var seconds))
+            {
+                return false;
+            }
+
+            time = TimeSpan.FromMinutes(minutes) + TimeSpan.FromSeconds(seconds);
+            return true;
         }
     }
 }
