@@ -186,7 +186,9 @@ namespace BriraTix.Webservice.Module
 
             // Receives the same "CoursesToDownload" collection registered above and the shared
             // IAutomaticCourseUpdates queue, so courses it finds are visible to the download views
-            // and the queue.
+            // and the queue. The modules register on the UI thread: its context is where the
+            // download refills the shared course list.
+            var uiContext = System.Threading.SynchronizationContext.Current;
             containerRegistry.Register<IDownloadCourses>(() => new DownloadCourses(
                 ContainerLocator.Container.Resolve<ILibraryMenu>(),
                 ContainerLocator.Container.Resolve<IMessages>(),
@@ -224,7 +226,8 @@ namespace BriraTix.Webservice.Module
                 ContainerLocator.Container.Resolve<IAutomaticCourseUpdates>(),
                 ContainerLocator.Container.Resolve<ObservableCollection<IDbCourse>>("CoursesToDownload"),
                 ContainerLocator.Container.Resolve<ObservableCollection<IMenuCourseItem>>("CoursesEnrolledList"),
-                ContainerLocator.Container.Resolve<ObservableCollection<IDbUser>>("UsersEnrolledList")));
+                ContainerLocator.Container.Resolve<ObservableCollection<IDbUser>>("UsersEnrolledList"),
+                uiContext));
             // Uploads go through the shared "WS" connection and the token manager, so credentials
             // and timeouts come from the settings read above.
             containerRegistry.Register<IUploadUsers>(() => new UploadUsers(ContainerLocator.Container.Resolve<ICustomLogger>(),

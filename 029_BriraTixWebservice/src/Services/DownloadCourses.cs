@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Alchemy.Player.Domain.Interfaces.Repositories;
 using Alchemy.RestApi.Interfaces;
 using BriraTix.Core.Interface;
@@ -59,6 +60,7 @@ namespace BriraTix.Webservice.Services
         private readonly ObservableCollection<IDbCourse> _coursesToDownload;
         private readonly ObservableCollection<IMenuCourseItem> _coursesEnrolledList;
         private readonly ObservableCollection<IDbUser> _usersEnrolledList;
+        private readonly SynchronizationContext _uiContext;
         private static bool _isDownloadingCourseList;
         private static bool _isWritingCourseListToDb;
 
@@ -74,7 +76,7 @@ namespace BriraTix.Webservice.Services
             ITestRepository testRepository, IQuestionRepository questionRepository, IAnswerRepository answerRepository,
             ITokenManager tokenManager, IAutomaticCourseUpdates automaticCourseUpdates,
             ObservableCollection<IDbCourse> coursesToDownload, ObservableCollection<IMenuCourseItem> coursesEnrolledList,
-            ObservableCollection<IDbUser> usersEnrolledList)
+            ObservableCollection<IDbUser> usersEnrolledList, SynchronizationContext uiContext)
         {
             _libraryMenu = libraryMenu;
             _messages = messages;
@@ -113,6 +115,7 @@ namespace BriraTix.Webservice.Services
             _coursesToDownload = coursesToDownload;
             _coursesEnrolledList = coursesEnrolledList;
             _usersEnrolledList = usersEnrolledList;
+            _uiContext = uiContext;
         }
 
         public bool GetCourses()
@@ -390,7 +393,9 @@ namespace BriraTix.Webservice.Services
         }
 
         /// <summary>
-        /// Registers the downloaded courses of each kind again and rebuilds the course menus.
+        /// Registers the downloaded courses of each kind again, reloads the shared course list
+        /// (which the library's learning-plan trees and the kiosk read, on the UI thread) and
+        /// rebuilds the course menus from it.
         /// </summary>
         private void ReloadCourses()
         {
@@ -399,9 +404,16 @@ namespace BriraTix.Webservice.Services
             _creatorCourseRegistrar.UpdateCourseRegistrations(courseIds);
             _alchemyCourseRegistrar.UpdateCourseRegistrations(courseIds);
 
-            var courses = new List<IMenuCourseItem>();
-            _libraryMenu.LoadCourses(courses);
-            _menuTreeBuilding.ReloadCourseMenuTrees(courses);
+            if (_uiContext == null)
+            {
+                _libraryMenu.LoadCourses(_menuCourseList);
+            }
+            else
+            {
+                _uiContext.Send(_ => _libraryMenu.LoadCourses(_menuCourseList), null);
+            }
+
+            _menuTreeBuilding.ReloadCourseMenuTrees(_menuCourseList);
         }
     }
 }
