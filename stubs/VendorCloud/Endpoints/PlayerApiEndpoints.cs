@@ -5,7 +5,8 @@
 // - GET /api/<list>/ serves <list>.json (parent_courses, courses, categories, tests, evaluations,
 //   learning_plans, worksites (?name=), users (?user_id=eq:)) in one page; GET /api/worksites/{id}/,
 //   /api/user/ (the signed-in account's entry of users.json by username), /api/employer_info/ and
-//   /api/capabilities/ serve the matching entry or file.
+//   /api/capabilities/ serve the matching entry or file; GET /api/users/{id}/active_courses/ serves
+//   the list under that user id in active_courses.json ({"<id>": [{course, subscription}]}).
 // - POST /api/users/unvalidated/ and /api/event_logs/ append what they are given, with an id, to
 //   unvalidated_users.json and event_logs.json, and answer with it (the user with its worksite as an
 //   object: the entry of worksites.json of that name, else just the name).
@@ -71,6 +72,10 @@ public static class PlayerApiEndpoints
             : Results.Json(new JsonArray(Read(FileOf("users"))
                 .Where(u => user_id == null || "eq:" + (string)u?["user_id"] == user_id)
                 .Select(u => u.DeepClone()).ToArray())));
+
+        app.MapGet("/api/users/{id:int}/active_courses/", (HttpRequest request, int id) =>
+            !Signed(request, tokens) ? Unauthorized()
+            : Results.Json(ReadObject(FileOf("active_courses"))[id.ToString()]?.DeepClone() ?? new JsonArray()));
 
         app.MapGet("/api/user/", (HttpRequest request) =>
             tokens.TryGetValue(request.Headers["X-Auth-Token"].ToString(), out string username)
