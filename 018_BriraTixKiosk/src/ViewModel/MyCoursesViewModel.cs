@@ -758,6 +758,12 @@ public class MyCoursesViewModel : ObservableObject, IMyCoursesViewModel, IRegion
             SetPlaylistItems();
             SetLearningPlanItems();
             SetAllCoursesItems();
+            // The assignments are enrolled afresh, so the ones enrolled before and their time go
+            // first, as in SetMyAssignments.
+            _containerProvider.Resolve<ObservableCollection<IAssignmentItem>>("AssignmentsEnrolledList").Clear();
+            _containerProvider.Resolve<ObservableCollection<IMenuCourseItem>>("CoursesEnrolledList").Clear();
+            _containerProvider.Resolve<ObservableCollection<KeyValuePair<string, string>>>("GlobalCourseLocales").Clear();
+            _timeFormatHelper.ResetEstimatedTime();
             SetAssignments();
             SetUserNameText();
             SetFacilitatorText();
@@ -1590,7 +1596,7 @@ public class MyCoursesViewModel : ObservableObject, IMyCoursesViewModel, IRegion
                                 }).ToList()
                             };
                             // The parent shows the longest child CourseTime, compared as times.
-                            parent.CourseTime = parent.ChildrenCourses.MaxBy(c => TimeSpan.TryParse(c.CourseTime, CultureInfo.InvariantCulture, out var time) ? time : TimeSpan.Zero)?.CourseTime;
+                            parent.CourseTime = parent.ChildrenCourses.MaxBy(c => TimeFormatHelper.TryParseDuration(c.CourseTime, out var time) ? time : TimeSpan.Zero)?.CourseTime;
                             parent.LearningPlanDueDate = x.TreeItem.LearningPlanEndDate;
                             // SingleOrDefault throws if two enabled parents in the same learning
                             // plan share this ParentName. If none matches, the priority is the
