@@ -127,6 +127,29 @@ namespace BriraTix.Tests.Remotes
             Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 0 }, buttons);
         }
 
+        /// <summary>
+        /// A question as the player runs it: PlayingQuestion set with the answer period, so the remotes'
+        /// keep-alive keeps them answering; once graded the period ends and the remotes stop answering.
+        /// </summary>
+        [Fact]
+        public void A_keep_alive_during_a_question_keeps_the_remotes_answering_until_the_question_is_graded()
+        {
+            Connect(0x1A, "1a");
+            _serial.BS_KeepAliveTime = 3600000;
+            _serial.StartRemotesKeepAliveTimer();
+
+            _serial.PlayingQuestion = true;
+            _serial.StartQuestionAnswerPeriod();
+            _serial.ReActivateKeepAliveTimer(null);
+            Assert.True(_station.Press("12AB007F", 0xC5));
+            RemotesContainer.Until(() => _serial.GetBufferQueue.Count == 1);
+
+            _serial.EndQuestionAnswerPeriod();
+            _serial.PlayingQuestion = false;
+            _serial.RemoteKeepAliveTimer_Dispose();
+            Assert.False(_station.Answering);
+        }
+
         [Fact]
         public void A_remote_waiting_to_be_switched_off_is_queued_once()
         {

@@ -167,6 +167,7 @@ namespace BriraTix.Player.Commands
             if (_containerProvider.Resolve<ISerialClass>().PlayingQuestion && appState.PlayMode.ToUpper() == "CLICKER")
             {
                 _containerProvider.Resolve<ISerialClass>().EndQuestionAnswerPeriod();
+                _containerProvider.Resolve<ISerialClass>().PlayingQuestion = false;
             }
 
             _containerProvider.Resolve<IRealTimeFeedbackViewModel>("SingletonRealTimeFeedbackViewModel").ResetRealTimeFeedback();

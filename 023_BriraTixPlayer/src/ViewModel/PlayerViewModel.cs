@@ -478,6 +478,7 @@ namespace BriraTix.Player.ViewModel
                 RemoteUnansweredTimer = null;
                 if (_serialClass.PlayingQuestion && _serialClass.IsCOMPortOpen)
                     _serialClass.EndQuestionAnswerPeriod();
+                _serialClass.PlayingQuestion = false;
                 StopCourse();
                 _webViewControlService.LoadBlankPage(CourseStateModel.CourseState.stopped);
                 IsPauseButtonEnabled = false;
@@ -697,6 +698,8 @@ namespace BriraTix.Player.ViewModel
             CanStartQuestionAnswer = true;
             if (Resolve<IAppState>().PlayMode?.ToUpper() == "CLICKER" && _serialClass.IsCOMPortOpen)
             {
+                // The remotes' keep-alive keeps them answering while this is set.
+                _serialClass.PlayingQuestion = true;
                 if (_responseType == InteractionResponseType.Game) _serialClass.StartGameQuestionAnswerPeriod();
                 else _serialClass.StartQuestionAnswerPeriod();
             }
@@ -725,6 +728,7 @@ namespace BriraTix.Player.ViewModel
             RemoteUnansweredTimer = null;
             if (_serialClass.PlayingQuestion && _serialClass.IsCOMPortOpen)
                 _serialClass.EndQuestionAnswerPeriod();
+            _serialClass.PlayingQuestion = false;
 
             if (CurrentCourse?.CourseResponse == true && _responseType != InteractionResponseType.Game)
             {
