@@ -186,7 +186,13 @@ namespace BriraTix.Player.Commands {
                     }
                     _customLogger.Log("QUATETRO tracker -- Open change remote view.", Category.Debug, Priority.Low);
                     Mouse.OverrideCursor = null;
+                    // The player's answering timer reads the same queue, so it waits while the popup is open.
+                    _playerViewModel.DisposePlayerAnsweringTimer();
                     win.ShowDialog();
+                    // Binding ends with the popup: a press while it binds is taken as a new remote, which
+                    // stops the link reading answers.
+                    if (_quatetroSerial.IsCOMPortOpen) Binding_Off();
+                    _playerViewModel.StartPlayerAnsweringTimer();
                 }
                 else _customLogger.LogMessageBox(BaseStationDisconnectedMessage, Category.Exception, Priority.Low);
             } 

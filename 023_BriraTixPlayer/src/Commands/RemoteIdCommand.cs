@@ -128,7 +128,10 @@ namespace BriraTix.Player.Commands
                     _containerProvider.Resolve<IPlayerPopupTimer>().setTimer(IdentifyRemoteTimer, 200);
                 }
                 _customLogger.Log("QUATETRO tracker -- Open id remote view dialog.", Category.Debug, Priority.Low);
+                // The player's answering timer reads the same queue, so it waits while the popup is open.
+                _playerViewModel.DisposePlayerAnsweringTimer();
                 win.ShowDialog();
+                _playerViewModel.StartPlayerAnsweringTimer();
             }
             catch (Exception exc) 
             {

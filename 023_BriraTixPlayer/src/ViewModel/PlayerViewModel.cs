@@ -771,16 +771,18 @@ namespace BriraTix.Player.ViewModel
             Resolve<IPlayerTimer>().disposeTimer();
         }
 
-        /// <summary>Hands each press waiting on the serial queue to the page as the learner's answer.</summary>
+        /// <summary>
+        /// In an answer period, hands each press waiting on the serial queue to the page as the learner's
+        /// answer; outside one the presses stay there for the identify and change popups.
+        /// </summary>
         private void AnsweringTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
             try
             {
-                while (_serialClass.GetBufferQueue.Count > 0 && !_serialClass.ProcessInProgress)
+                while (CanStartQuestionAnswer && _serialClass.GetBufferQueue.Count > 0 && !_serialClass.ProcessInProgress)
                 {
                     var remote = _serialClass.iremoveItemFromQueue();
                     if (remote == null) break;
-                    if (!CanStartQuestionAnswer) continue;
                     _courseRemotes.GetRemoteFriendlys(Resolve<IRemotesModel>(), remote, out var friendlyRemote, out var friendlyAnswer);
                     friendlyAnswer = _courseRemotes.PossibleResetFriendlyAnswer(_responseType, Config("//training_module//clicker_type"), friendlyAnswer);
                     var user = _courseRemotes.GetRemoteUser(friendlyRemote.ToString(), remote, UserEnrolledList);
