@@ -332,9 +332,9 @@ namespace BriraTix.Player.ViewModel
                 var courses = string.IsNullOrEmpty(courseCode)
                     ? EnrolledCourses
                     : new ObservableCollection<IMenuCourseItem>(EnrolledCourses.Where(c => c.CourseId == courseCode));
-                var configs = new ObservableCollection<Icourse_config>(_courseConfigsXml.LoadConfigs() ?? Enumerable.Empty<Icourse_config>());
-                CoursePlaylistList = _coursePlayback.BuildCoursePlaylist(courses, _courseRepository,
-                    _quatetroConfig.DBConnectionString_OS, configs, configs, _customLogger);
+                CoursePlaylistList = _coursePlayback.BuildCoursePlaylist(courses, _courseRepository, _quatetroConfig.DBConnectionString_OS,
+                    Resolve<ObservableCollection<Icourse_config>>("BuiltInCourseList"),
+                    Resolve<ObservableCollection<Icourse_config>>("CreatorCourseList"), _customLogger);
                 CoursePlaylistIndex = 0;
                 NoOfCoursesCompleted = 0;
                 if (CurrentCourse != null)
