@@ -12,6 +12,7 @@ namespace BaseStation
     public sealed class BaseStationDevice : IDisposable
     {
         private static readonly byte[] BroadcastMac = { 0xF0, 0x00, 0x00, 0x01 };
+        private static readonly byte[] MacQuery = Convert.FromHexString("000FF000000100FFFFFFFF000000000A");
 
         private readonly PseudoTerminal _terminal = new PseudoTerminal();
         private readonly List<string> _received = new List<string>();
@@ -32,6 +33,11 @@ namespace BaseStation
             }
             _reader = new Thread(ReadLoop) { IsBackground = true, Name = "BaseStation" };
             _reader.Start();
+            // A device answers at once. This one's first answer waits for its thread to start and its
+            // code to be compiled, which on a busy machine can outlast the 150 ms the link gives its
+            // first commands; so it answers one MAC query on the program's side before it is opened.
+            _terminal.Exchange(MacQuery, new byte[16], 2000);
+            lock (_received) _received.Clear();
         }
 
         public string SlavePath => _terminal.SlavePath;

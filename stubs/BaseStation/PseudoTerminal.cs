@@ -79,6 +79,22 @@ namespace BaseStation
             }
         }
 
+        /// <summary>Writes on the program's side and reads there what comes back within the timeout, as the program would.</summary>
+        public void Exchange(byte[] data, byte[] reply, int timeoutMs)
+        {
+            write(_slave, data, (IntPtr)data.Length);
+            var part = new byte[reply.Length];
+            var fd = new PollFd { fd = _slave, events = POLLIN };
+            int got = 0;
+            while (got < reply.Length && poll(ref fd, 1, timeoutMs) > 0 && (fd.revents & POLLIN) != 0)
+            {
+                int count = (int)read(_slave, part, (IntPtr)(reply.Length - got));
+                if (count <= 0) break;
+                Array.Copy(part, 0, reply, got, count);
+                got += count;
+            }
+        }
+
         public void Dispose()
         {
             close(_slave);
