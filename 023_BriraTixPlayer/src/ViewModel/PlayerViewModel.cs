@@ -332,9 +332,9 @@ namespace BriraTix.Player.ViewModel
                 var courses = string.IsNullOrEmpty(courseCode)
                     ? EnrolledCourses
                     : new ObservableCollection<IMenuCourseItem>(EnrolledCourses.Where(c => c.CourseId == courseCode));
-                var configs = new ObservableCollection<Icourse_config>(_courseConfigsXml.LoadConfigs() ?? Enumerable.Empty<Icourse_config>());
-                CoursePlaylistList = _coursePlayback.BuildCoursePlaylist(courses, _courseRepository,
-                    _quatetroConfig.DBConnectionString_OS, configs, configs, _customLogger);
+                CoursePlaylistList = _coursePlayback.BuildCoursePlaylist(courses, _courseRepository, _quatetroConfig.DBConnectionString_OS,
+                    Resolve<ObservableCollection<Icourse_config>>("BuiltInCourseList"),
+                    Resolve<ObservableCollection<Icourse_config>>("CreatorCourseList"), _customLogger);
                 CoursePlaylistIndex = 0;
                 NoOfCoursesCompleted = 0;
                 if (CurrentCourse != null)
@@ -478,6 +478,7 @@ namespace BriraTix.Player.ViewModel
                 RemoteUnansweredTimer = null;
                 if (_serialClass.PlayingQuestion && _serialClass.IsCOMPortOpen)
                     _serialClass.EndQuestionAnswerPeriod();
+                _serialClass.PlayingQuestion = false;
                 StopCourse();
                 _webViewControlService.LoadBlankPage(CourseStateModel.CourseState.stopped);
                 IsPauseButtonEnabled = false;
@@ -697,6 +698,8 @@ namespace BriraTix.Player.ViewModel
             CanStartQuestionAnswer = true;
             if (Resolve<IAppState>().PlayMode?.ToUpper() == "CLICKER" && _serialClass.IsCOMPortOpen)
             {
+                // The remotes' keep-alive keeps them answering while this is set.
+                _serialClass.PlayingQuestion = true;
                 if (_responseType == InteractionResponseType.Game) _serialClass.StartGameQuestionAnswerPeriod();
                 else _serialClass.StartQuestionAnswerPeriod();
             }
@@ -725,6 +728,7 @@ namespace BriraTix.Player.ViewModel
             RemoteUnansweredTimer = null;
             if (_serialClass.PlayingQuestion && _serialClass.IsCOMPortOpen)
                 _serialClass.EndQuestionAnswerPeriod();
+            _serialClass.PlayingQuestion = false;
 
             if (CurrentCourse?.CourseResponse == true && _responseType != InteractionResponseType.Game)
             {
@@ -767,16 +771,18 @@ namespace BriraTix.Player.ViewModel
             Resolve<IPlayerTimer>().disposeTimer();
         }
 
-        /// <summary>Hands each press waiting on the serial queue to the page as the learner's answer.</summary>
+        /// <summary>
+        /// In an answer period, hands each press waiting on the serial queue to the page as the learner's
+        /// answer; outside one the presses stay there for the identify and change popups.
+        /// </summary>
         private void AnsweringTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
             try
             {
-                while (_serialClass.GetBufferQueue.Count > 0 && !_serialClass.ProcessInProgress)
+                while (CanStartQuestionAnswer && _serialClass.GetBufferQueue.Count > 0 && !_serialClass.ProcessInProgress)
                 {
                     var remote = _serialClass.iremoveItemFromQueue();
                     if (remote == null) break;
-                    if (!CanStartQuestionAnswer) continue;
                     _courseRemotes.GetRemoteFriendlys(Resolve<IRemotesModel>(), remote, out var friendlyRemote, out var friendlyAnswer);
                     friendlyAnswer = _courseRemotes.PossibleResetFriendlyAnswer(_responseType, Config("//training_module//clicker_type"), friendlyAnswer);
                     var user = _courseRemotes.GetRemoteUser(friendlyRemote.ToString(), remote, UserEnrolledList);
