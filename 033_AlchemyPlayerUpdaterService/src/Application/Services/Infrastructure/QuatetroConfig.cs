@@ -102,15 +102,19 @@ namespace Alchemy.Player.UpdaterService.Application.Services.Infrastructure
         {
             try
             {
-                LoadXml();
-
-                var node = Doc.SelectSingleNode(strToFind);
-                if (node?.FirstChild != null)
+                // The workers and the api read at the same time: one document, loaded and read by one at a time.
+                lock (Doc)
                 {
-                    return node.FirstChild.Value!;
-                }
+                    LoadXml();
 
-                return string.Empty;
+                    var node = Doc.SelectSingleNode(strToFind);
+                    if (node?.FirstChild != null)
+                    {
+                        return node.FirstChild.Value!;
+                    }
+
+                    return string.Empty;
+                }
             }
             catch (Exception ex)
             {
