@@ -758,12 +758,8 @@ public class MyCoursesViewModel : ObservableObject, IMyCoursesViewModel, IRegion
             SetPlaylistItems();
             SetLearningPlanItems();
             SetAllCoursesItems();
-            // The assignments are enrolled afresh, so the ones enrolled before and their time go
-            // first, as in SetMyAssignments.
-            _containerProvider.Resolve<ObservableCollection<IAssignmentItem>>("AssignmentsEnrolledList").Clear();
-            _containerProvider.Resolve<ObservableCollection<IMenuCourseItem>>("CoursesEnrolledList").Clear();
-            _containerProvider.Resolve<ObservableCollection<KeyValuePair<string, string>>>("GlobalCourseLocales").Clear();
-            _timeFormatHelper.ResetEstimatedTime();
+            // The assignments are enrolled afresh, so the ones enrolled before and their time go first.
+            ClearEnrolledAssignments();
             SetAssignments();
             SetUserNameText();
             SetFacilitatorText();
@@ -1007,6 +1003,15 @@ public class MyCoursesViewModel : ObservableObject, IMyCoursesViewModel, IRegion
         }
     }
 
+    /// <summary>Empties the enrolled assignments, their courses and locales, and the estimated time.</summary>
+    private void ClearEnrolledAssignments()
+    {
+        _containerProvider.Resolve<ObservableCollection<IAssignmentItem>>("AssignmentsEnrolledList").Clear();
+        _containerProvider.Resolve<ObservableCollection<IMenuCourseItem>>("CoursesEnrolledList").Clear();
+        _containerProvider.Resolve<ObservableCollection<KeyValuePair<string, string>>>("GlobalCourseLocales").Clear();
+        _timeFormatHelper.ResetEstimatedTime();
+    }
+
     /// <summary>
     /// Assignment mode clears every enrolled list, estimated time and playlist or plan toggle, then
     /// enrolls the assignment parents again only while the toggle is checked.
@@ -1017,10 +1022,7 @@ public class MyCoursesViewModel : ObservableObject, IMyCoursesViewModel, IRegion
         {
             _assignmentsSelected = true;
 
-            _containerProvider.Resolve<ObservableCollection<IAssignmentItem>>("AssignmentsEnrolledList").Clear();
-            _containerProvider.Resolve<ObservableCollection<IMenuCourseItem>>("CoursesEnrolledList").Clear();
-            _containerProvider.Resolve<ObservableCollection<KeyValuePair<string, string>>>("GlobalCourseLocales").Clear();
-            _timeFormatHelper.ResetEstimatedTime();
+            ClearEnrolledAssignments();
 
             MyPlaylistNameTextBlockText = null;
 

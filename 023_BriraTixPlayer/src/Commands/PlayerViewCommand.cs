@@ -157,12 +157,9 @@ namespace BriraTix.Player.Commands
                             RegionManager.SetRegionManager(win, _containerProvider.Resolve<IRegionManager>());
                         else
                         {
-                            _containerProvider.Resolve<IRegionManager>().Regions.Remove("PlayerHtmlRegion");
-                            _containerProvider.Resolve<IRegionManager>().Regions.Remove("PlayerPauseRegion");
-                            _containerProvider.Resolve<IRegionManager>().Regions.Remove("UserMid-PlayerRegion");
-                            _containerProvider.Resolve<IRegionManager>().Regions.Remove("EnrolledUser-PlayerCommandRegion");
-                            _containerProvider.Resolve<IRegionManager>().Regions.Remove("EnrolledUser-PlayerRegion");
-                            _containerProvider.Resolve<IRegionManager>().Regions.Remove("EnrolledUser-PlayerCourseRegion");
+                            foreach (var region in new[] { "PlayerHtmlRegion", "PlayerPauseRegion", "UserMid-PlayerRegion",
+                                         "EnrolledUser-PlayerCommandRegion", "EnrolledUser-PlayerRegion", "EnrolledUser-PlayerCourseRegion" })
+                                _containerProvider.Resolve<IRegionManager>().Regions.Remove(region);
                             RegionManager.SetRegionManager(win,
                                 _containerProvider.Resolve<IRegionManager>());
                         }
