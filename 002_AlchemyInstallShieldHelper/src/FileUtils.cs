@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Security.AccessControl;
 using System.Security.Principal;
 
@@ -40,7 +41,7 @@ namespace Alchemy.InstallShield.Helper
 
             try
             {
-                var subDirectories = Directory.GetDirectories(directoryPath, "*", SearchOption.AllDirectories);
+                var subDirectories = new[] { directoryPath }.Concat(Directory.GetDirectories(directoryPath, "*", SearchOption.AllDirectories));
                 foreach (var subDirectory in subDirectories)
                 {
                     var subDirectoryInformation = new DirectoryInfo(subDirectory);
