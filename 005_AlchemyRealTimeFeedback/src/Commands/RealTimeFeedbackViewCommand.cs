@@ -83,6 +83,7 @@ namespace Alchemy.RealTimeFeedback.Commands
                 };
 
                 viewModel.CloseRealTimeFeedbackViewEvent += handler;
+                win.Closed += (s, a) => viewModel.CloseRealTimeFeedbackViewEvent -= handler;
 
                 try
                 {
