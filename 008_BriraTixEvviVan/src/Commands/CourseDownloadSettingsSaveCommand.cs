@@ -57,7 +57,7 @@ namespace BriraTix.EvviVan.Commands
           // popup stays open and the timer is not reset.
           if (Validate(courseDownloadSettingsViewModel, out DateTime startTime, out DateTime endTime, out string errorType))
           {
-            courseDownloadSettingsViewModel.Message = _msgConfig.getMessage(errorType);
+            courseDownloadSettingsViewModel.Message = errorType;
             return;
           }
 
