@@ -502,7 +502,7 @@ namespace BriraTix.EvviVan.ViewModel
                 // A range is shown as the time span itself, so it skips the message lookup.
                 case RANGE: return SelectedTimeRange; // value is what it is
             }
-            return _msgFile.getMessage(msg);
+            return msg;
         }
 
         /// <summary>
