@@ -90,7 +90,7 @@ public class SelfServiceSettingsViewModel : ObservableObject, ISelfServiceSettin
         _regionManager = rm;
         _dbLearningPlans = dbLearningPlans;
         // The error text is split before Init so it is ready for the first binding. The learning
-        // plans are loaded once here, and Close does not clear them.
+        // plans are loaded here, and Close loads them again.
         CreateErrorMessage();
         
         Init();
@@ -993,7 +993,7 @@ public class SelfServiceSettingsViewModel : ObservableObject, ISelfServiceSettin
                 return;
             }
             // The new mode is written before asking. A cancel reply in
-            // HandleSelfServiceModeChangesMessageReply then writes "no".
+            // HandleSelfServiceModeChangesMessageReply then writes the previous mode back.
             _sisConfig.UpdateConfigValue("//training_module//selfservice_mode", Convert.ToBoolean(_selfServiceMode) ? "yes" : "no");
 
             // If a course download is in progress the user is told that it will be stopped by the restart
@@ -1023,6 +1023,8 @@ public class SelfServiceSettingsViewModel : ObservableObject, ISelfServiceSettin
 
     private void HandleSelfServiceModeChangesMessageReply(CustomMessageBoxResult? obj)
     {
+        // The reply is only asked for when the mode changed, so the previous mode is the opposite.
+        var previousSelfServiceMode = Convert.ToBoolean(_selfServiceMode) ? "no" : "yes";
         // The view is closed before the reply is acted on, whatever the answer.
         Close();
         try
@@ -1052,9 +1054,9 @@ public class SelfServiceSettingsViewModel : ObservableObject, ISelfServiceSettin
             }
             else
             {
-                // Any reply other than Restart, including closing the box, stores the mode as
-                // "no", even if the mode was being switched off.
-                _sisConfig.UpdateConfigValue("//training_module//selfservice_mode", "no");
+                // Any reply other than Restart, including closing the box, stores the previous
+                // mode again.
+                _sisConfig.UpdateConfigValue("//training_module//selfservice_mode", previousSelfServiceMode);
             }
         }
         catch (Exception ex)
@@ -1097,6 +1099,7 @@ public class SelfServiceSettingsViewModel : ObservableObject, ISelfServiceSettin
         _selfServiceTimeOutError = false;
         _selfServiceWarningError = false;
         _selfServiceSettingsErrorMessageTextBlockVisibility = false;
+        Init();
 
         // The child window is closed after the state is reset.
         _containerProvider.Resolve<IShowChildWindow>().CloseChildWindow(_containerProvider);
