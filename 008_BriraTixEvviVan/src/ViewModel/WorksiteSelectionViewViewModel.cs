@@ -52,8 +52,8 @@ namespace BriraTix.EvviVan.ViewModel
         private IAuthenicateWorksiteWebsiteViewCommand _authenicateWorksiteWebsiteViewCommand;
 
         //List of variables / properties
-        public ObservableCollection<WorkSiteItem> Items { get; set; }
-        public List<WorkSiteItem> FullItems { get; set; }
+        public ObservableCollection<WorkSiteItem> Items { get; set; } = new ObservableCollection<WorkSiteItem>();
+        public List<WorkSiteItem> FullItems { get; set; } = new List<WorkSiteItem>();
         public ICommand WorksiteSelectionResultCommand
         {
             get { return _worksiteSelectionResultCommand ?? (_worksiteSelectionResultCommand = _containerProvider.Resolve<IWorksiteSelectionResultCommand>()); }
@@ -100,7 +100,7 @@ namespace BriraTix.EvviVan.ViewModel
             _restUser = containerProvider.Resolve<IRestUser>();
 
             // The fetch runs synchronously in the constructor. On any failed call it returns
-            // before Items and FullItems are created, so both stay null.
+            // before Items and FullItems are rebuilt, so both stay empty.
             RetrieveWorksites();
             SaveSelected = false;
         }
