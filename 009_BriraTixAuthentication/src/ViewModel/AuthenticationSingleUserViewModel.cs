@@ -294,6 +294,7 @@ namespace BriraTix.Authentication.ViewModel
                 {
                     IDbUser passedInUser = parameter as IDbUser;
                     _username = passedInUser.LastName;
+                    _studentNumber = passedInUser.StudentNumber;
                     foundUser = passedInUser;
                 }
                 else
