@@ -18,8 +18,8 @@ namespace BriraTix.Connection
         private readonly SerialPort Comport = new SerialPort();
 
         public Queue OutputQueue { get; set; }
-        public Queue BufferQueue = new Queue();
-        public Queue OtherRemotesQueue { get; set; } = new Queue(); //For dump message to clear remotes in the field
+        public Queue BufferQueue = Queue.Synchronized(new Queue());
+        public Queue OtherRemotesQueue { get; set; } = Queue.Synchronized(new Queue()); //For dump message to clear remotes in the field
 
         private ICustomLogger _customlogger;
 
@@ -242,6 +242,7 @@ namespace BriraTix.Connection
                 Console.WriteLine("port_ClearBuffer:Comport.BytesToWrite: {0}", Comport.BytesToWrite);
                 Comport.DiscardOutBuffer();
 
+                lock (GetBufferQueue.SyncRoot)
                 while (GetBufferQueue.Count > 0)
                 {
                     GetBufferQueue.Dequeue();
@@ -271,9 +272,9 @@ namespace BriraTix.Connection
                     if (ClickerType == "14")
                     {
                         // Fewer than 16 bytes are left in the driver buffer until a later
-                        // DataReceived event; only one frame is consumed per event, so any surplus
-                        // waits for the next event or a clear.
-                        if (dataLength >= 16)
+                        // DataReceived event; whole frames are consumed in turn while reading
+                        // stays on.
+                        while (Read_Port && dataLength >= 16)
                         {
                             byte[] b = new byte[16];
                             Comport.Read(b, 0, 16);
@@ -333,6 +334,7 @@ namespace BriraTix.Connection
                             {
                                 Console.Write(Convert.ToString(b[i], 16).PadLeft(2, '0') + " ");
                             }
+                            dataLength = Comport.BytesToRead;
                         }
                     }
                     else
@@ -397,10 +399,9 @@ namespace BriraTix.Connection
                         }
                         else
                         {
-                            // Partial frames are read and thrown away in this state, so a 16-byte
-                            // frame split across two events is lost rather than reassembled.
-                            byte[] bd = new byte[dataLength];
-                            Comport.Read(bd, 0, dataLength); //Clear no data bytes readed
+                            // Partial frames are left in the driver buffer until the rest of the
+                            // 16-byte frame arrives with a later DataReceived event.
+                            Console.WriteLine("Partial frame waiting, # of bytes : " + dataLength.ToString());
                         }
                     }
                     else
@@ -475,12 +476,13 @@ namespace BriraTix.Connection
 
             };
 
-            BufferQueue.Enqueue(remote);
+            lock (BufferQueue.SyncRoot) BufferQueue.Enqueue(remote);
         }
 
         public Remote_Answer RemoveItemFromQueue()
         {
             Console.WriteLine("removeItemFromQueue.BufferQueue.Count: {0}", BufferQueue.Count);
+            lock (BufferQueue.SyncRoot)
             if (BufferQueue.Count > 0)
             {
                 Remote_Answer _remote = (Remote_Answer)BufferQueue.Dequeue();
@@ -506,6 +508,7 @@ namespace BriraTix.Connection
         public IRemote_Answer iremoveItemFromQueue()
         {
             Console.WriteLine("iremoveItemFromQueue.BufferQueue.Count: {0}", BufferQueue.Count);
+            lock (BufferQueue.SyncRoot)
             if (BufferQueue.Count > 0)
             {
                 IRemote_Answer _remote = (IRemote_Answer)BufferQueue.Dequeue();
@@ -557,6 +560,7 @@ namespace BriraTix.Connection
 
             };
             // A remote already waiting to be switched off is queued once.
+            lock (OtherRemotesQueue.SyncRoot)
             if (!OtherRemotesQueue.Cast<Remote_Answer>().Any(r => r.RemoteID == remote.RemoteID))
             {
                 OtherRemotesQueue.Enqueue(remote);
