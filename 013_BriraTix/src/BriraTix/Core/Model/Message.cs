@@ -27,14 +27,14 @@ public class Message : ModelBase<IMessage>, IMessage
   [Required]
   public MessageBoxButton MessageBoxButton
   {
-    get => (MessageBoxButton)GetPropertyValue(p => p.MessageBoxButton);
+    get => (MessageBoxButton)(GetPropertyValue(p => p.MessageBoxButton) ?? default(MessageBoxButton));
     set => SetPropertyValue(p => p.MessageBoxButton, value);
   }
 
   [Required]
   public MessageBoxImage MessageBoxImage
   {
-    get => (MessageBoxImage)GetPropertyValue(p => p.MessageBoxImage);
+    get => (MessageBoxImage)(GetPropertyValue(p => p.MessageBoxImage) ?? default(MessageBoxImage));
     set => SetPropertyValue(p => p.MessageBoxImage, value);
   }
 }
