@@ -126,7 +126,10 @@ namespace BriraTix.Course.Commands
                         .ToList();
 
                     AddLocaleFullNames(course, matchedLocales);
-                    AddSubtitle(course, matchedLocales.FirstOrDefault());
+                    if (matchedLocales.Count > 0)
+                    {
+                        AddSubtitle(course, matchedLocales.FirstOrDefault());
+                    }
                 }
 
                 // Full names must already be set here, because AddGlobalCourseLocales skips
