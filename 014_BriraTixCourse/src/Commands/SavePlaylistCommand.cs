@@ -163,6 +163,7 @@ public class SavePlaylistCommand : ISavePlaylistCommand
                     // A fresh node is built on every save, even an overwrite, where it replaces
                     // the existing node.
                     var newPlaylistTree = new TreeItem(newPlaylistName);
+                    var replacedParents = new List<(IMenuCourseItem course, int index, object parent)>();
                     foreach (var course in enrolledCourses)
                     {
                         // Each course keeps a list of parent nodes. The first parent with exactly
@@ -171,6 +172,7 @@ public class SavePlaylistCommand : ISavePlaylistCommand
 
                         if (existingPlaylists.Any())
                         {
+                            replacedParents.Add((course, ((List<object>)course.ParentTreeNode).IndexOf(existingPlaylists[0]), existingPlaylists[0]));
                             ((List<object>)course.ParentTreeNode).Remove(existingPlaylists.ToList()[0]);
                         }
 
@@ -232,6 +234,16 @@ public class SavePlaylistCommand : ISavePlaylistCommand
                                     break;
                                 // Cancel keeps the dialog open and refocuses the name.
                                 case MessageBoxResult.Cancel:
+                                    foreach (var course in enrolledCourses)
+                                    {
+                                        ((List<object>)course.ParentTreeNode).Remove(newPlaylistTree);
+                                    }
+
+                                    foreach (var replaced in replacedParents)
+                                    {
+                                        ((List<object>)replaced.course.ParentTreeNode).Insert(replaced.index, replaced.parent);
+                                    }
+
                                     this._viewModel.IsFocused = true;
                                     break;
                             }
