@@ -33,8 +33,6 @@ namespace BriraTix.Course.Model
         {
             try
             {
-                _courseRepository.DeleteAllCategoriesIncludingTranslations();
-
                 var courseCategoryList = new List<CourseCategory>();
 
                 foreach (ICategory courseCategory in categoriesFromRestApi)
@@ -48,8 +46,10 @@ namespace BriraTix.Course.Model
 
                     courseCategoryList.Add(courseCat);
 
-                    // translated_names is enumerated without a null check, so a missing list
-                    // throws and is caught below, losing all categories.
+                    // A category without a translation list is stored without translations.
+                    if (courseCategory.translated_names == null)
+                        continue;
+
                     foreach (var translation in courseCategory.translated_names)
                     {
                         if (courseCategory.id != null)
@@ -66,6 +66,7 @@ namespace BriraTix.Course.Model
                     }
                 }
 
+                _courseRepository.DeleteAllCategoriesIncludingTranslations();
                 _courseRepository.AddCategoriesIncludingTranslations(courseCategoryList);
             }
             catch (Exception ex)
