@@ -210,10 +210,10 @@ namespace BriraTix.Course.Model
 
             if (menuTreeItemRemove != null)
             {
-                // These changes are made on the old item, which is then swapped out. The new item
-                // takes its slot at the same index, so the menu order stays the same.
-                menuTreeItemRemove.CourseEnabled = true;
-                menuTreeItemRemove.CourseSvgIcon = GetCourseIcon(menuTreeItemRemove, menuTreeItemRemove.CourseType);
+                // These changes are made on the new item, which then replaces the old one. The new
+                // item takes its slot at the same index, so the menu order stays the same.
+                newMenuItem.CourseEnabled = true;
+                newMenuItem.CourseSvgIcon = GetCourseIcon(newMenuItem, newMenuItem.CourseType);
 
                 int index = allTree.IndexOf(menuTreeItemRemove);
                 allTree.Remove(menuTreeItemRemove);
@@ -237,7 +237,7 @@ namespace BriraTix.Course.Model
                     parentTreeItem.MenuCourseItems.FirstOrDefault(x => x.CourseId == downloadedCourseId);
                 if (nestedMenuCourseItem != null)
                 {
-                    nestedMenuCourseItem.CourseEnabled = true;
+                    newMenuItem.CourseEnabled = true;
 
                     int index = parentTreeItem.MenuCourseItems.IndexOf(nestedMenuCourseItem);
                     parentTreeItem.MenuCourseItems.Remove(nestedMenuCourseItem);
