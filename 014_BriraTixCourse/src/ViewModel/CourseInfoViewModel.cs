@@ -86,9 +86,12 @@ namespace BriraTix.Course.ViewModel
             set
             {
                 _course = value;
-                // Only CourseSelected is raised; bindings to CourseId, CourseImage and
-                // LanguagesList refresh only when the view rereads them.
+                // CourseId, CourseImage and LanguagesList derive from CourseSelected, so they
+                // are raised with it.
                 RaisePropertyChanged("CourseSelected");
+                RaisePropertyChanged("CourseId");
+                RaisePropertyChanged("CourseImage");
+                RaisePropertyChanged("LanguagesList");
             }
         }
         /// <summary>
