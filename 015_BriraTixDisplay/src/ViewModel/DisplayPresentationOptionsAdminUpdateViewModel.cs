@@ -90,9 +90,9 @@ namespace BriraTix.Display.ViewModel
             get
             {
                 // The config is queried on every get, even after the value is loaded. Only an
-                // exact, case-sensitive "yes" counts as on. A missing key returns null, and Equals
-                // on null throws.
-                if (_quatetroConfig.getConfigValue("//training_module//module_pause").Equals("yes") && !_isPauseScreenChecked.HasValue)
+                // exact, case-sensitive "yes" counts as on. A missing key returns null, which
+                // counts as off.
+                if ("yes".Equals(_quatetroConfig.getConfigValue("//training_module//module_pause")) && !_isPauseScreenChecked.HasValue)
                 {
                     _isPauseScreenChecked = true;
                 }
@@ -115,7 +115,7 @@ namespace BriraTix.Display.ViewModel
         {
             get
             {
-                if (_quatetroConfig.getConfigValue("//training_module//facilitator_view").Equals("yes") && !_isFacilitatorViewChecked.HasValue)
+                if ("yes".Equals(_quatetroConfig.getConfigValue("//training_module//facilitator_view")) && !_isFacilitatorViewChecked.HasValue)
                 {
                     _isFacilitatorViewChecked = true;
                 }
@@ -138,7 +138,7 @@ namespace BriraTix.Display.ViewModel
         {
             get
             {
-                if (_quatetroConfig.getConfigValue("//training_module//remediation_prevention").Equals("yes") && !_isRemediationPreventionChecked.HasValue)
+                if ("yes".Equals(_quatetroConfig.getConfigValue("//training_module//remediation_prevention")) && !_isRemediationPreventionChecked.HasValue)
                 {
                     _isRemediationPreventionChecked = true;
                 }
@@ -165,7 +165,7 @@ namespace BriraTix.Display.ViewModel
                 {
                     // Unlike the three options above, captions query the config only on the first
                     // get.
-                    _isCaptionsChecked = _quatetroConfig.getConfigValue("//training_module//captions").Equals("yes");
+                    _isCaptionsChecked = "yes".Equals(_quatetroConfig.getConfigValue("//training_module//captions"));
                 }
 
                 return Convert.ToBoolean(_isCaptionsChecked);
