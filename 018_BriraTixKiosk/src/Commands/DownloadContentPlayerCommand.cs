@@ -73,6 +73,12 @@ namespace BriraTix.Kiosk.Commands
         /// </summary>
         private void contentPlayerWorker_DoWork(object? sender, DoWorkEventArgs e)
         {
+            if (contentPlayerWorker.CancellationPending)
+            {
+                e.Cancel = true;
+                return;
+            }
+
             _downloadContentPlayer.GetContentPlayer();
         }
 
