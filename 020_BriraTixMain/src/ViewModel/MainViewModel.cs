@@ -234,7 +234,7 @@ namespace BriraTix.Main.ViewModel
 
         private void SyncUsersDownloadCourses(object parameter)
         {
-            var task = Task.Factory.StartNew(() => _containerProvider.Resolve<IDownloadCoursesAndUsersCommand>());
+            _containerProvider.Resolve<IDownloadCoursesAndUsersCommand>().Execute(parameter);
         }
         public ICommand UploadTrainingRecordsCommand => _uploadTRs ??(_uploadTRs = _containerProvider.Resolve<IPutTrainingRecordsCommand>());
         public ICommand RemoteAdminUpdateCommand => _remoteAdminUpdateCommand ?? (_remoteAdminUpdateCommand = _containerProvider.Resolve<IRemoteAdminUpdateViewCommand>());
@@ -410,7 +410,7 @@ namespace BriraTix.Main.ViewModel
             // Matching is by substring and "es" is tested first. Any locale containing "es" gets
             // the Spanish page, otherwise one containing "fr" gets the French page, and everything
             // else gets English. An empty locale leaves URLType null.
-            var locale = _sisConfig.getConfigValue("//startup//locale").ToLower();
+            var locale = _sisConfig.getConfigValue("//startup//locale")?.ToLower();
             if (!string.IsNullOrEmpty(locale))
             {
                 if (locale.Contains("es"))
@@ -544,7 +544,8 @@ namespace BriraTix.Main.ViewModel
 
                         var smtpClient = new SmtpClient("smtp.mail.example")
                         {
-                            Port = 587
+                            Port = 587,
+                            EnableSsl = true
                         };
                         var basicAuthenticationInfo =
                             new NetworkCredential("player@mail.example", "<SMTP_PASSWORD>");
