@@ -773,7 +773,7 @@ namespace BriraTix.Modes.ViewModel
             {
                 if (obj.MessageBoxResult == MessageBoxResult.Yes)
                 {
-                    _customLogger.Log("QUATETRO tracker -- User Validated Identity. LastName:" + AuthenticateUserNameTextBoxText + " StudentID:" + _studentNumber, Category.General, Priority.Low, this.GetType());
+                    _customLogger.Log("QUATETRO tracker -- User Validated Identity. LastName:" + AuthenticateUserNameTextBoxText, Category.General, Priority.Low, this.GetType());
                     // The user is looked up again with the same rule as in Authenticate, using the
                     // name and number kept in fields, because only the dialog reply is passed
                     // back. If the list changed meanwhile, dbUser can be null here.
