@@ -46,7 +46,7 @@ namespace BriraTix.Modes.ViewModel
             {
                 // Picking the current locale again neither rewrites config nor raises Applied, but
                 // the window still closes.
-                if (_sisConfig.StartupLocale != SelectedLanguage)
+                if (SelectedLanguage != null && _sisConfig.StartupLocale != SelectedLanguage)
                 {
                     _sisConfig.StartupLocale = SelectedLanguage;
                     Applied?.Invoke(SelectedLanguage);
