@@ -59,6 +59,7 @@ namespace BriraTix.Player.Commands
             }
             _customLogger.Log("QUATETRO tracker -- Open manage users view.", Category.Debug, Priority.Medium);
             _viewModel.RemoteUnansweredBusy = true;
+            var paused = false;
 
             try
             {
@@ -77,6 +78,7 @@ namespace BriraTix.Player.Commands
                 // Timers are stopped before the dialog blocks the caller.
                 DisposeOtherTimers();
                 _viewModel.DisposePlayerAnsweringTimer();
+                paused = true;
 
                 if (_quatetroSerial.IsCOMPortOpen)
                 {
@@ -87,7 +89,10 @@ namespace BriraTix.Player.Commands
             }
             catch (Exception ex)
             {
+                _viewModel.RemoteUnansweredBusy = false;
                 _customLogger.LogExceptionDisplayCustomText(ex, GenericErrorMessage);
+                // The dialog did not close normally, so its close handler resumes what was paused.
+                if (paused) win_Closed(this, EventArgs.Empty);
             }
             finally
             {
