@@ -173,7 +173,7 @@ namespace BriraTix.Player.Commands
                 lname = resFirstOrDefault.LastName;
                 newpopupmsg = RemoteAssignedToMessage;
             }
-            else if (!res.Any())
+            else if (!res.Any() && remoteint != 0)
             {
                 newpopupmsg = RemoteNotAssignedMessage;
             }
