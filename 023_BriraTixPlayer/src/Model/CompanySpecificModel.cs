@@ -133,6 +133,11 @@ public class CompanySpecificModel
 
                     _customLogger.Log("Company File is URL", Category.Debug, Priority.Low);
                 }
+                else
+                {
+                    _customLogger.Log("QUATETRO tracker -- Company File was not found and is not a URL. FileName: " + compLoc, Category.Debug, Priority.Low);
+                    result = false;
+                }
 
             }
             catch (Exception ex)
