@@ -28,9 +28,9 @@ namespace BriraTix.Player.Services
             ObservableCollection<Icourse_config> biList, ObservableCollection<Icourse_config> crList, ICustomLogger customLogger)
         {
             var courseplaybacklist = new List<IPlylist>();
-            try
+            foreach (IMenuCourseItem course in enrolledList)
             {
-                foreach (IMenuCourseItem course in enrolledList)
+                try
                 {
                     IPlylist playbackcourse = new Plylist();
                     string subtitleLaunchfile = "";
@@ -70,8 +70,8 @@ namespace BriraTix.Player.Services
                         else if (coursetype.Equals("SCB", StringComparison.InvariantCultureIgnoreCase))
                         {
                             // SelectedLocale is checked for null but SelectedSubtitleLocale is
-                            // not. A null subtitle locale throws here, and the outer catch then
-                            // returns a partial list.
+                            // not. A null subtitle locale throws here, and the catch then
+                            // skips this course.
                             if (course.SelectedLocale != null && !course.SelectedSubtitleLocale.Equals("none", StringComparison.OrdinalIgnoreCase))
                             {
                                 // Locale files are keyed as "id:locale" with dashes turned into
@@ -84,16 +84,15 @@ namespace BriraTix.Player.Services
                                     if (cfil.Type.Equals("url", StringComparison.InvariantCultureIgnoreCase))
                                     {
                                         coursefile = cfil.Url;
-                                        // This assumes a subtitle file exists whenever the main
-                                        // file does. A null subcfil throws, and the catch drops
-                                        // this course and every one after it.
-                                        subtitlecoursefile = subcfil.Url;
+                                        // Without a subtitle file for the locale, the subtitle
+                                        // file name keeps its default.
+                                        subtitlecoursefile = subcfil != null ? subcfil.Url : subtitlecoursefile;
                                         subtitleLaunchfile = cfil.LaunchFile;
                                     }
                                     else
                                     {
                                         coursefile = cfil.Name;
-                                        subtitlecoursefile = subcfil.Name;
+                                        subtitlecoursefile = subcfil != null ? subcfil.Name : subtitlecoursefile;
                                         subtitleLaunchfile = cfil.LaunchFile;
                                     }
                                 }
@@ -104,9 +103,9 @@ namespace BriraTix.Player.Services
                             else
                             {
                                 // Reached when SelectedLocale is null or no subtitle is chosen.
-                                // With a null SelectedLocale, Replace throws before any file
-                                // lookup.
-                                cfil = courseRepository.GetCourseFile(course.CourseId + ":" + course.SelectedLocale.Replace('-', '_'));
+                                // With a null SelectedLocale, the file of the course's default
+                                // locale is used, as the player then plays that locale.
+                                cfil = courseRepository.GetCourseFile(course.CourseId + ":" + (course.SelectedLocale ?? course.CourseDefaultLocale).Replace('-', '_'));
                                 if (cfil != null)
                                 {
                                     if (cfil.Type.Equals("url", StringComparison.InvariantCultureIgnoreCase))
@@ -137,7 +136,7 @@ namespace BriraTix.Player.Services
                         else if (coursetype.Equals("CREATOR", StringComparison.InvariantCultureIgnoreCase))
                         {
                             // A CREATOR course needs a file stored under its bare id. Otherwise
-                            // cfil is null here and the exception ends the whole build.
+                            // cfil is null here and the exception skips this course.
                             string creatorcourseName = cfil.Name;
                             subtitleLaunchfile = cfil.LaunchFile;
                             string creatorcourselocale = crList.Where(p => string.Equals(p.Code, course.CourseId, StringComparison.CurrentCultureIgnoreCase))
@@ -163,12 +162,12 @@ namespace BriraTix.Player.Services
                         }
                     }
                 }
-            }
-            catch (Exception ex)
-            {
-                // Any failure is logged and swallowed. The caller gets only the entries built
-                // before the failing course, with no sign that the list is short.
-                customLogger.LogExceptionMessage(ex);
+                catch (Exception ex)
+                {
+                    // A failure is logged and that course is skipped; the remaining courses
+                    // are still built.
+                    customLogger.LogExceptionMessage(ex);
+                }
             }
             return courseplaybacklist;
         }
