@@ -55,7 +55,7 @@ namespace BriraTix.Remotes.Commands
                 var ics = _containerProvider.Resolve<System.Collections.ObjectModel.ObservableCollection<IDbUser>>("UsersEnrolledList");
 
                 // The comparison ignores case, so "m" matches as well.
-                if (ics.Count == 1 && ics[0].Remote.ToUpper() == "M")
+                if (ics.Count == 1 && ics[0].Remote?.ToUpper() == "M")
                 {
                     isSingleUserExist = true;
                 }
@@ -86,6 +86,7 @@ namespace BriraTix.Remotes.Commands
             }
             catch (Exception ex)
             {
+                if (Mouse.OverrideCursor != null) Mouse.OverrideCursor = null;
                 _customLogger.LogExceptionMessage(ex);
             }
         }
