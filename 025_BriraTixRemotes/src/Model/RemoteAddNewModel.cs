@@ -209,7 +209,8 @@ namespace BriraTix.Remotes.Model
                     // Stop other applications, like LCD panel from interrupting the add Remotes process
                     _connectionobj.SerialObject.Read_Port = false;
                     // Stays true until the end of the success path; the catch blocks restore the
-                    // close button and the cursor but leave this flag and Read_Port as they are.
+                    // close button and the cursor, and the general catch also clears this flag, sets
+                    // Read_Port again and restarts binding.
                     _connectionobj.SerialObject.ProcessInProgress = true;
                     CursorChanger.SetCursor(Cursors.Wait);
                     _objChildWindow?.Dispatcher.BeginInvoke(new Action(() => {
@@ -315,6 +316,10 @@ namespace BriraTix.Remotes.Model
 
             {
                 _customLogger.LogException(ex);
+                _connectionobj.SerialObject.Read_Port = true;
+                _connectionobj.SerialObject.ProcessInProgress = false;
+                _connectionobj.SerialObject.CurrentRemote = string.Empty;
+                StartBinding();
                 _objChildWindow?.Dispatcher.BeginInvoke(new Action(() => { _objHideorShowCloseButton?.Show(); }));
                 CursorChanger.SetCursor(null);
             }
