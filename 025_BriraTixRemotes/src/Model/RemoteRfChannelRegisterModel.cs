@@ -120,10 +120,13 @@ public class RemoteRfChannelRegisterModel : IRemoteRfChannelRegisterModel
                 _connectionobj.SerialObject.Read_Port = false;
                 var remoteIdentReceived = _connectionobj.SerialObject.iremoveItemFromQueue();
 
-                // A null item returns with the timer disposed and Read_Port false, so polling does
-                // not resume.
+                // A null item turns port reading back on and restarts the polling timer before
+                // returning.
                 if (remoteIdentReceived == null)
                 {
+                    _connectionobj.SerialObject.Read_Port = true;
+                    SetTimerOn();
+                    Stage = "Waiting";
                     return;
                 }
 
@@ -139,7 +142,7 @@ public class RemoteRfChannelRegisterModel : IRemoteRfChannelRegisterModel
                     _displayData.BackgroundColor = "Crimson";
                     _displayData.ButtonEnable = false;
                 }
-                else
+                else if (int.TryParse(_displayData.RemoteID, out _))
                 {
                     var selectedRemote = _displayData.RemoteID;
                     // The selected entry must parse as an integer; it is added to the stored list
@@ -163,6 +166,11 @@ public class RemoteRfChannelRegisterModel : IRemoteRfChannelRegisterModel
 
                 _connectionobj.SerialObject.Port_ClearBuffer();
                 Thread.Sleep(1000);
+                if (Stage != "Timer")
+                {
+                    return;
+                }
+
                 StartBinding();
 
                 SetDisplayNormal(remoteAddMessages.Default);
