@@ -201,20 +201,20 @@ namespace BriraTix.Reports.ViewModel {
             // The new thread opens a WPF dialog, which needs an STA apartment; the default for a
             // new Thread is MTA.
             Thread downloadThread = new(ma.Invoke);
+            downloadThread.SetApartmentState(ApartmentState.STA);
             downloadThread.Start();
             downloadZipThread = downloadThread;
 
             //Create a popup window telling the user the download has finished
             IRegion region;
 
-            var reportsDownloadFinishedView = new DownloadZipRecords(_containerProvider.Resolve<IDownloadZipRecordsViewModel>(), _containerProvider.Resolve<IQuatetroConfig>());
+            var viewModel = _containerProvider.Resolve<IDownloadZipRecordsViewModel>();
+            var reportsDownloadFinishedView = new DownloadZipRecords(viewModel, _containerProvider.Resolve<IQuatetroConfig>());
             // Falls back to the shell region when the child-window region is absent.
             region = _regionManager.Regions.ContainsRegionWithName("CPRegionName") ? _regionManager.Regions["CPRegionName"] : _regionManager.Regions["AlchemyShellCPRegion"];
             region.Add(_showChildWindow.ShowChildWindow(_containerProvider, reportsDownloadFinishedView.GetType().FullName!, reportsDownloadFinishedView, _messages.getMessage("Downloading")));
-            // The container gives a new instance here because the type is registered as transient,
-            // so this is not the same view model as the dialog's DataContext; the thread link and
-            // loading state are set on this one.
-            var viewModel = _containerProvider.Resolve<IDownloadZipRecordsViewModel>();
+            // The thread link and loading state are set on the same view model that the dialog
+            // uses as its DataContext.
             viewModel.LinkThread(downloadThread);
             viewModel.SetLoading();
         }
