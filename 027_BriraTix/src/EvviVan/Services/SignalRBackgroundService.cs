@@ -18,6 +18,7 @@ public sealed class SignalRBackgroundService : ISignalRBackgroundService, IAsync
     private readonly HttpClient _http;
     private readonly SignalRAuthenticationHelper _authHelper;
     private readonly SemaphoreSlim _downloadGate = new(1, 1);
+    private volatile bool _stopRequested;
     private readonly ICustomLogger _logger;
 
     private const string HubUrl = "http://localhost:5005/hub/updates";
@@ -89,12 +90,12 @@ public sealed class SignalRBackgroundService : ISignalRBackgroundService, IAsync
             _logger.Log("[SignalR] Reconnected!", Category.Info, Priority.Medium);
             return Task.CompletedTask;
         };
-        // Retries every 60 s with no limit and no cancellation; the loop ends only when a start
-        // succeeds.
+        // Retries every 60 s with no limit; the loop ends when a start succeeds or a stop is
+        // requested.
         _conn.Closed += async ex =>
         {
             // Retry in the background - the Shell will not hang
-            while (true)
+            while (!_stopRequested)
             {
                 try
                 {
@@ -112,6 +113,7 @@ public sealed class SignalRBackgroundService : ISignalRBackgroundService, IAsync
     public async Task StartAsync(CancellationToken ct = default)
     {
         var waitTime = TimeSpan.FromSeconds(SignalrReconnectTimeoutSeconds);
+        _stopRequested = false;
         _logger.Log("[SignalR] StartAsync called", Category.Info, Priority.High);
 
         // Retries every 60 s until connected. Cancellation ends the loop quietly instead of
@@ -142,6 +144,7 @@ public sealed class SignalRBackgroundService : ISignalRBackgroundService, IAsync
 
     public async Task StopAsync(CancellationToken ct = default)
     {
+        _stopRequested = true;
         // Stopping is skipped when already disconnected.
         if (_conn.State != HubConnectionState.Disconnected)
         {
@@ -151,6 +154,7 @@ public sealed class SignalRBackgroundService : ISignalRBackgroundService, IAsync
 
     public async ValueTask DisposeAsync()
     {
+        _stopRequested = true;
         _downloadGate.Dispose();
         _http.Dispose();
         await _conn.DisposeAsync().ConfigureAwait(false);
