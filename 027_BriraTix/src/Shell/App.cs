@@ -75,6 +75,7 @@ namespace BriraTix.Shell
             catch (Exception ex)
             {
                 _msgBox.ShowCore(null, null, ex.Message, "StartupError", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.None, MessageBoxOptions.None);
+                Application.Current.Shutdown();
             }
         }
 
