@@ -127,7 +127,7 @@ namespace BriraTix.Shell
             Container.RegisterInstance(typeof(ISettings), settings, new ContainerControlledLifetimeManager());
 
             //Set up Event Aggregator
-            Container.Resolve<EventAggregator>().GetEvent<SubscribeToPrismEvent>().Publish(ThreadOption.PublisherThread);
+            Container.Resolve<IEventAggregator>().GetEvent<SubscribeToPrismEvent>().Publish(ThreadOption.PublisherThread);
             Container.RegisterType(typeof(IEventAggregatorResolver<>), typeof(EventAggregatorResolver<>));
 
             Container.RegisterType<IShowChildWindow, ShowChildWindow>();
