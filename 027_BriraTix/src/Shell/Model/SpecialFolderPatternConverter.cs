@@ -16,7 +16,7 @@ namespace BriraTix.Shell.Model
             string defaultPath = Environment.GetFolderPath((Environment.SpecialFolder)Enum.Parse(typeof(Environment.SpecialFolder), Option, true));
             string defaultValue = defaultPath + @"\Alchemy Systems\Quatetro\DATA";
             string dataPath = (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Alchemy Systems\QUATETRO\",
-                     "DataPath", defaultValue);
+                     "DataPath", defaultValue) ?? defaultValue;
             // One exception log per day, named from today's local date; the month abbreviation
             // follows the current culture.
             string regValue = dataPath + @"\LOGS\LogException_" + DateTime.Now.Date.ToString("dd-MMM-yyyy") + ".txt";
