@@ -37,6 +37,7 @@ namespace BriraTix.User.Commands
         private ObservableCollection<IDbUser> _usersToEnroll;
         private CloseButtonHider objHideorShowCloseButton;
         private bool stopTimer;
+        private readonly object _serialLock = new object();
 
         public RestoreRemoteGroupViewCommand(IContainerProvider containerProvider, IRegionManager rm, IRestoreRemoteGroupViewModel vm)
         {
@@ -237,7 +238,7 @@ namespace BriraTix.User.Commands
         {
             try
             {
-                RestoreUsersTimer();
+                lock (_serialLock) { RestoreUsersTimer(); }
 
                 if (!stopTimer)
                 {
@@ -428,7 +429,7 @@ namespace BriraTix.User.Commands
             try
 
             {
-                SingleOffUnusedRemotes();
+                lock (_serialLock) { SingleOffUnusedRemotes(); }
 
                 if (!stopTimer)
                 {
