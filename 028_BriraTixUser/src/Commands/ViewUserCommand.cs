@@ -105,7 +105,7 @@ namespace BriraTix.User.Commands
             {
                 // In clicker mode a single enrolled user whose Remote is "M" is a mouse
                 // participant and must be removed first.
-                if (uvm.EnrolledUsers[0].Remote.ToUpper() == "M")
+                if (uvm.EnrolledUsers[0].Remote?.ToUpper() == "M")
                 {
                     MouseWarning(_userToEnroll);
                     return;
@@ -403,6 +403,19 @@ namespace BriraTix.User.Commands
             catch (Exception ex)
             {
                 _customLogger.LogExceptionMessage(ex);
+                CursorChanger.SetCursor(null);
+                if (_objChildWindow != null) _objChildWindow.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    if (_objHideorShowCloseButton != null)
+                        _objHideorShowCloseButton.Show();
+                }));
+                _viewModel.CancelButtonVisible = "Visible";
+                _quatetroSerial.CurrentRemote = String.Empty;
+                if (!_stopTimer)
+                {
+                    if (_quatetroSerial.IsCOMPortOpen) _quatetroSerial.RF_BaseStation_startBinding(_quatetroSerial.BS_MacID);
+                    _quatetroSerial.Read_Port = true;
+                }
             }
         }
         #endregion
