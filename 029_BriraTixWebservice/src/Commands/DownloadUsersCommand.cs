@@ -87,11 +87,13 @@ public class DownloadUsersCommand : IDownloadUsersCommand
 
     public void Execute(object param)
     {
+        IAutomaticCourseUpdates autoUpdater = null;
         try
         {
-            var autoUpdater = _containerProvider.Resolve<IAutomaticCourseUpdates>();
+            autoUpdater = _containerProvider.Resolve<IAutomaticCourseUpdates>();
             // Turns automatic course downloads off for the length of the sync. They are turned
-            // back on in HandleAutoDownloadComplete or in the worker's completed handler.
+            // back on in HandleAutoDownloadComplete, in the worker's completed handler, or here
+            // when no sync is started.
             autoUpdater.ExecuteAutomaticCourseDownloads = false;
 
             _webViewModel.WebserviceDownloadSubTitle = _sisMsg.getMessage("CheckingManager");
@@ -104,6 +106,7 @@ public class DownloadUsersCommand : IDownloadUsersCommand
             {
                 // Records this command as InvokingCommand before opening the proxy authentication
                 // command, then returns without downloading.
+                autoUpdater.ExecuteAutomaticCourseDownloads = true;
                 _ws.InvokingCommand = _containerProvider.Resolve<IDownloadUsersCommand>();
                 _containerProvider.Resolve<IWebserviceProxyAuthenticationViewCommand>().Execute(null);
                 return;
@@ -112,6 +115,7 @@ public class DownloadUsersCommand : IDownloadUsersCommand
             _lmsStatusVm.CheckNetConnectivity();
             if (_lmsStatusVm.isRemoteServer && !_lmsStatusVm.isProxyConnected)
             {
+                autoUpdater.ExecuteAutomaticCourseDownloads = true;
                 _ws.InvokingCommand = _containerProvider.Resolve<IDownloadUsersCommand>();
                 _containerProvider.Resolve<IWebserviceProxyAuthenticationViewCommand>().Execute(null);
                 return;
@@ -180,6 +184,7 @@ public class DownloadUsersCommand : IDownloadUsersCommand
         catch (Exception e)
         {
             _customLogger.LogException(e);
+            if (autoUpdater != null) autoUpdater.ExecuteAutomaticCourseDownloads = true;
         }
     }
 
