@@ -294,8 +294,8 @@ namespace BriraTix.Webservice.Model
         }//  mRequestEnd()
 
         /// <summary>
-        /// Header values are inserted without escaping, so each must already be XML-safe, as
-        /// Worksite is.
+        /// Header values other than user and password are inserted without escaping, so each must
+        /// already be XML-safe, as Worksite is.
         /// </summary>
         private string mRequestHeader()
         {
@@ -312,8 +312,8 @@ namespace BriraTix.Webservice.Model
             string[,] nParm ={
                         {"Accept-Encoding","xsd:string",Decoding},
                         {"worksite","xsd:string",Worksite},
-                        {"user","xsd:string",UserID},
-                        {"password","xsd:string",Password},
+                        {"user","xsd:string",System.Security.SecurityElement.Escape(UserID)},
+                        {"password","xsd:string",System.Security.SecurityElement.Escape(Password)},
                         {"MAC_address","xsd:string",MacAddress},
                         {"computerName","xsd:string",MachineName},
                         {"OSVersion","xsd:string",OperatingSystem},
