@@ -196,8 +196,18 @@ namespace BriraTix.Webservice.Model
                 }
                 else
                 {
+                    if (_downloader != null && _downloader.LastError != null)
+                    {
+                        if (_objTimer != null)
+                        {
+                            createTimer = false;
+                            _objTimer.Dispose();
+                        }
+                        _customLogger.LogException(_downloader.LastError);
+                        OnErrorReceived(_downloader.LastError.Message);
+                    }
                     //Check for progress updates
-                    if (_downloader != null && _downloader.Progress > 0.0 && _downloader.Progress < 100.0)
+                    else if (_downloader != null && _downloader.Progress > 0.0 && _downloader.Progress < 100.0)
                     {
                         // Progress is only raised when it grows, so a stalled or repeated value
                         // fires no event.
