@@ -97,6 +97,7 @@ public class ProxyAuthenticateOkCommand : ObservableObject, IWebserviceProxyAuth
                 // The response is not read. GetResponse throws a WebException for an error status,
                 // so returning at all counts as success.
                 HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
+                resp.Close();
                 sisConfig.IsConnectedToInternet = true;
 
                 // Credentials are stored only on the concrete SimpleSoap; any other implementation
