@@ -702,6 +702,7 @@ namespace BriraTix.Webservice.Services
                         else
                         {
                             _downloadingCourse.FileSelectedToDownload = false;
+                            _downloadingCourse.FileDownloaded = false;
                             _downloadingCourse.FileDownloadProgress = 0;
                             _downloadingCourse.StatusImage = DownloadImage;
                             _customLogger.Log($"QUATETRO tracker -- File move unsuccessful for {_downloadingCourse.Name} ({_downloadingCourse.CourseID})",
