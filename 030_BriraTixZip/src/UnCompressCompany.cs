@@ -78,8 +78,8 @@ namespace BriraTix.Zip
                     }
                     catch (PathTooLongException pex)
                     {
-                        // Only an over-long path is reported to the user through MessageEvent.
-                        // Other extraction errors are only logged.
+                        // An over-long path is reported to the user through MessageEvent.
+                        // Other extraction errors are logged and reported with their own message.
                         _customLogger.LogException(pex);
 
                         MessageEvent msevent = eventAgg.GetEvent<MessageEvent>();
@@ -94,6 +94,13 @@ namespace BriraTix.Zip
                     catch (Exception exp)
                     {
                         _customLogger.LogExceptionMessage(exp);
+
+                        Message errMessage = new Message();
+                        errMessage.CreatedDateTime = DateTime.Now;
+                        errMessage.InformationalMessage = exp.Message;
+                        errMessage.MessageBoxButton = MessageBoxButton.OK;
+                        errMessage.MessageBoxImage = MessageBoxImage.Error;
+                        eventAgg.GetEvent<MessageEvent>().Publish(errMessage);
                     }
                 }
             }
