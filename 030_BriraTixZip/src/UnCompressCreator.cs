@@ -114,9 +114,19 @@ namespace BriraTix.Zip
                 }
                 catch (Exception exp)
                 {
-                    // Any other extraction failure is only logged, and the completion log line
-                    // below is still written.
+                    // Any other extraction failure is logged and shown to the user, and the
+                    // completion log line below is not written.
                     _customLogger.LogExceptionMessage(exp);
+
+                    MessageEvent errEvent = eventAgg.GetEvent<MessageEvent>();
+
+                    Message errMessage = new Message();
+                    errMessage.CreatedDateTime = DateTime.Now;
+                    errMessage.InformationalMessage = exp.Message;
+                    errMessage.MessageBoxButton = MessageBoxButton.OK;
+                    errMessage.MessageBoxImage = MessageBoxImage.Error;
+                    errEvent.Publish(errMessage);
+                    return;
                 }
 
                 _customLogger.Log("QUATETRO tracker -- After zip.ExtractAll. Creator file unzipped", Category.Debug, Priority.Low);
