@@ -395,8 +395,11 @@ namespace BriraTix.CourseConfig.Model
                             }
 
                             // Deleted only after every locale got its copy; with an empty "locale"
-                            // folder nothing is copied and the files are still deleted.
-                            Directory.Delete(oldPath, true);
+                            // folder nothing is copied and "xml" is kept.
+                            if (localeList.Count > 0)
+                            {
+                                Directory.Delete(oldPath, true);
+                            }
                         }
                         
                     }
