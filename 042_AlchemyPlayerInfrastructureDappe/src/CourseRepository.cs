@@ -209,9 +209,9 @@ namespace Alchemy.Player.Infrastructure.Dapper
         {
             using (var dbConnection = _databaseConnectionProvider.GetDbConnection())
             {
-                // QueryFirst throws when no row matches, unlike the OrDefault variants. The prefix
+                // QueryFirstOrDefault returns null when no row matches. The prefix
                 // is passed to LIKE, so any % or _ inside it also acts as a wildcard.
-                return dbConnection.QueryFirst<Course>(
+                return dbConnection.QueryFirstOrDefault<Course>(
                     "select * from Course where CourseID like @value limit 1;", new { value = startWith + "%" });
             }
         }
@@ -309,9 +309,9 @@ namespace Alchemy.Player.Infrastructure.Dapper
                 var parentName = parent.ParentName ?? course.Name;
 
                 var translatedParent = dbConnection.QueryFirstOrDefault<TranslatedParents>(
-                    "select * from TranslatedParents where ParentID = @ParentID;", new { ParentID = ParentId });
+                    "select * from TranslatedParents where ParentID = @ParentID and Locale = @Locale;", new { ParentID = ParentId, Locale = locale });
 
-                // The translation row is chosen by ParentID only, whatever the locale. Either way
+                // The translation row is chosen by ParentID and locale. Either way
                 // the order of preference is translated name, then parent name, then course name.
                 return translatedParent?.Name ?? parentName;
             }
