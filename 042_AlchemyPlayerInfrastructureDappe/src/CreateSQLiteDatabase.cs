@@ -3,6 +3,8 @@ using BriraTix.Core.Interface;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.ExceptionServices;
+using Microsoft.Data.Sqlite;
 
 namespace Alchemy.Player.Infrastructure.Dapper;
 
@@ -246,11 +248,12 @@ public class CreateSQLiteDatabase : ICreateSQLiteDatabase
 
     /// <summary>
     /// All tables and the version row are created in one transaction, so a failure leaves no tables
-    /// behind. The rollback does not remove the file if opening the connection already created it,
-    /// so the next call to CreateDatabaseIfNotExist will skip creation.
+    /// behind. On failure the file is removed and the error is passed on, so the next call to
+    /// CreateDatabaseIfNotExist will create the database again.
     /// </summary>
     private void CreateDatabase()
     {
+        Exception failure = null;
         using (var connection = _databaseConnectionProvider.GetDbConnection())
         {
             connection.Open();
@@ -292,8 +295,17 @@ public class CreateSQLiteDatabase : ICreateSQLiteDatabase
                     _customLogger.Log("Rollbacking create database", Category.Exception, Priority.Medium, GetType());
                     transaction.Rollback();
                     _customLogger.LogException(e);
+                    failure = e;
                 }
             }
+        }
+
+        if (failure != null)
+        {
+            // Pooled connections keep the file open, so they are closed before it is removed.
+            SqliteConnection.ClearAllPools();
+            File.Delete(DatabaseName);
+            ExceptionDispatchInfo.Capture(failure).Throw();
         }
     }
 }
