@@ -139,7 +139,7 @@ public class LearningPlanRepository : ILearningPlanRepository
 
     /// <summary>
     /// Inserts with the caller's LearningPlanID, so a duplicate id raises a key conflict. That
-    /// error is logged and swallowed here, so it never reaches the outer rollback.
+    /// error is logged here and rethrown, so it reaches the outer rollback.
     /// </summary>
     private void SaveLearningPlanUsingTransaction(LearningPlan learningPlan, IDbConnection connection, IDbTransaction transaction)
     {
@@ -162,12 +162,13 @@ public class LearningPlanRepository : ILearningPlanRepository
         catch (Exception e)
         {
             _customLogger.Log(e.Message, Category.Exception, Priority.High, GetType());
+            throw;
         }
     }
 
     /// <summary>
     /// No requirement id is passed, so SQLite assigns one. Any insert error is logged and
-    /// swallowed, so the enclosing transaction still commits.
+    /// rethrown, so the enclosing transaction rolls back.
     /// </summary>
     private void SaveRequirementUsingTransaction(LearningPlanRequirements requirement, IDbConnection connection, IDbTransaction transaction)
     {
@@ -187,12 +188,13 @@ public class LearningPlanRepository : ILearningPlanRepository
         catch (Exception e)
         {
             _customLogger.Log(e.Message, Category.Exception, Priority.High, GetType());
+            throw;
         }
     }
 
     /// <summary>
     /// The Id comes from AUTOINCREMENT. Locale and Name are NOT NULL, so a null value fails here,
-    /// and that failure is only logged.
+    /// and that failure is logged and rethrown.
     /// </summary>
     private void SaveTranslationUsingTransaction(TranslatedLearningPlans translation, IDbConnection connection, IDbTransaction transaction)
     {
@@ -210,6 +212,7 @@ public class LearningPlanRepository : ILearningPlanRepository
         catch (Exception e)
         {
             _customLogger.Log(e.Message, Category.Exception, Priority.High, GetType());
+            throw;
         }
     }
 }
