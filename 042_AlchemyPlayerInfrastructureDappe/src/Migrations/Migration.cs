@@ -30,7 +30,7 @@ public abstract class Migration : IMigration
 	{
 		var result = new List<string>();
 
-		using var reader = transaction.Connection.ExecuteReader("PRAGMA table_info(" + QuoteIdentifier(tableName) + ");");
+		using var reader = transaction.Connection.ExecuteReader("PRAGMA table_info(" + QuoteIdentifier(tableName) + ");", transaction: transaction);
 		while (reader.Read())
 			result.Add(reader.GetString(1));
 
@@ -46,7 +46,7 @@ public abstract class Migration : IMigration
 		if (columnNames.Contains(columnName))
 			return;
 
-		transaction.Connection.Execute($"ALTER TABLE {QuoteIdentifier(tableName)} ADD COLUMN {QuoteIdentifier(columnName)} {type}");
+		transaction.Connection.Execute($"ALTER TABLE {QuoteIdentifier(tableName)} ADD COLUMN {QuoteIdentifier(columnName)} {type}", transaction: transaction);
 		columnNames.Add(columnName);
 	}
 
