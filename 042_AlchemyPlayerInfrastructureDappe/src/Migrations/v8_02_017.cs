@@ -12,8 +12,8 @@ namespace Alchemy.Player.Infrastructure.Dapper.Migrations
         public override BriraTix.Core.Models.Version Version => new ("8.02.017");
 
         /// <summary>
-        /// The inner subquery takes a single StudentID using LIMIT 1. Every Facilitator row
-        /// therefore gets the same StudentNumber.
+        /// The inner subquery matches each Facilitator row to its own Student by StudentID.
+        /// Each Facilitator row therefore gets its own student's StudentNumber.
         /// </summary>
         protected override string Script => @"
             -- Create the new columns for the Facilitator table
@@ -25,7 +25,7 @@ namespace Alchemy.Player.Infrastructure.Dapper.Migrations
 			SET StudentNumber = 
                 (SELECT StudentNumber 
                 FROM Student 
-                WHERE StudentID = (SELECT StudentID FROM Facilitator LIMIT 1))";
+                WHERE Student.StudentID = Facilitator.StudentID)";
 
 
         public override void RunUpdate(IDbTransaction transaction)
