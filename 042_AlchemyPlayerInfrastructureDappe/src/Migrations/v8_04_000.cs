@@ -280,14 +280,14 @@ namespace Alchemy.Player.Infrastructure.Dapper.Migrations
         public override void RunUpdate(IDbTransaction transaction)
         {
             // Begin basic migration.
-            transaction.Connection.Execute(Script);
+            transaction.Connection.Execute(Script, null, transaction);
 
             // PII Encrypt the EXISTING DATA
             string sql = "SELECT StudentID, StudentNumber, FirstName, LastName FROM Student";
 
             // The whole result is read before any update runs, so the rows being updated are never
             // re-read mid-loop.
-            var students = transaction.Connection.Query<StudentRecordSet>(sql);
+            var students = transaction.Connection.Query<StudentRecordSet>(sql, transaction: transaction);
             // Decrypting and then encrypting with the current service rewrites each value under
             // that service's present encryption.
             var crypto = new DataEncryptionService();
@@ -300,18 +300,17 @@ namespace Alchemy.Player.Infrastructure.Dapper.Migrations
                       SET StudentNumber = @NewStudentNumber,
                           FirstName     = @FirstName,
                           LastName      = @LastName
-                      WHERE StudentNumber = @OldStudentNumber";
+                      WHERE StudentID = @StudentID";
 
-                // The old ciphertext is the match key. If encryption is not deterministic, the
+                // StudentID is the match key. If encryption is not deterministic, the
                 // rewritten value will differ from the old one.
                 var studentTableParameters = new {
-                    OldStudentNumber = student.StudentNumber,
-                    NewStudentNumber = crypto.EncryptString(crypto.DecryptString(student.StudentNumber)),
+                    StudentID = student.StudentID,
+                    NewStudentNumber = student.StudentNumber == null ? null : crypto.EncryptString(crypto.DecryptString(student.StudentNumber)),
                     FirstName = crypto.EncryptString(crypto.DecryptString(student.FirstName)),
                     LastName = crypto.EncryptString(crypto.DecryptString(student.LastName))
                 };
-                // Matching on the old StudentNumber updates every Student row that shares that
-                // value.
+                // Matching on StudentID updates only this student's row.
                 transaction.Connection.Execute(updateStudentTableSql, studentTableParameters, transaction);
             }
 
@@ -320,7 +319,7 @@ namespace Alchemy.Player.Infrastructure.Dapper.Migrations
 
             // Is_In_Group.StudentNumber is kept encrypted in the same way, so it still lines up
             // with Student.StudentNumber.
-            var groups = transaction.Connection.Query<GroupRecordSet>(group_sql);
+            var groups = transaction.Connection.Query<GroupRecordSet>(group_sql, transaction: transaction);
 
             // Rows are updated by Is_In_GroupID, so duplicate learner numbers are each handled
             // separately.
@@ -334,7 +333,7 @@ namespace Alchemy.Player.Infrastructure.Dapper.Migrations
                 var studentTableParameters = new
                 {
                     Is_In_GroupID = group.Is_In_GroupID,
-                    StudentNumber = crypto.EncryptString(crypto.DecryptString(group.StudentNumber))
+                    StudentNumber = group.StudentNumber == null ? null : crypto.EncryptString(crypto.DecryptString(group.StudentNumber))
                 };
                 // This runs inside the migration transaction, like the Student updates.
                 transaction.Connection.Execute(updateGroupTableSql, studentTableParameters, transaction);
