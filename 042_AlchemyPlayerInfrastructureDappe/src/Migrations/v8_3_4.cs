@@ -16,7 +16,7 @@ namespace Alchemy.Player.Infrastructure.Dapper.Migrations
 
 		public override void RunUpdate(IDbTransaction transaction)
 		{
-			transaction.Connection.Execute(Script);
+			transaction.Connection.Execute(Script, transaction: transaction);
 		}
 	}
 }
