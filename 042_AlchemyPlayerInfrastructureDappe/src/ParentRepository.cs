@@ -153,9 +153,10 @@ public class ParentRepository : IParentRepository
         }
         catch (Exception ex)
         {
-            // Errors are logged and swallowed here, so one failed insert does not abort the batch
-            // or reach the rollback in SaveParents.
+            // Errors are logged and rethrown here, so one failed insert aborts the batch and
+            // reaches the rollback in SaveParents.
             _customLogger.Log(ex.Message, Category.Exception, Priority.Low, GetType());
+            throw;
         }
     }
 
@@ -172,6 +173,7 @@ public class ParentRepository : IParentRepository
         catch (Exception ex)
         {
             _customLogger.Log(ex.Message, Category.Exception, Priority.Low, GetType());
+            throw;
         }
     }
 
