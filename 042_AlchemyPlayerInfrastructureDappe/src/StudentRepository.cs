@@ -82,9 +82,8 @@ namespace Alchemy.Player.Infrastructure.Dapper
 
         public void WriteEncryptedRecords(bool encryptRecords, IEnumerable<Student> students)
         {
-            // The delete runs outside the transaction that follows, so if the insert fails, the
-            // table stays empty.
-            DeleteAll();
+            // The delete runs inside the transaction that follows, so if the insert fails, the
+            // existing records are kept.
             using (var connection = _databaseConnectionProvider.GetDbConnection())
             {
                 connection.Open();
@@ -93,6 +92,7 @@ namespace Alchemy.Player.Infrastructure.Dapper
                 {
                     try
                     {
+                        _dapperWrapper.Execute(connection, "DELETE FROM Student", null, transaction);
                         foreach (var student in students)
                         {
                             // Passing false stores the values as given, which suits records that
