@@ -102,11 +102,12 @@ public class UpdateSQLiteDatabase : IUpdateSQLiteDatabase
 			}
 			catch (Exception ex)
 			{
-				// The exception is logged and not rethrown, so callers continue with the database
+				// The exception is logged and rethrown, so callers do not continue with the database
 				// left at its previous version.
 				transaction.Rollback();
 				_logger.Log("Rollbacking update", Category.Info, Priority.Medium, GetType());
 				_logger.LogException(ex);
+				throw;
 			}
 		}
 	}
