@@ -72,6 +72,19 @@ namespace BriraTix.Tests.Settings
             Assert.Equal("45", reread.SelfServiceAutomaticLogoutWarningTextBoxText);
         }
 
+        [Fact]
+        public void A_learning_plan_ticked_and_then_cancelled_is_not_saved_with_the_next_settings()
+        {
+            var screen = Screen();
+            Assert.Single(screen.LearningPlans).Display_In_SelfService = 1;
+            // Cancel closes the child window last; that window service, WPF, is not registered here.
+            Assert.IsType<Unity.ResolutionFailedException>(Record.Exception(() => screen.SelfServiceSettingsCloseCommand.Execute(null)));
+
+            Screen().SaveData();
+
+            Assert.Equal(new[] { "0" }, _database.Column("SELECT Display_In_SelfService FROM LearningPlan WHERE LearningPlanID = 7"));
+        }
+
         [Theory]
         [InlineData("0", "45")]
         [InlineData("20", "29")]
