@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Ports;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using BaseStation;
 using BriraTix.Connection;
 using BriraTix.Core.Interface;
@@ -148,6 +149,30 @@ namespace BriraTix.Tests.Remotes
             _serial.PlayingQuestion = false;
             _serial.RemoteKeepAliveTimer_Dispose();
             Assert.False(_station.Answering);
+        }
+
+        /// <summary>
+        /// While the add screen handles a press (reading off, process in progress), the base station
+        /// still binds; another remote's enrol frame that reaches the link in two pieces is queued to
+        /// be switched off.
+        /// </summary>
+        [Fact]
+        public void An_enrol_frame_arriving_in_two_pieces_while_a_press_is_handled_is_queued_to_be_switched_off()
+        {
+            Connect(0x1A, "1a");
+            _serial.RF_BaseStation_startBinding(_serial.BS_MacID);
+            _serial.Read_Port = false;
+            _serial.ProcessInProgress = true;
+
+            // The stand-in sends a frame whole; a USB serial link can hand it over in two reads.
+            var frame = Convert.FromHexString("0100" + Mac + "00" + "0C0FFEE0" + "020000A50A");
+            var terminal = (PseudoTerminal)typeof(BaseStationDevice).GetField("_terminal", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_station);
+            terminal.Write(frame[..8]);
+            Thread.Sleep(200);
+            terminal.Write(frame[8..]);
+
+            RemotesContainer.Until(() => _serial.OtherRemotesQueue.Count == 1);
+            Assert.Equal("0C0FFEE0", _serial.iremoveItemFromOtherRemotesQueue().RemoteID);
         }
 
         [Fact]
