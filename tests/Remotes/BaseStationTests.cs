@@ -175,6 +175,22 @@ namespace BriraTix.Tests.Remotes
             Assert.Equal("0C0FFEE0", _serial.iremoveItemFromOtherRemotesQueue().RemoteID);
         }
 
+        /// <summary>
+        /// Answers of several remotes that reach the link in one read are all queued, not only the first.
+        /// </summary>
+        [Fact]
+        public void Answers_of_remotes_pressed_at_the_same_moment_are_all_queued()
+        {
+            Connect(0x1A, "1a");
+            _serial.StartQuestionAnswerPeriod();
+            Assert.True(_station.Press("10000001", 0xA5));
+            Assert.True(_station.Press("10000002", 0xB5));
+            Assert.True(_station.Press("10000003", 0xC5));
+
+            RemotesContainer.Until(() => _serial.GetBufferQueue.Count == 3);
+            Assert.Equal(new[] { "10000001", "10000002", "10000003" }, new[] { _serial.iremoveItemFromQueue(), _serial.iremoveItemFromQueue(), _serial.iremoveItemFromQueue() }.Select(r => r.RemoteID));
+        }
+
         [Fact]
         public void A_remote_waiting_to_be_switched_off_is_queued_once()
         {
