@@ -561,7 +561,7 @@ public class MyCoursesViewModel : ObservableObject, IMyCoursesViewModel, IRegion
             if (!_restUser.GetUsersByUserId(restClient, token, kioskUser.StudentNumber, out users, out statusCode, out errorContent, out error)
                               || (users.Any() == false))
             {
-                _customLogger.Log($"Could not get user information for studentId {kioskUser.StudentNumber}", Category.Exception, Priority.Medium, GetType());
+                _customLogger.Log("Could not get user information for the kiosk user", Category.Exception, Priority.Medium, GetType());
 				return activeCourseList;
             }
 
@@ -569,7 +569,7 @@ public class MyCoursesViewModel : ObservableObject, IMyCoursesViewModel, IRegion
             var userId = users.First().id;
             if (!_restUser.GetUserActiveCourses(restClient, token, userId, out activeCourseList, out statusCode, out errorContent, out error))
             {
-                _customLogger.Log($"Could not get active courses for userId {userId}, studentId {kioskUser.StudentNumber}", Category.Exception, Priority.Medium, GetType());
+                _customLogger.Log($"Could not get active courses for userId {userId}", Category.Exception, Priority.Medium, GetType());
             }
 
             if (string.IsNullOrEmpty(_tokenManager.GetQuatetroRoleToken()))
