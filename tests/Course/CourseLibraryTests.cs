@@ -102,6 +102,19 @@ namespace BriraTix.Tests.CourseLibrary
             Assert.Equal(-1, menuTree.FindName("echo", tree));
         }
 
+        [Fact]
+        public void A_category_without_a_translation_list_is_saved_with_the_others()
+        {
+            new DbCategory(_db.Get<ICourseRepository>(), new RecordingLogger()).SaveToDb(new[]
+            {
+                new Rest.Category { id = 1, name = "Safety", order = 1, translated_names = new List<Rest.Translation> { new() { locale = "de-DE", name = "Sicherheit" } } },
+                new Rest.Category { id = 2, name = "Welding", order = 2 }
+            });
+
+            Assert.Equal(new[] { "Safety", "Welding" }, _db.Column("select Name from CourseCategories order by Id"));
+            Assert.Equal("Sicherheit", _db.Get<ICourseRepository>().GetTranslatedCategoryByName("de-DE", "Safety"));
+        }
+
         private static Rest.LearningPlan Plan(int id, string name, DateTime? end, int? graceDays, params (string Locale, string Name)[] translations) => new()
         {
             id = id,
