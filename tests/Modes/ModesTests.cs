@@ -83,6 +83,21 @@ namespace BriraTix.Tests.Modes
             Assert.Empty(_logger.Entries);
         }
 
+        [Fact]
+        public void Applying_the_list_with_no_language_chosen_keeps_the_start_up_locale()
+        {
+            var config = new MemoryConfig { StartupLocale = "en-US" };
+            var list = new ShowLanguageListViewModel(new NoChildWindow(), config, _logger, new LocalizationService(new EventAggregator(), null));
+            var applied = new List<string>();
+            list.Applied += applied.Add;
+
+            list.SelectedLanguage = null;
+            list.ApplyCommand.Execute(null);
+
+            Assert.Equal("en-US", config.StartupLocale);
+            Assert.Empty(applied);
+        }
+
         /// <summary>No child window is open: the list's window is closed by nothing.</summary>
         private sealed class NoChildWindow : IContainerProvider
         {
