@@ -100,7 +100,7 @@ namespace BriraTix.User.Commands
                         var confirmFlag = false;
                         // Only a mouse-enrolled set, judged by its first user, is offered for
                         // removal. Enrolled clicker users stay and are skipped below.
-                        if (usersEnrolledList.Count > 0 && usersEnrolledList.First().Remote.ToUpper() == "M")
+                        if (usersEnrolledList.Count > 0 && usersEnrolledList.First().Remote?.ToUpper() == "M")
                         {
                             if (WPFMessageBox.Show(_msgFile.getMessage("UsersUnEnrollConfirm"),
                             @"", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
