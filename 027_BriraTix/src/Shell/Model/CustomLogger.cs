@@ -137,9 +137,9 @@ namespace BriraTix.Shell.Model
         private string GetLogPath()
         {
             string defaultDataPath = Environment.GetEnvironmentVariable("ProgramData") + @"\Alchemy Systems\Quatetro\DATA";
-            // The default applies only when the key exists without a DataPath value. For example,
+            // The default applies when the key or its DataPath value is missing. For example,
             // DataPath D:\Data gives D:\Data\LOGS\LogEvents.txt.
-            return Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Alchemy Systems\QUATETRO\", "DataPath", defaultDataPath)?.ToString() + @"\LOGS\LogEvents.txt";
+            return (Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Alchemy Systems\QUATETRO\", "DataPath", defaultDataPath)?.ToString() ?? defaultDataPath) + @"\LOGS\LogEvents.txt";
         }
     }
 }
