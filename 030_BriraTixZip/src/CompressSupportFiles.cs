@@ -49,9 +49,9 @@ public class CompressSupportFiles : ICompressSupportFiles
     {
         // The ProgramData path is only the fallback passed to Registry.GetValue; a DataPath value
         // under LocalRoot overrides it. If the QUATETRO key itself is missing, GetValue returns null
-        // and ToString throws.
+        // and the fallback is used.
         var appDataRoot = $@"{Environment.GetEnvironmentVariable("ProgramData")}\Alchemy Systems\Quatetro\DATA";
-        var dirLocation = Registry.GetValue(LocalRoot, "DataPath", appDataRoot).ToString();
+        var dirLocation = Registry.GetValue(LocalRoot, "DataPath", appDataRoot)?.ToString() ?? appDataRoot;
         
         // The old archive is removed first, so ZipFile.Create starts a new file instead of meeting
         // a leftover one from an earlier run.
