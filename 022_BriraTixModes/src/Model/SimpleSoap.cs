@@ -297,8 +297,8 @@ namespace BriraTix.Modes.Model
             string[] hdrs = {
                 @"Accept-Encoding", @"xsd:string", Decoding,
                 @"worksite", @"xsd:string", Worksite,
-                @"user", @"xsd:string", UserID,
-                @"password", @"xsd:string", Password,
+                @"user", @"xsd:string", System.Security.SecurityElement.Escape(UserID),
+                @"password", @"xsd:string", System.Security.SecurityElement.Escape(Password),
                 @"MAC_address", @"xsd:string", MacAddress,
                  @"computerName", @"xsd:string", MachineName,
                 @"OSVersion", @"xsd:string", OperatingSystem,
@@ -309,8 +309,8 @@ namespace BriraTix.Modes.Model
             for (var n = 0; n < hdrs.Length; n += 3)
             {
                 validRequest = validRequest + "<" + hdrs[n] + @" xsi:type=" + Quote + hdrs[n + 1] + Quote + ">";
-                // Values are inserted unescaped, so any markup characters must already be escaped
-                // by the caller.
+                // Values other than user and password are inserted unescaped, so any markup
+                // characters must already be escaped by the caller.
                 validRequest = validRequest + ("" + hdrs[n + 2] + "");
                 validRequest = validRequest + "</" + hdrs[n] + ">";
             }
