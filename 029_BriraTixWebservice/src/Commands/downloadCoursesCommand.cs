@@ -62,12 +62,14 @@ namespace BriraTix.Webservice.Commands
 
         public void Execute(object param)
         {
+            IAutomaticCourseUpdates autoUpdater = null;
             try
             {
                 // Automatic course downloads stay off while this command runs. They are switched
                 // back on at 284 when the worker completes normally, or at 341 when a waited-for
                 // automatic update finishes.
-                _containerProvider.Resolve<IAutomaticCourseUpdates>().ExecuteAutomaticCourseDownloads = false;
+                autoUpdater = _containerProvider.Resolve<IAutomaticCourseUpdates>();
+                autoUpdater.ExecuteAutomaticCourseDownloads = false;
                 _webViewModel.WebserviceDownloadSubTitle = _sisMsg.getMessage("CheckingManager");
 
                 //If either the proxyUser OR the proxyPassword is null then display authentication dialog
@@ -77,6 +79,7 @@ namespace BriraTix.Webservice.Commands
                     // The resolved command is handed to the web service as its invoking command
                     // before the authentication dialog runs. Execute then returns without
                     // downloading.
+                    autoUpdater.ExecuteAutomaticCourseDownloads = true;
                     _ws.InvokingCommand = (ICommand)_containerProvider.Resolve<IDownloadCoursesCommand>();
                     var ic = _containerProvider.Resolve<IWebserviceProxyAuthenticationViewCommand>();
                     ic.Execute(null);
@@ -88,6 +91,7 @@ namespace BriraTix.Webservice.Commands
                 _lmsStatusVm.CheckNetConnectivity();
                 if (_lmsStatusVm.isRemoteServer && !_lmsStatusVm.isProxyConnected)
                 {
+                    autoUpdater.ExecuteAutomaticCourseDownloads = true;
                     _ws.InvokingCommand = (ICommand)_containerProvider.Resolve<IDownloadCoursesCommand>();
                     var ic = _containerProvider.Resolve<IWebserviceProxyAuthenticationViewCommand>();
                     ic.Execute(null);
@@ -122,6 +126,7 @@ namespace BriraTix.Webservice.Commands
                             }
                         }
                     });
+                    autoUpdater.ExecuteAutomaticCourseDownloads = true;
                     return;
                 }
 
@@ -187,6 +192,7 @@ namespace BriraTix.Webservice.Commands
             catch (Exception ex)
             {
                 _customLogger.LogException(ex);
+                if (autoUpdater != null) autoUpdater.ExecuteAutomaticCourseDownloads = true;
             }
         }
 
