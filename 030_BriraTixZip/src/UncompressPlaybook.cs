@@ -76,8 +76,7 @@ namespace BriraTix.Zip
                 _customLogger.Log("QUATETRO tracker -- Before zip.ExtractAll: " + unzipFolderLocation + "\\" + Path.GetDirectoryName(courseName), Category.Info, Priority.Low);
 
                 var eventAggregator = _containerProvider.Resolve<IEventAggregator>();
-                // Extraction failures never reach the caller: a too-long path shows the user an
-                // error box, any other exception is only logged.
+                // Extraction failures never reach the caller: each shows the user an error box.
                 try
                 {
                     Model.ZipUtils.ExtractToTarget(filePath, unzipFolderLocation);
@@ -99,10 +98,19 @@ namespace BriraTix.Zip
                 catch (Exception ex)
                 {
                     _customLogger.LogExceptionMessage(ex);
+
+                    eventAggregator.GetEvent<MessageEvent>().Publish(new Message
+                    {
+                        CreatedDateTime = DateTime.Now,
+                        InformationalMessage = ex.Message,
+                        MessageBoxButton = MessageBoxButton.OK,
+                        MessageBoxImage = MessageBoxImage.Error
+                    });
+                    return;
                 }
 
-                // This line is written even when extraction threw, so it does not prove the course
-                // was unpacked.
+                // This line is written even when a too-long path stopped extraction, so it does
+                // not prove the course was unpacked.
                 _customLogger.Log("QUATETRO tracker -- After zip.ExtractAll. Playbook file unzipped", Category.Info, Priority.Low);
                 return;
             }
