@@ -82,6 +82,19 @@ namespace BriraTix.Tests.Webservice
         }
 
         [Fact]
+        public async Task A_manager_whose_id_holds_an_ampersand_downloads_the_worksite_learners()
+        {
+            await using var player = await LearnersPlayer(PlayerCloud.Password);
+            player.Config.Values["//webservices//userid"] = "north&south.manager";
+            player.Cloud.Write("accounts.json", $"[{{\"username\":\"north&south.manager\",\"password\":\"{PlayerCloud.Password}\"}}]");
+            new LmsAdminRefreshSimpleSoap().RefreshLmsSettings(player.Container);
+
+            player.Get<IDownloadUsers>().GetUsers();
+
+            Assert.Equal(new[] { "E1", "E2" }, player.Get<IStudentRepository>().GetStudents().Select(s => s.StudentNumber).Order());
+        }
+
+        [Fact]
         public async Task The_stored_facilitator_stays_marked_after_a_learners_download()
         {
             await using var player = await LearnersPlayer(PlayerCloud.Password);
