@@ -226,12 +226,12 @@ namespace BriraTix.Tests.Data
                 INSERT INTO Is_In_Group (User_GroupID, UserID, UserRemote) VALUES (1, 4, 'R7');
                 UPDATE Version SET VersionNumber = '8.02.017';");
 
-            _db.Get<IUpdateSQLiteDatabase>().UpdateIfNeeded();
+            Assert.ThrowsAny<Exception>(() => _db.Get<IUpdateSQLiteDatabase>().UpdateIfNeeded());
 
             var tables = _db.Column("select name from sqlite_master where type = 'table'");
             var groupNumbers = _db.Column("select StudentNumber from Is_In_Group");
             // 8.4.0 decrypts and re-encrypts the learner details: the seeded plain values are no ciphertext, and off
-            // Windows the machine key container is absent too. Its failure undoes every step.
+            // Windows the machine key container is absent too. Its failure undoes every step and reaches the caller.
             Assert.Equal(new[] { "8.02.017" }, _db.Column("select VersionNumber from Version"));
             Assert.DoesNotContain("DownloadedCourses", tables);
             Assert.Equal(new string[] { null }, groupNumbers);
