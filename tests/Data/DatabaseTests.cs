@@ -184,6 +184,29 @@ namespace BriraTix.Tests.Data
         }
 
         [Fact]
+        public void A_course_the_library_does_not_hold_has_no_name()
+        {
+            var courses = _db.Get<ICourseRepository>();
+            courses.AddCoursesIncludeFiles(new[] { new Course { CourseID = "FORK-en", Type = "scb", Name = "Fork", CourseFiles = { CourseID = "FORK-en" } } });
+
+            Assert.Null(courses.GetCourseName("LIFT", "en", "en_US"));
+        }
+
+        [Fact]
+        public void A_course_names_its_parent_in_the_asked_locale_else_by_the_parent_name()
+        {
+            var parent = new Parent { ParentID = 5, ParentCode = "P5", ParentName = "Forklifts", IsCompanySpecific = 0 };
+            parent.TranslatedParents.Add(new TranslatedParents { Locale = "es-mx", Name = "Montacargas" });
+            parent.TranslatedParents.Add(new TranslatedParents { Locale = "fr-ca", Name = "Chariots" });
+            _db.Get<IParentRepository>().SaveParents(new[] { parent });
+            var courses = _db.Get<ICourseRepository>();
+            courses.AddCoursesIncludeFiles(new[] { new Course { CourseID = "FORK", Type = "scb", Name = "Fork", ParentID = 5, IsCompanySpecific = 0, CourseFiles = { CourseID = "FORK" } } });
+
+            Assert.Equal("Chariots", courses.GetTranslatedParentName("fr-ca", "FORK"));
+            Assert.Equal("Forklifts", courses.GetTranslatedParentName("de-de", "FORK"));
+        }
+
+        [Fact]
         public void Tests_are_stored_with_questions_and_answers_and_read_back_as_one_tree()
         {
             _db.Get<ICourseRepository>().AddCoursesIncludeFiles(new[]
