@@ -110,9 +110,9 @@ namespace BriraTix.Tests.Shell
         /// command's interface, which the Shell or a module of the catalog registers.
         /// </summary>
         [Theory]
-        [InlineData("012_BriraTixControlPanel/src/View/ControlPanelView.xaml", "BriraTix.ControlPanel.ViewModel.ControlPanelViewModel")]
-        [InlineData("020_BriraTixMain/src/View/MainMenuIconsView.xaml", "BriraTix.Main.ViewModel.MainViewModel")]
-        [InlineData("020_BriraTixMain/src/View/MainView.xaml", "BriraTix.Main.ViewModel.MainViewModel")]
+        [InlineData("BriraTix.ControlPanel/src/View/ControlPanelView.xaml", "BriraTix.ControlPanel.ViewModel.ControlPanelViewModel")]
+        [InlineData("BriraTix.Main/src/View/MainMenuIconsView.xaml", "BriraTix.Main.ViewModel.MainViewModel")]
+        [InlineData("BriraTix.Main/src/View/MainView.xaml", "BriraTix.Main.ViewModel.MainViewModel")]
         public void Every_button_of_the_screen_runs_a_command_that_is_registered(string view, string viewModel)
         {
             var registered = RegisteredBeforeTheModules();
