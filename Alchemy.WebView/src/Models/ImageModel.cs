@@ -2,12 +2,13 @@ using Alchemy.WebView.Interfaces;
 
 namespace Alchemy.WebView.Models;
 
-/// <summary>
-/// Image source with its alternative text.
-/// </summary>
 public class ImageModel : IImage
 {
-    public string Src { get; set; }
+    /// <summary>
+    /// Extra to IImage; lets the image kind travel with Src and Alt.
+    /// </summary>
+    public string Type { get; set; }
 
+    public string Src { get; set; }
     public string Alt { get; set; }
 }

@@ -1,93 +1,170 @@
-using System.Text;
-using System.Xml;
-using System.Xml.Serialization;
 using BriraTix.Core.Interface;
 using BriraTix.Reports.Model;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml.Serialization;
 
-namespace BriraTix.Reports.Module;
-
-/// <summary>
-///     Service class that reads in the input XML file and parses it into a data structure.
-/// </summary>
-public class XmlDataFileSerializer : IXmlDataFileSerializer
+namespace BriraTix.Reports.Module
 {
-    /// <summary>
-    /// Checks if the courseresults contain any records or if it is empty
-    /// </summary>
-    /// <param name="courseResults"> courseResults, which we want to make a row of.</param>
-    /// <returns> bool, which makes sure the courseResult isn't empty</returns>
-    public bool notEmptyCourseResults(CourseResults courseResults)
+    public class XmlDataFileSerializer : IXmlDataFileSerializer
     {
-        // A CourseResults whose Result array is null makes this throw; this method does not treat
-        // null as empty.
-        if (courseResults.Result.Length >0) return true;
-        return false;
-    }
+        private readonly IXmlLinq _xmlLinq;
+        /// <summary>
+        /// The pattern needs at least one non-digit before the first eight digits, so a file name
+        /// that starts with a digit never yields a date.
+        /// </summary>
+        private static readonly Regex PathDateRegex = new Regex(@"^[^0-9]+([0-9]{8}).*$", RegexOptions.Compiled);
 
-    /// <summary>
-    ///     Opens an XML file and parses out the required information, returning it as an array of <see cref="ExcelRow" />.
-    /// </summary>
-    /// <param name="path">Path to the input file.</param>
-    /// <returns>Array of <see cref="ExcelRow" />.</returns>
-    public IEnumerable<ExcelRow> Deserialize(string path)
-    {
-        CourseResults[] courses;
-        XmlSerializer   s = new XmlSerializer(typeof(CourseResults[]));
-        // The input is read as UTF-16; a file in another encoding will not parse.
-        using (var r = new StreamReader(path, Encoding.Unicode))
-        using (var xr = new SystemTextXMLReader(r))
-            courses = (CourseResults[]) s.Deserialize(xr);
+        public XmlDataFileSerializer(IXmlLinq xmlLinq)
+            => _xmlLinq = xmlLinq;
 
-        // Joins each result to the course user with the same UserID within the same course. A user
-        // listed twice produces duplicate rows, and a result with no matching user produces no
-        // row.
-        return from c in courses
-               where notEmptyCourseResults(c)
-               from r in c.Result
-               from p in c.CourseUsers
-               where c.CourseID == r.CourseID && r.UserID == p.UserID
-               select new ExcelRow
-               {
-                   CourseName = c.CourseName,
-                   CourseCode = c.CourseCode,
-                   Facilitator = p.CourseFacilitator ? "Yes" : "No",
-                   StartTime = r.StartDateTime,
-                   EndTime = r.EndDateTime,
-                   Language = c.CourseLanguage,
-                   UserID = r.UserID,
-                   FirstName = r.FirstName,
-                   LastName = r.LastName,
-                   Score = (float?)r.ScaledScore
-               };
+        public string XmlDirectory { get; set; }
+
+        /// <summary>
+        /// Returns null when no eight-digit run is found; an impossible month or day such as 13
+        /// makes the DateTime constructor throw.
+        /// </summary>
+        private DateTime? ExtractDate(string path)
+        {
+            var match = PathDateRegex.Match(Path.GetFileName(path));
+            if (!match.Success) return null;
+            var extracted = match.Groups[1].Value;
+            var year = int.Parse(extracted.Substring(0, 4));
+            var month = int.Parse(extracted.Substring(4, 2));
+            var day = int.Parse(extracted.Substring(6, 2));
+            return new DateTime(year, month, day);
+        }
+
+        /// <summary>
+        /// Keys are the text before the first comma; within a group, ids with a comma sort by their
+        /// second part, and others by the whole id.
+        /// </summary>
+        private Dictionary<string, Question[]> CreateQuestionLookup(TrainingRecord xmlDataFile)
+        {
+            var assessment = (xmlDataFile.Assessments ?? Enumerable.Empty<Assessment>()).FirstOrDefault();
+            if (assessment == null)
+                return new Dictionary<string, Question[]>();
+
+            return assessment.Questions
+                .Where(x => x.Graded)
+                .GroupBy(x => x.Major)
+                .OrderBy(x => x.Key)
+                .ToDictionary(
+                    g => g.Key,
+                    g => g.OrderBy(x => x.Id.Contains(",") ? x.Minor : x.Id).ToArray());
+        }
+
+        /// <summary>
+        /// Answers with the same key are rejected by ToDictionary and throw, both per major group
+        /// and per minor key.
+        /// </summary>
+        private Dictionary<string, Dictionary<string, Answer>> CreateAnswerLookup(Student student)
+        {
+            var assessmentResult = (student.AssessmentResults ?? Enumerable.Empty<AssessmentResult>()).FirstOrDefault();
+            if (assessmentResult == null)
+                return new Dictionary<string, Dictionary<string, Answer>>();
+
+            return assessmentResult.Answers
+                .GroupBy(x => x.Major)
+                .ToDictionary(
+                    g => g.Key,
+                    g => g.ToDictionary(
+                        x => x.Question.Contains(",") ? x.Minor: x.Question,
+                        x => x));
+        }
+
+        /// <summary>
+        /// With no graded questions every student scores 1; a student with no answers scores 0.
+        /// </summary>
+        private double? CalculateScore(TrainingRecord xmlDataFile, Student student)
+        {
+            var questions = CreateQuestionLookup(xmlDataFile);
+            if (questions.Count < 1)
+                return 1;
+
+            var answers = CreateAnswerLookup(student);
+            if (answers.Count < 1)
+                return 0;
+
+            var correct = 0;
+
+            // Each major group counts once at most: the first matching answer breaks out, so three
+            // groups with two right give 2 / 3 ≈ 0.67.
+            foreach (var questionPair in questions)
+            {
+                if(answers.TryGetValue(questionPair.Key, out var minorAnswers))
+                {
+                    foreach(var question in questionPair.Value)
+                    {
+                        if(minorAnswers.TryGetValue(question.Id.Contains(",") ? question.Minor : question.Id, out var answer))
+                        {
+                            if(answer.Value == question.Answer)
+                            {
+                                correct++;
+                                break;
+                            }
+                        }
+                    }
+                }
+            }
+
+            return correct / (double)questions.Count;
+        }
+
+        private IEnumerable<ExcelRow> ProcessXmlFile(string path, DateTime startDate, DateTime endDate)
+        {
+            // A file with no date in its name becomes MinValue, so it falls outside any real range
+            // and is skipped before it is parsed.
+            var date = (ExtractDate(path) ?? DateTime.MinValue).Date;
+            if (date < startDate.Date || date > endDate.Date)
+                yield break;
+
+            TrainingRecord xmlDataFile;
+
+            var xmlDoc = _xmlLinq.LoadXml(path);
+            // A file that cannot be read or decrypted gives no rows instead of ending the report.
+            if (xmlDoc?.Root == null)
+                yield break;
+            var mySerializer = new XmlSerializer(typeof(TrainingRecord));
+            // The whole document is loaded first and the root element is then deserialized.
+            using (var reader = xmlDoc.Root.CreateReader())
+                xmlDataFile = (TrainingRecord)mySerializer.Deserialize(reader);
+            if (xmlDataFile.Students == null)
+                yield break;
+
+            foreach (var student in xmlDataFile.Students)
+            {
+                // Every student in one file shares the course, facilitator, times and language of
+                // that file.
+                var excelRow = new ExcelRow()
+                {
+                    CourseName = xmlDataFile.QuatetroModule.Name,
+                    CourseCode = xmlDataFile.QuatetroModule.CourseCode,
+                    Facilitator = $"{xmlDataFile.Facilitator.FirstName} {xmlDataFile.Facilitator.LastName}",
+                    StartTime = xmlDataFile.StartTime,
+                    EndTime = xmlDataFile.EndTime,
+                    Language = xmlDataFile.Language,
+                    UserID = student.UniqueID,
+                    FirstName = student.FirstName,
+                    LastName = student.LastName,
+                    Score = CalculateScore(xmlDataFile, student)
+                };
+
+                yield return excelRow;
+            }
+        }
+
+        /// <summary>
+        /// Results are lazy: files are read only as the rows are enumerated, and each enumeration
+        /// reads them again.
+        /// </summary>
+        public IEnumerable<ExcelRow> CreateExcelRows(DateTime startDate, DateTime endDate)
+        {
+            return Directory.GetFiles(XmlDirectory, "*.xml")
+                .SelectMany(x => ProcessXmlFile(x, startDate, endDate));
+        }
     }
 }
-
-#region SystemTextXMLReader
-
-/// <summary>
-///     Decorator class for <see cref="XmlReader" /> that resolves fixed namespaces for known prefixes.
-/// </summary>
-internal class SystemTextXMLReader : XmlTextReader
-{
-    public SystemTextXMLReader(TextReader txtReader) : base(txtReader)
-    {
-        // DTDs are refused, so an input carrying a DOCTYPE throws instead of being processed.
-        DtdProcessing = DtdProcessing.Prohibit;
-    }
-
-    /// <summary>
-    /// Fixed namespaces are returned for these two prefixes even if the document does not declare
-    /// them; any other prefix resolves normally.
-    /// </summary>
-    public override string? LookupNamespace(string prefix)
-    {
-        return prefix switch
-               {
-                   "xsi" => "http://www.w3.org/2001/XMLSchema-instance",
-                   "schemaLocation" => "http://elearning.example/schemas/ExternalMarks_v1p0 ./CourseResults.xsd",
-                   _ => base.LookupNamespace(prefix)
-               };
-    }
-}
-
-#endregion

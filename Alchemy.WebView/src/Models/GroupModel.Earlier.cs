@@ -1,15 +1,18 @@
-using Alchemy.WebView.Interfaces;
 using System.Collections.Generic;
+using Alchemy.WebView.Interfaces;
 
 namespace Alchemy.WebView.Models;
 
 /// <summary>
-/// Slides starts as an empty list rather than null, so it can be appended to without a check.
+/// A named group of slides in course order.
 /// </summary>
 public class GroupModel : IGroup
 {
     public string Id { get; set; }
+
     public string Name { get; set; }
+
     public string Description { get; set; }
-    public List<SlideModel> Slides { get; set; } = new List<SlideModel>();
+
+    public List<SlideModel> Slides { get; set; }
 }
