@@ -89,13 +89,13 @@ namespace BriraTix.Connection
             validRemotes.Add(friendlynum,new Remote(friendlynum, remotemacid,remoteBattery));
         }
 
-        public void WriteCodesFile(RemotesList xxx)
+        public void WriteCodesFile(RemotesList remotes)
         {
             try
             {
                 StringBuilder sb = new StringBuilder();
 
-                foreach (Remote myItem in xxx)
+                foreach (Remote myItem in remotes)
                 {
                     // Each line is written as the number, then the address joined with each of
                     // these six suffixes, then the battery code. ReadCodesFile takes the first 8
@@ -253,37 +253,37 @@ namespace BriraTix.Connection
         {
             try
             {
-                string remonotes;
+                string line;
                 StringReader strReader = new StringReader(fileTextObject.readFile());
                 bool fileisgood = true;
-                bool empty1 = false;
+                bool blankLineFound = false;
                 while (true)
                 {
-                    remonotes = strReader.ReadLine();
-                    if (remonotes == null)
+                    line = strReader.ReadLine();
+                    if (line == null)
                     {
                         break;
                     }
                     try
                     {
-                        // A blank line, or one equal to the fixed placeholder row, sets empty1,
+                        // A blank line, or one equal to the fixed placeholder row, sets blankLineFound,
                         // which makes the file get backed up and rewritten.
-                        if (!String.IsNullOrEmpty(remonotes.Trim()) && remonotes != "0\tA5A5A5\tA5A5B5\tA5A5C5\tA5A5D5\tA5A5E5\tA5A5F5")
+                        if (!String.IsNullOrEmpty(line.Trim()) && line != "0\tA5A5A5\tA5A5B5\tA5A5C5\tA5A5D5\tA5A5E5\tA5A5F5")
                         {
 
                             char tabDel = '\t';
-                            string[] splitString = remonotes.Split(tabDel);
+                            string[] splitString = line.Split(tabDel);
                             //add a tab character to the last item in the Enum
                             //if there are 7 items in the list then we critically need to add a tab character to the end
-                            if (splitString.Length == 7) { remonotes += "\t"; }
-                            splitString = remonotes.Split(tabDel);
+                            if (splitString.Length == 7) { line += "\t"; }
+                            splitString = line.Split(tabDel);
 
-                            bool num;
+                            bool isNumber;
                             int n;
-                            num = int.TryParse(splitString[0], out n);
+                            isNumber = int.TryParse(splitString[0], out n);
                             // Numbers must be between 1 and 256. Any other number marks the file
                             // malformed, but the loop keeps reading the lines that follow.
-                            if (num && n > 0 && n <= 256)
+                            if (isNumber && n > 0 && n <= 256)
                             {
                                 // Keys here are strings, but addItemToRemoteList and
                                 // FindNextFriendlyAvailable use ints, so these entries do not
@@ -299,7 +299,7 @@ namespace BriraTix.Connection
                                 fileisgood = false;
                             }
                         }
-                        else empty1 = true;
+                        else blankLineFound = true;
                     }
                     catch (Exception ex9)
                     {
@@ -309,7 +309,7 @@ namespace BriraTix.Connection
                     }
                 }
                 //if the file is malformed 
-                if (fileisgood == false || empty1 == true)
+                if (fileisgood == false || blankLineFound == true)
                 {
                     // The copy goes next to the original, named with a timestamp such as
                     // Rf_CodesMALFORMED_05-Mar-2024 14.02.11.txt. Copying runs before rewriting,

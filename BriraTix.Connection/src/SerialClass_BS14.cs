@@ -165,8 +165,8 @@ namespace BriraTix.Connection
         {
             _containerProvider = containerProvider;
             var module = _containerProvider.Resolve<IQuatetroConfig>();
-            string portNum = module.getConfigValue("//training_module//selfservice_mode");
-            if (portNum.Equals("yes", StringComparison.InvariantCultureIgnoreCase))
+            string selfServiceMode = module.getConfigValue("//training_module//selfservice_mode");
+            if (selfServiceMode.Equals("yes", StringComparison.InvariantCultureIgnoreCase))
             {
                 return;
             }
@@ -1059,13 +1059,13 @@ namespace BriraTix.Connection
         }
 
         /// <summary>
-        /// Sets when the next command may be sent: now plus timez milliseconds. Each command calls
+        /// Sets when the next command may be sent: now plus that many milliseconds. Each command calls
         /// this after its reply wait, so the gap adds to the wait time passed to WriteReadCommand.
         /// </summary>
-        public void SetBasestationWaitTimer(int timez)
+        public void SetBasestationWaitTimer(int milliseconds)
         {
             DateTime now = System.DateTime.Now;
-            BasestationDelayTime = now.AddMilliseconds(timez);
+            BasestationDelayTime = now.AddMilliseconds(milliseconds);
         }
         #endregion
         #region Keep Alive Timer Methods

@@ -42,14 +42,14 @@ namespace BriraTix.CourseConfig.Model
         public IEnumerable<Icourse_config> LoadConfigs(IEnumerable<string> downloadedBuiltInCourses = null)
         {
             var pluginList = new List<Icourse_config>();
-            var modPluSdri = _quatetroRegistry.ModuleLocation;
+            var moduleLocation = _quatetroRegistry.ModuleLocation;
             // Runs before the scan so that old single "xml" folders are already copied into
             // per-locale "xml_" folders when ReadConfig looks for them.
             ConvertOldCourses();
 
             try
             {
-                var moduleDirectory = new DirectoryInfo(modPluSdri);
+                var moduleDirectory = new DirectoryInfo(moduleLocation);
                 if (!moduleDirectory.Exists)
                 {
                     // A missing module folder is created, so a first run yields an empty list
@@ -68,19 +68,19 @@ namespace BriraTix.CourseConfig.Model
                 foreach (var directory in courseDirectories)
                 {
                     Icourse_config cc;
-                    string thePluDir;
+                    string courseDirectory;
 
                     // Every folder except UAAMX and UAMX is read as a built-in course with
                     // "xml_<locale>" folders; those two use the single "xml" folder layout.
                     if (directory.Name != "UAAMX" && directory.Name != "UAMX")
                     {
-                        thePluDir = modPluSdri + "\\" + directory.Name;
-                        cc = ReadConfig(true, thePluDir);
+                        courseDirectory = moduleLocation + "\\" + directory.Name;
+                        cc = ReadConfig(true, courseDirectory);
                     }
                     else
                     {
-                        thePluDir = modPluSdri + "\\" + directory.Name;
-                        cc = ReadConfig(false, thePluDir);
+                        courseDirectory = moduleLocation + "\\" + directory.Name;
+                        cc = ReadConfig(false, courseDirectory);
                     }
 
                     // Folders whose config cannot be read come back as null and are left out of
@@ -92,9 +92,9 @@ namespace BriraTix.CourseConfig.Model
                         // The cover is still looked up in the "xml" folder, which
                         // ConvertOldCourses deletes for converted built-in courses, so those fall
                         // back to the default image.
-                        if (File.Exists(thePluDir + "\\xml\\course.jpg"))
+                        if (File.Exists(courseDirectory + "\\xml\\course.jpg"))
                         {
-                            imgUri.UriSource = new Uri(thePluDir + "\\xml\\course.jpg", UriKind.Absolute);
+                            imgUri.UriSource = new Uri(courseDirectory + "\\xml\\course.jpg", UriKind.Absolute);
                         }
                         else
                         {
@@ -114,7 +114,7 @@ namespace BriraTix.CourseConfig.Model
                 // An IOException shows an error message and shuts the application down when the
                 // user replies, yet the method still returns the courses gathered so far.
                 var message =
-                    $"Player cannot be opened.{Environment.NewLine}There is a problem reading the course configuration files in {modPluSdri}.";
+                    $"Player cannot be opened.{Environment.NewLine}There is a problem reading the course configuration files in {moduleLocation}.";
 
                 _customLogger.Log(message, Category.Exception, Priority.Medium);
                 _customLogger.LogException(ex);
@@ -145,11 +145,11 @@ namespace BriraTix.CourseConfig.Model
         /// date the course was published, name of course, code, author, duration, locale variations and course questions
         /// </summary>
         /// <param name="isBuiltInCourse">Course is found in the course library</param>
-        /// <param name="modPluSdri">Specific directory to the module</param>
+        /// <param name="courseDirectory">Specific directory to the module</param>
         /// <returns>
         /// course_config file containing data about a specific module
         /// </returns>
-        public Icourse_config ReadConfig(bool isBuiltInCourse, string modPluSdri)
+        public Icourse_config ReadConfig(bool isBuiltInCourse, string courseDirectory)
         {
             string filePath;
             List<string> locales = null;
@@ -159,20 +159,20 @@ namespace BriraTix.CourseConfig.Model
                 if (isBuiltInCourse)
                 {
                     //get list of available locales
-                    locales = GetLocales(modPluSdri);
+                    locales = GetLocales(courseDirectory);
 
                     // The first "xml_" folder found supplies the shared course fields; with no
                     // "xml_" folder the index throws and the catch below returns null.
-                    filePath = modPluSdri + "\\xml_" + locales[0] + "\\config.xml";
+                    filePath = courseDirectory + "\\xml_" + locales[0] + "\\config.xml";
                 }
                 else
                 {
-                    filePath = modPluSdri + "\\xml\\config.xml";
+                    filePath = courseDirectory + "\\xml\\config.xml";
                 }
             }
             catch (Exception)
             {
-                _customLogger.Log($"Attempted to load config.xml but it was not found at {modPluSdri}.", Category.Warn, Priority.Low);
+                _customLogger.Log($"Attempted to load config.xml but it was not found at {courseDirectory}.", Category.Warn, Priority.Low);
                 return null;
             }
 
@@ -201,22 +201,22 @@ namespace BriraTix.CourseConfig.Model
 
             // All descendants are searched, so the first element with a matching local name wins
             // at any depth and in any namespace.
-            var axu = config != null ? config.Descendants().ToList() : null;
+            var elements = config != null ? config.Descendants().ToList() : null;
 
-            var oldConfig = axu?.FirstOrDefault(m => m.Name.LocalName == "ToolsVersion");
+            var oldConfig = elements?.FirstOrDefault(m => m.Name.LocalName == "ToolsVersion");
             cc = new course_config
             {
-                Version = axu?.FirstOrDefault(m => m.Name.LocalName == "version")?.Value,
+                Version = elements?.FirstOrDefault(m => m.Name.LocalName == "version")?.Value,
                 ToolsVersion = oldConfig?.Attribute("version")?.Value ?? oldConfig?.Value,
-                Date = axu?.FirstOrDefault(m => m.Name.LocalName == "date")?.Value,
-                Name = axu?.FirstOrDefault(m => m.Name.LocalName == "name")?.Value,
-                Code = axu?.FirstOrDefault(m => m.Name.LocalName == "code")?.Value,
-                Questions = axu?.FirstOrDefault(m => m.Name.LocalName == "questions")?.Value,
-                Author = axu?.FirstOrDefault(m => m.Name.LocalName == "author")?.Value,
-                Duration = axu?.FirstOrDefault(m => m.Name.LocalName == "duration")?.Value,
-                DefaultLocale = axu.Any(m => m.Name.LocalName == "platformVersion")
-                                ? axu?.FirstOrDefault(m => m.Name.LocalName == "locale")?.Value
-                                : axu?.FirstOrDefault(m => m.Name.LocalName == "defaultlocale")?.Value
+                Date = elements?.FirstOrDefault(m => m.Name.LocalName == "date")?.Value,
+                Name = elements?.FirstOrDefault(m => m.Name.LocalName == "name")?.Value,
+                Code = elements?.FirstOrDefault(m => m.Name.LocalName == "code")?.Value,
+                Questions = elements?.FirstOrDefault(m => m.Name.LocalName == "questions")?.Value,
+                Author = elements?.FirstOrDefault(m => m.Name.LocalName == "author")?.Value,
+                Duration = elements?.FirstOrDefault(m => m.Name.LocalName == "duration")?.Value,
+                DefaultLocale = elements.Any(m => m.Name.LocalName == "platformVersion")
+                                ? elements?.FirstOrDefault(m => m.Name.LocalName == "locale")?.Value
+                                : elements?.FirstOrDefault(m => m.Name.LocalName == "defaultlocale")?.Value
             };
 
             foreach (var loc in locales)
@@ -226,7 +226,7 @@ namespace BriraTix.CourseConfig.Model
                 cc.Locales.Add(loc);
                 try
                 {
-                    filePath = modPluSdri + "\\locale\\" + loc + "\\xml\\config.xml";
+                    filePath = courseDirectory + "\\locale\\" + loc + "\\xml\\config.xml";
 
                     XElement localeConfig;
                     try
@@ -256,7 +256,7 @@ namespace BriraTix.CourseConfig.Model
                     {
                         // Built-in courses carry a separate version per locale, read from that
                         // locale's "xml_" config.
-                        var localeVersionConfig = LoadXElement(modPluSdri + "\\xml_" + loc + "\\config.xml");
+                        var localeVersionConfig = LoadXElement(courseDirectory + "\\xml_" + loc + "\\config.xml");
                         var localeVersionValues = localeVersionConfig?.Descendants().ToList();
                         if (localeVersionValues != null)
                         {
@@ -296,20 +296,20 @@ namespace BriraTix.CourseConfig.Model
                 var localeConfig = LoadXElement(filePath);
 
 
-                var axu = localeConfig?.Descendants().ToList();
+                var elements = localeConfig?.Descendants().ToList();
 
                 var cc = new course_config
                 {
-                    Version = axu?.FirstOrDefault(m => m.Name.LocalName == "version")?.Value,
-                    Date = axu?.FirstOrDefault(m => m.Name.LocalName == "date")?.Value,
-                    Name = axu?.FirstOrDefault(m => m.Name.LocalName == "name")?.Value,
-                    Code = axu?.FirstOrDefault(m => m.Name.LocalName == "code")?.Value,
-                    Questions = axu?.FirstOrDefault(m => m.Name.LocalName == "questions")?.Value,
-                    Author = axu?.FirstOrDefault(m => m.Name.LocalName == "author")?.Value,
-                    Duration = axu?.FirstOrDefault(m => m.Name.LocalName == "duration")?.Value,
-                    DefaultLocale = axu.Any(m => m.Name.LocalName == "platformVersion")
-                                ? axu?.FirstOrDefault(m => m.Name.LocalName == "locale")?.Value
-                                : axu?.FirstOrDefault(m => m.Name.LocalName == "defaultlocale")?.Value
+                    Version = elements?.FirstOrDefault(m => m.Name.LocalName == "version")?.Value,
+                    Date = elements?.FirstOrDefault(m => m.Name.LocalName == "date")?.Value,
+                    Name = elements?.FirstOrDefault(m => m.Name.LocalName == "name")?.Value,
+                    Code = elements?.FirstOrDefault(m => m.Name.LocalName == "code")?.Value,
+                    Questions = elements?.FirstOrDefault(m => m.Name.LocalName == "questions")?.Value,
+                    Author = elements?.FirstOrDefault(m => m.Name.LocalName == "author")?.Value,
+                    Duration = elements?.FirstOrDefault(m => m.Name.LocalName == "duration")?.Value,
+                    DefaultLocale = elements.Any(m => m.Name.LocalName == "platformVersion")
+                                ? elements?.FirstOrDefault(m => m.Name.LocalName == "locale")?.Value
+                                : elements?.FirstOrDefault(m => m.Name.LocalName == "defaultlocale")?.Value
                 };
 
                 return cc;
@@ -332,10 +332,10 @@ namespace BriraTix.CourseConfig.Model
         /// Checks the module's local directories to compile a list of available locales
         /// </summary>
         /// <returns>A list of strings of locales found in the module's xml_ directories</returns>
-        protected virtual List<string> GetLocales(string modPluSdri)
+        protected virtual List<string> GetLocales(string courseDirectory)
         {
             var loc = new List<string>();
-            var moduleDirectory = new DirectoryInfo(modPluSdri);
+            var moduleDirectory = new DirectoryInfo(courseDirectory);
             if (!moduleDirectory.Exists)
             {
                 // Creates the folder if missing, in which case no locales are found.

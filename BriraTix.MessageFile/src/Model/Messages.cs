@@ -46,16 +46,16 @@ namespace BriraTix.MessageFile.Model
         /// <summary>
         /// read application translation message
         /// </summary>
-        /// <param name="strb"></param>
+        /// <param name="id"></param>
         /// <param name="uiLocale"></param>
         /// <returns></returns>
-        public string GetText(string strb, string uiLocale = null)
+        public string GetText(string id, string uiLocale = null)
         {
             // A null, empty or whitespace locale falls back to the current default rather than
             // being passed to Translations.
             if (string.IsNullOrWhiteSpace(uiLocale))
                 uiLocale = _defaultUILocale;
-            return Translations.GetText(strb, uiLocale);
+            return Translations.GetText(id, uiLocale);
         }
 
         /// <summary>

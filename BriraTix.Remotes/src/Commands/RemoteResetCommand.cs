@@ -52,15 +52,15 @@ namespace BriraTix.Remotes.Commands
 
                 bool isSingleUserExist = false;
 
-                var ics = _containerProvider.Resolve<System.Collections.ObjectModel.ObservableCollection<IDbUser>>("UsersEnrolledList");
+                var usersEnrolled = _containerProvider.Resolve<System.Collections.ObjectModel.ObservableCollection<IDbUser>>("UsersEnrolledList");
 
                 // The comparison ignores case, so "m" matches as well.
-                if (ics.Count == 1 && ics[0].Remote?.ToUpper() == "M")
+                if (usersEnrolled.Count == 1 && usersEnrolled[0].Remote?.ToUpper() == "M")
                 {
                     isSingleUserExist = true;
                 }
 
-                if (ics.Count <= 0 || isSingleUserExist)
+                if (usersEnrolled.Count <= 0 || isSingleUserExist)
                 {
                     Mouse.OverrideCursor = Cursors.Wait;
                     _serialClass.PowerOffAllRemotes();

@@ -38,24 +38,24 @@ namespace BriraTix.Remotes.Module
 
             // Four separate DisplayData objects, one per screen, so the add, identify, remove and
             // RF channel screens do not overwrite each other's headline, message or colour.
-            var custom = new DisplayData();
-            var custom2 = new DisplayData();
-            var custom3 = new DisplayData();
-            var custom4 = new DisplayData();
+            var addDisplayData = new DisplayData();
+            var identifyDisplayData = new DisplayData();
+            var removeDisplayData = new DisplayData();
+            var rfChannelDisplayData = new DisplayData();
 
             // Consumers must resolve DisplayData by one of these names; each name always returns
             // the same instance.
-            containerRegistry.RegisterInstance(custom, "DisplayData");
-            containerRegistry.RegisterInstance(custom2, "DisplayDataIdentify");
-            containerRegistry.RegisterInstance(custom3, "DisplayDataRemove");
-            containerRegistry.RegisterInstance(custom4, "DisplayDataRfChannel");
+            containerRegistry.RegisterInstance(addDisplayData, "DisplayData");
+            containerRegistry.RegisterInstance(identifyDisplayData, "DisplayDataIdentify");
+            containerRegistry.RegisterInstance(removeDisplayData, "DisplayDataRemove");
+            containerRegistry.RegisterInstance(rfChannelDisplayData, "DisplayDataRfChannel");
 
             // This resolves through the global container while registration is still running, so
             // IRemoteAddNewModel and everything its constructor resolves must already be
             // registered above this line. The single instance kept as "RemoteAdd" is separate from
             // the fresh transient ones that resolving IRemoteAddNewModel without a name returns.
-            var rinterface = ContainerLocator.Container.Resolve<IRemoteAddNewModel>();
-            containerRegistry.RegisterInstance(rinterface, "RemoteAdd");
+            var remoteAddNewModel = ContainerLocator.Container.Resolve<IRemoteAddNewModel>();
+            containerRegistry.RegisterInstance(remoteAddNewModel, "RemoteAdd");
             containerRegistry.Register<IRemoteRemoveCommand, RemoteRemoveCommand>();
             containerRegistry.Register<IRemoteRemoveViewModel, RemoteRemoveViewModel>();
             containerRegistry.Register<IRemoteResetCommand, RemoteResetCommand>();

@@ -177,8 +177,8 @@ namespace BriraTix.Remotes.ViewModel
             _addObj.addClose_Click();
 
             //Go back to the remotes management view
-            var telegateObject = _containerProvider.Resolve<IRemoteManageViewCommand>();
-            telegateObject.Execute(null);
+            var remoteManageViewCommand = _containerProvider.Resolve<IRemoteManageViewCommand>();
+            remoteManageViewCommand.Execute(null);
         }
 
         #endregion Button Click

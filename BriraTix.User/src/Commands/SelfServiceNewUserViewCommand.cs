@@ -43,15 +43,15 @@ namespace BriraTix.User.Commands
                 if (Roles.hasRole(RoleTypes.SUPERUSER))
                 {
                     childWindow.InitializeChildWindow(_containerProvider, 250, 400, true, WindowStyle.SingleBorderWindow);
-                    IRegion ewb = _regionManager.Regions["CPRegionName"];
+                    IRegion region = _regionManager.Regions["CPRegionName"];
                     // Recorded as the selected command before the form is placed in the region.
                     msgFile.SelectedCommand = _containerProvider.Resolve<INewUserViewCommand>();
                     NewUserView view = _containerProvider.Resolve<NewUserView>();
-                    if (ewb.Views.Any())
+                    if (region.Views.Any())
                     {
-                        ewb.Remove(ewb.Views.First());
+                        region.Remove(region.Views.First());
                     }
-                    ewb.Add(view);
+                    region.Add(view);
                     // Fields are reset on every open, so a reused view model shows no earlier
                     // input.
                     if (view.DataContext is INewUserViewModel vm)
@@ -88,12 +88,12 @@ namespace BriraTix.User.Commands
 
                     childWindow.InitializeChildWindow(_containerProvider, 200, 360, true, WindowStyle.SingleBorderWindow);
 
-                    IRegion ewb = _regionManager.Regions["CPRegionName"];
+                    IRegion region = _regionManager.Regions["CPRegionName"];
                     // This command is recorded before authentication loads into the shared region.
                     msgFile.SelectedCommand = _containerProvider.Resolve<ISelfServiceNewUserViewCommand>();
 
                     IViewAuthentication authView = _containerProvider.Resolve<IViewAuthentication>();
-                    authView.LoadAuthentication(ewb, _containerProvider, false);
+                    authView.LoadAuthentication(region, _containerProvider, false);
                 }
                 childWindow.PopupChildWindow(true);
             }

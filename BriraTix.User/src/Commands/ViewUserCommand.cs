@@ -336,13 +336,13 @@ namespace BriraTix.User.Commands
                         // Remote exists in RFCODES.TXT and Remote ID is to be enrolled for this user
                         Console.WriteLine(DateTime.Now.TimeOfDay + remoteFoundMsg);
                         CursorChanger.SetCursor(System.Windows.Input.Cursors.Wait);
-                        var rrSelected = _containerProvider.Resolve<IEnrollUserViewModel>().UserSelected;
-                        if (rrSelected != null)
+                        var selectedUser = _containerProvider.Resolve<IEnrollUserViewModel>().UserSelected;
+                        if (selectedUser != null)
                         {
                             // UserSelected was set by EnrollingCode before binding started, so the
                             // press is written to the participant chosen in Execute.
-                            rrSelected.Remote = remoteFriendly.ToString();
-                            rrSelected.RemoteBattery = remoteAnswer.RemoteBattery;
+                            selectedUser.Remote = remoteFriendly.ToString();
+                            selectedUser.RemoteBattery = remoteAnswer.RemoteBattery;
                         }
                         if (_objChildWindow != null)
                         {
@@ -355,7 +355,7 @@ namespace BriraTix.User.Commands
                                     _objHideorShowCloseButton.Show();
 
                                 Console.WriteLine(DateTime.Now.TimeOfDay + enrollUserIfElseMsg);
-                                _containerProvider.Resolve<IEnrollUserCommand>().Execute(rrSelected);
+                                _containerProvider.Resolve<IEnrollUserCommand>().Execute(selectedUser);
                                 _quatetroSerial.CurrentRemote = string.Empty;
                             }));
                         }
@@ -364,7 +364,7 @@ namespace BriraTix.User.Commands
                             Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                             {
                                 Console.WriteLine(DateTime.Now.TimeOfDay + enrollUserIfElseMsg + " ELSE");
-                                _containerProvider.Resolve<IEnrollUserCommand>().Execute(rrSelected);
+                                _containerProvider.Resolve<IEnrollUserCommand>().Execute(selectedUser);
                                 _quatetroSerial.CurrentRemote = string.Empty;
                             }));
                         }

@@ -22,6 +22,6 @@ namespace BriraTix.Core.Interface
         /// CommandNames value selects this one.
         /// </summary>
         string getMessage(string strToFind, CommandNames commandName);
-        string GetText(string strb, string uiLocale);
+        string GetText(string id, string uiLocale);
     }
 }

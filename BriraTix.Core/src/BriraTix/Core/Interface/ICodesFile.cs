@@ -24,7 +24,7 @@ public interface ICodesFile
     void CodesFile(string filename, IContainerProvider _container);
     void addItemToRemoteList(string remotemacid, int friendlynum, string remoteBattery);
     void deleteItemFromAvailableList(MTObservableCollection<string> myArr, int item);
-    void WriteCodesFile(RemotesList xxx);
+    void WriteCodesFile(RemotesList remotes);
     void addItemToAvailableList(MTObservableCollection<string> myArr, int item);
     void deleteItemFromRemoteList(RemotesList myList, int item);
 }

@@ -9,7 +9,7 @@ public interface ICourseConfigsXML
     /// </summary>
     IEnumerable<Icourse_config> LoadConfigs(IEnumerable<string> downloadedBuiltInCourses = null);
 
-    Icourse_config ReadConfig(bool isBuiltInCourse, string modPluSdri);
+    Icourse_config ReadConfig(bool isBuiltInCourse, string courseDirectory);
 
     Icourse_config ReadConfigForLocale(string moduleDirectory, string locale);
 }
