@@ -743,7 +743,7 @@ namespace BriraTix.Connection
             {
 
                 Console.WriteLine("SingleSetOffOtherRemotes:StartTime: {0}", DateTime.Now);
-                IRemote_Answer ra = (IRemote_Answer)iremoveItemFromOtherRemotesQueue();
+                IRemote_Answer ra = iremoveItemFromOtherRemotesQueue();
                 // The & evaluates both sides; null entries (the "FFFFFFFF" case) are skipped but
                 // still removed from the queue.
                 if (!String.IsNullOrEmpty(BS_MacID) & ra != null)
@@ -875,7 +875,7 @@ namespace BriraTix.Connection
             msg = msg.Replace(" ", "");
             byte[] comBuffer = new byte[msg.Length / 2];
             for (int i = 0; i < msg.Length; i += 2)
-                comBuffer[i / 2] = (byte)Convert.ToByte(msg.Substring(i, 2), 16);
+                comBuffer[i / 2] = Convert.ToByte(msg.Substring(i, 2), 16);
             return comBuffer;
         }
 

@@ -87,7 +87,7 @@ namespace BriraTix.CourseConfig.Services
                     _creatorCourseList.Remove(courseRegistered);
                 }
 
-                _creatorCourseList.Add((Icourse_config)courseConfig);
+                _creatorCourseList.Add(courseConfig);
                 
                 // This runs after the list is updated. If it throws, the course stays registered
                 // and the exception is only logged.
