@@ -60,8 +60,7 @@ namespace BriraTix.Core.Infrastructure
         public string GetLocalizedString(string value)
         {
             // Uses only the calling thread's UI culture.
-            var filerResult = Thread.CurrentThread.CurrentUICulture.Name;
-            return _msgSvc.getMessage(value, filerResult);
+            return _msgSvc.getMessage(value, Thread.CurrentThread.CurrentUICulture.Name);
         }
     }
 }
