@@ -127,14 +127,14 @@ public class RenamePlaylistViewCommand : IRenamePlaylistViewCommand
                     showChildWindow.InitializeChildWindow(this._containerProvider, 150, 440, true, WindowStyle.SingleBorderWindow, null, null);
                     // Display the Rename Playlist View.
                     var region = this._regionManager.Regions["CPRegionName"];
-                    var rameView = this._containerProvider.Resolve<RenamePlaylistView>();
+                    var renameView = this._containerProvider.Resolve<RenamePlaylistView>();
                     // The first existing view is removed before the rename view is added.
                     if (region.Views.Any())
                     {
                         region.Remove(region.Views.First());
                     }
 
-                    region.Add(rameView);
+                    region.Add(renameView);
                     // The window is shown only after the view has been placed in the region.
                     showChildWindow.PopupChildWindow(false);
                 }

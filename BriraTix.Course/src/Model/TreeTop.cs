@@ -10,7 +10,7 @@ namespace BriraTix.Course.Model
     /// </summary>
     public class TreeTop : INotifyPropertyChanged, ITreeTop
     {
-        private ObservableCollection<object> _cats;
+        private ObservableCollection<object> _treeItems;
 
         private bool _libraryEnrolled;
 
@@ -28,7 +28,7 @@ namespace BriraTix.Course.Model
         {
             // Created on first read and never null. With no setter, the contents are changed in
             // place.
-            get => _cats ?? (_cats = new ObservableCollection<object>());
+            get => _treeItems ?? (_treeItems = new ObservableCollection<object>());
         }
 
         public bool LibraryEnrolled

@@ -221,7 +221,7 @@ public class CourseModule : IModule
     var menuCourseList = containerProvider.Resolve<ObservableCollection<IMenuCourseItem>> (name: "AllTree");
     var CustomLogger = containerProvider.Resolve<ICustomLogger> ();
     var messages     = containerProvider.Resolve<IMessages> ();
-    var bof = new ObservableCollection<KeyValuePair<string, string>> ();
+    var menuLocales = new ObservableCollection<KeyValuePair<string, string>> ();
 
     foreach (var loader in menuCourseList)
     {
@@ -231,10 +231,10 @@ public class CourseModule : IModule
       {
         // Only the first occurrence of a code is added; the linear search is repeated for every
         // element.
-        if (!bof.Any (z => z.Key == element.Value))
+        if (!menuLocales.Any (z => z.Key == element.Value))
           try
           {
-            bof.Add (new (element.Value, messages.getMessage (element.Value)));
+            menuLocales.Add (new (element.Value, messages.getMessage (element.Value)));
           }
           catch (Exception e)
           {
@@ -244,6 +244,6 @@ public class CourseModule : IModule
       }
     }
 
-    return bof;
+    return menuLocales;
   }
 }

@@ -71,10 +71,10 @@ public class FeedbackAdminUpdateSaveCommand : IFeedbackAdminUpdateSaveCommand
 
             if (_regionManager.Regions.ContainsRegionWithName("CPRegionName"))
             {
-                IRegion smpR = _regionManager.Regions["CPRegionName"];
-                if (smpR.Views.Any())
+                IRegion controlPanelRegion = _regionManager.Regions["CPRegionName"];
+                if (controlPanelRegion.Views.Any())
                 {
-                    smpR.Remove(smpR.Views.First());
+                    controlPanelRegion.Remove(controlPanelRegion.Views.First());
                 }
             }
 

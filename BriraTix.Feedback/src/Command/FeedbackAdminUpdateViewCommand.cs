@@ -42,14 +42,14 @@ public class FeedbackAdminUpdateViewCommand : IFeedbackAdminUpdateViewCommand
             // The indexer throws if "CPRegionName" is not registered. That case is only logged,
             // and the popup is not shown.
             IRegion controlPanelRegion = _regionManager.Regions["CPRegionName"];
-            FeedbackAdminUpdate cnv = _containerProvider.Resolve<FeedbackAdminUpdate>();
+            FeedbackAdminUpdate feedbackAdminUpdateView = _containerProvider.Resolve<FeedbackAdminUpdate>();
             // Only the first existing view is removed before the new one is added.
             if (controlPanelRegion.Views.Any())
             {
                 controlPanelRegion.Remove(controlPanelRegion.Views.First());
             }
 
-            controlPanelRegion.Add(cnv);
+            controlPanelRegion.Add(feedbackAdminUpdateView);
             showChildWindow.PopupChildWindow();
         }
         catch (Exception exception)

@@ -244,10 +244,10 @@ namespace BriraTix.Player.Commands {
                 List<IDbUser> res = _containerProvider.Resolve<ObservableCollection<IDbUser>>("UsersEnrolledList").Where(p => p.Remote == newremoteint.ToString()).ToList();
                 if (res.Count() == 1)
                 {
-                    IDbUser resFirstOrDefault;
-                    resFirstOrDefault = res.First();
-                    fname = resFirstOrDefault.FirstName;
-                    lname = resFirstOrDefault.LastName;
+                    IDbUser assignedUser;
+                    assignedUser = res.First();
+                    fname = assignedUser.FirstName;
+                    lname = assignedUser.LastName;
                     newpopupmsg = RemoteAlreadyAssignedMessage;
                 }
                 else if (res.Any() == false)
@@ -256,9 +256,9 @@ namespace BriraTix.Player.Commands {
                     string remoteNumber = _userSelected!.Remote;
                     // Looked up by the old number before the selected user's Remote is overwritten
                     // below.
-                    List<IEnrolledUser> hs = _playerViewModel.UnansweredUserList.Where(p => p.Remote == remoteNumber).ToList();
-                    if (hs.Any()) {
-                        hs.First().Remote = newremoteint.ToString();
+                    List<IEnrolledUser> matchingUnansweredUsers = _playerViewModel.UnansweredUserList.Where(p => p.Remote == remoteNumber).ToList();
+                    if (matchingUnansweredUsers.Any()) {
+                        matchingUnansweredUsers.First().Remote = newremoteint.ToString();
                     }
                     _userSelected.Remote = newremoteint.ToString();
                     _userSelected.RemoteBattery = remote.RemoteBattery;
@@ -280,10 +280,10 @@ namespace BriraTix.Player.Commands {
                     {
                         // Only the first entry still holding the old number is moved to the new
                         // one.
-                        var gel = lg.FirstOrDefault(p => p.UserRemote == _oldremoteint.ToString());
-                        if (gel != null)
+                        var oldRemoteEntry = lg.FirstOrDefault(p => p.UserRemote == _oldremoteint.ToString());
+                        if (oldRemoteEntry != null)
                         {
-                            gel.UserRemote = newremoteint.ToString();
+                            oldRemoteEntry.UserRemote = newremoteint.ToString();
                         }
                         ObservableCollection<IDbUser> userList = new();
                         foreach (IDbGroup userlg in lg)

@@ -168,9 +168,9 @@ namespace BriraTix.Player.Commands
             // keeps the not-found text when the number is 0.
             if (res.Count() == 1)
             {
-                IDbUser resFirstOrDefault = res.First();
-                fname = resFirstOrDefault.FirstName;
-                lname = resFirstOrDefault.LastName;
+                IDbUser assignedUser = res.First();
+                fname = assignedUser.FirstName;
+                lname = assignedUser.LastName;
                 newpopupmsg = RemoteAssignedToMessage;
             }
             else if (!res.Any() && remoteint != 0)
