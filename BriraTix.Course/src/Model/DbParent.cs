@@ -74,8 +74,7 @@ namespace BriraTix.Course.Model
         {
             // Returns every stored parent together with its courses, unfiltered and in repository
             // order.
-            var test = _parentRepository.GetAllParentsIncludeCourses();
-            return test.ToObservableCollection();
+            return _parentRepository.GetAllParentsIncludeCourses().ToObservableCollection();
         }
     }
 }

@@ -522,8 +522,7 @@ namespace BriraTix.Course.Model
             string courseCode = courseCodeAndLocale[0];
 
 
-            bool eligible = string.Equals(configCode, courseCode, StringComparison.CurrentCultureIgnoreCase);
-            return eligible;
+            return string.Equals(configCode, courseCode, StringComparison.CurrentCultureIgnoreCase);
 
         }
         #endregion

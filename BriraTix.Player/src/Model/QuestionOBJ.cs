@@ -28,7 +28,6 @@ public class QuestionOBJ
     public string GetCorrectAnswer(int part, int question)
     {
         var tries = CurrentTry;
-        var correctAns = QuestionDataList[part - 1].QList[question - 1].QuestionList[tries - 1].CorrectAnwer;
-        return correctAns;
+        return QuestionDataList[part - 1].QList[question - 1].QuestionList[tries - 1].CorrectAnwer;
     }
 }

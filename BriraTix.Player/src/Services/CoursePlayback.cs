@@ -268,8 +268,7 @@ namespace BriraTix.Player.Services
 
         public int GetNumberOfEnrolledCoursesTaken(ObservableCollection<IMenuCourseItem> enrolledcourses)
         {
-            int numberofcoursestaken = enrolledcourses.Count(course => course.CourseTaken);
-            return numberofcoursestaken;
+            return enrolledcourses.Count(course => course.CourseTaken);
         }
 
         public IMenuCourseItem GetCurrentEnrolledCourse(ObservableCollection<IMenuCourseItem> enrolledcourses, string coursecode)

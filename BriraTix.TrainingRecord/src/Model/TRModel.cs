@@ -21,8 +21,7 @@ public class TRModel : ITRModel {
 
     public XDocument LoadTr(FileInfo file) {
         // Only the file name is used; the file is always read from TrWriteLocation.
-        var doc = _xmlLinq.LoadXml(Path.Combine(TrWriteLocation, file.Name));
-        return doc;
+        return _xmlLinq.LoadXml(Path.Combine(TrWriteLocation, file.Name));
     }
 
     public FileInfo[] GetTrainingRecords() {
