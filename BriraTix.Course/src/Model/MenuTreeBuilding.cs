@@ -346,7 +346,7 @@ namespace BriraTix.Course.Model
                                         !Convert.ToBoolean(child.IsCompanySpecific))
                                     {
                                         // Alchemy is enqueued as regular courses
-                                        // LIBRARY-170 fix playing course named like kpi-msr-OLD
+                                        // Fixes playing a course named like kpi-msr-OLD
                                         var length = child.CourseID.Length;
                                         // Built-in course codes can end in a six-character suffix
                                         // that starts with a dash; it is cut off so the code
@@ -442,7 +442,7 @@ namespace BriraTix.Course.Model
                     }
                 }
 
-                // LIBRARY-74 sort by the LP end date, LP Name is a secondary sort
+                // Sort by the LP end date, LP Name is a secondary sort
                 DateTime dueDate;
                 // LearningPlanEndDate holds a localized display string that is parsed back here.
                 // Plans with no end date, or a date that fails to parse, sort after all dated
