@@ -36,7 +36,7 @@ internal class ProxyAuthenticationCloseCommand : IWebserviceProxyAuthenticationC
         try
         {
             var cpRegion = _regionManager.Regions["CPRegionName"];
-            var pcvr = _containerProvider.Resolve<ProxyAuthenticationView>();
+            var proxyAuthenticationView = _containerProvider.Resolve<ProxyAuthenticationView>();
             if (cpRegion.Views.Any())
             {
                 var userControl = cpRegion.Views.First();

@@ -45,7 +45,7 @@ public class ProxyAuthenticationViewCommand : IWebserviceProxyAuthenticationView
                 true, WindowStyle.SingleBorderWindow, null, null);
             {
                 var cpRegion = _regionManager.Regions["CPRegionName"];
-                var pcvr = _containerProvider.Resolve<ProxyAuthenticationView>();
+                var proxyAuthenticationView = _containerProvider.Resolve<ProxyAuthenticationView>();
                 // The region holds one view, so the previous one is removed before the prompt is
                 // added; the window is shown only after the view is in place.
                 if (cpRegion.Views.Any())
@@ -53,7 +53,7 @@ public class ProxyAuthenticationViewCommand : IWebserviceProxyAuthenticationView
                     cpRegion.Remove(cpRegion.Views.First());
                 }
 
-                cpRegion.Add(pcvr);
+                cpRegion.Add(proxyAuthenticationView);
             }
             contentPartControlPanelWindow.PopupChildWindow(false);
         }

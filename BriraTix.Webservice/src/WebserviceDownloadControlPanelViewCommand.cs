@@ -12,10 +12,10 @@ class WebserviceDownloadControlPanelViewCommand : IWebserviceDownloadControlPane
     private readonly IMessages msgCofig;
     private IRegionManager _regionManager;
 
-    public WebserviceDownloadControlPanelViewCommand(IContainerProvider containerProvider, IRegionManager rvr)
+    public WebserviceDownloadControlPanelViewCommand(IContainerProvider containerProvider, IRegionManager regionManager)
     {
         _containerProvider = containerProvider;
-        _regionManager = rvr;
+        _regionManager = regionManager;
         msgCofig = _containerProvider.Resolve<IMessages>();
         _customLogger = _containerProvider.Resolve<ICustomLogger>();
     }

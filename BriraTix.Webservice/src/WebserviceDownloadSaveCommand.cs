@@ -15,10 +15,10 @@ internal class WebserviceDownloadSaveCommand : IWebserviceDownloadSaveCommand
     private readonly IContainerProvider _containerProvider;
     private IRegionManager _regionManager;
 
-    public WebserviceDownloadSaveCommand(IContainerProvider containerProvider, IRegionManager rvr)
+    public WebserviceDownloadSaveCommand(IContainerProvider containerProvider, IRegionManager regionManager)
     {
         _containerProvider = containerProvider;
-        _regionManager = rvr;
+        _regionManager = regionManager;
         _msgCofig = _containerProvider.Resolve<IMessages>();
         _customLogger = _containerProvider.Resolve<ICustomLogger>();
     }

@@ -47,11 +47,11 @@ namespace BriraTix.Authentication.Commands
                 // closing.
                 if (_regionManager.Regions.ContainsRegionWithName("CPRegionName"))
                 {
-                    IRegion región = _regionManager.Regions["CPRegionName"];
+                    IRegion region = _regionManager.Regions["CPRegionName"];
                     // To avoid duplicates we will remove existing content
-                    if (región.Views.Any())
+                    if (region.Views.Any())
                     {
-                        región.Remove(región.Views.First());
+                        region.Remove(region.Views.First());
                     }
                 }
                 // Reached whether or not the region held a view.

@@ -86,13 +86,13 @@ namespace BriraTix.Authentication.Commands
                     int height = 0;
                     int width = 0;
 
-                    IViewAuthentication _vcp = _containerProvider.Resolve<IViewAuthentication>();
+                    IViewAuthentication viewAuthentication = _containerProvider.Resolve<IViewAuthentication>();
                     _wc.InitializeChildWindow(
                        _containerProvider, height, width, true,
                        System.Windows.WindowStyle.SingleBorderWindow
                        );
-                    IRegion región = _regionManager.Regions["CPRegionName"];
-                    _vcp.LoadAuthentication(región, _containerProvider, false);
+                    IRegion region = _regionManager.Regions["CPRegionName"];
+                    viewAuthentication.LoadAuthentication(region, _containerProvider, false);
                     // This reassigns the injected field, so every later call uses the container's
                     // instance.
                     _sisMsg = _containerProvider.Resolve<IMessages>();// messages are assigned here deliberately to avoid pass error message from login

@@ -299,11 +299,11 @@ namespace BriraTix.Authentication.ViewModel
                 }
                 else
                 {
-                    var _iaCommand = parameter as PasswordBox;
-                    _studentNumber = _iaCommand.Password;
+                    var passwordBox = parameter as PasswordBox;
+                    _studentNumber = passwordBox.Password;
                     // The typed ID is kept in _studentNumber for the second lookup after
                     // confirmation, then cleared from the box.
-                    _iaCommand.Password = string.Empty;
+                    passwordBox.Password = string.Empty;
                     //get the user with the same last name and the same id number
                     var _masterUserList = _containerProvider.Resolve<ObservableCollection<IDbUser>>("UserList");
                     // Last name ignores case but the ID must match exactly. "smith" with "E100"

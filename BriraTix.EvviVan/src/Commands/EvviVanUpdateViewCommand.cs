@@ -53,8 +53,8 @@ namespace BriraTix.EvviVan.Commands
           objShowChildWindow.InitializeChildWindow(_containerProvider, ChildWinWd, ChildWinHt, true, WindowStyle.SingleBorderWindow, null, null);
 
           IRegion selfServiceSettingsRegion = _regionManager.Regions["CPRegionName"];
-          EvviVanView siteeditview = _containerProvider.Resolve<EvviVanView>();
-          var vm = siteeditview.DataContext;
+          EvviVanView evviVanView = _containerProvider.Resolve<EvviVanView>();
+          var vm = evviVanView.DataContext;
 
           // Only the first view is removed, so the region is expected to hold at most one view at
           // a time.
@@ -62,7 +62,7 @@ namespace BriraTix.EvviVan.Commands
           {
             selfServiceSettingsRegion.Remove(selfServiceSettingsRegion.Views.First());
           }
-          selfServiceSettingsRegion.Add(siteeditview);
+          selfServiceSettingsRegion.Add(evviVanView);
 
           var evvivanView= vm as EvviVanViewModel;
           // Advanced equals the "ChangeSetting" message only when the authentication branch below

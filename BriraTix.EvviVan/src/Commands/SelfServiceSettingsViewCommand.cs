@@ -53,13 +53,13 @@ namespace BriraTix.EvviVan.Commands
           int ChildWinHt = 0;
           objShowChildWindow.InitializeChildWindow(_containerProvider, ChildWinWd, ChildWinHt, true, WindowStyle.SingleBorderWindow, null, null);
           IRegion selfServiceSettingsRegion = _regionManager.Regions["CPRegionName"];
-          SelfServiceSettingsView siteedit = _containerProvider.Resolve<SelfServiceSettingsView>();
+          SelfServiceSettingsView selfServiceSettingsView = _containerProvider.Resolve<SelfServiceSettingsView>();
 
           if (selfServiceSettingsRegion.Views.Any())
           {
             selfServiceSettingsRegion.Remove(selfServiceSettingsRegion.Views.First());
           }
-          selfServiceSettingsRegion.Add(siteedit);
+          selfServiceSettingsRegion.Add(selfServiceSettingsView);
           
             // Set only once the settings view is in the region, so the flag is never raised for
             // the authentication branch.

@@ -50,14 +50,14 @@ namespace BriraTix.EvviVan.Commands
         _objShowChildWindow.SetTopmost(true);
 
         IRegion selfServiceSettingsRegion = _regionManager.Regions["CPRegionName"];
-        WorksiteSelectionView siteedit = _containerProvider.Resolve<WorksiteSelectionView>();
+        WorksiteSelectionView worksiteSelectionView = _containerProvider.Resolve<WorksiteSelectionView>();
 
         // The region holds at most one view; replace it.
         if (selfServiceSettingsRegion.Views.Any())
         {
           selfServiceSettingsRegion.Remove(selfServiceSettingsRegion.Views.First());
         }
-        selfServiceSettingsRegion.Add(siteedit);
+        selfServiceSettingsRegion.Add(worksiteSelectionView);
 
         _objShowChildWindow.PopupChildWindow(false);
       }

@@ -194,13 +194,13 @@ namespace BriraTix.EvviVan.ViewModel
 
             // Drops every site named GLOBAL in any letter case, so the fallback site can also be
             // removed, leaving the list empty. Every item starts unselected.
-            foreach (IWorksite wkn in worksites.Where(w => !String.Equals(w.name, ExcludedWorsiteName, StringComparison.OrdinalIgnoreCase)))
+            foreach (IWorksite worksite in worksites.Where(w => !String.Equals(w.name, ExcludedWorsiteName, StringComparison.OrdinalIgnoreCase)))
             {
                 FullItems.Add(new WorkSiteItem
                 {
                     IsSelected = false,
-                    WorkSiteName = wkn.name,
-                    id = wkn.id
+                    WorkSiteName = worksite.name,
+                    id = worksite.id
                 });
             }
             //Reset sorting to match intialized

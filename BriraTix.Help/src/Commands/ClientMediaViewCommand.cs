@@ -29,13 +29,13 @@ namespace BriraTix.Help.Commands
             _customLogger = _containerProvider.Resolve<ICustomLogger>();
             try
             {
-                IQuatetroRegistry ss = _containerProvider.Resolve<IQuatetroRegistry>();
+                IQuatetroRegistry registry = _containerProvider.Resolve<IQuatetroRegistry>();
                 // Explorer receives the configured media path as its argument; any failure here is
                 // logged and not rethrown.
                 System.Diagnostics.Process.Start(new ProcessStartInfo
                 {
                     FileName = "explorer.exe",
-                    Arguments = ss.ClientMediaLocation
+                    Arguments = registry.ClientMediaLocation
                 });;
             }
             catch(Exception ex)

@@ -40,17 +40,17 @@ namespace BriraTix.Help.Commands
             {
                 // A null or empty locale opens nothing; lowercasing makes the substring checks
                 // below case-insensitive.
-                string typen = _sisConfig.getConfigValue("//startup//locale")?.ToLower();
-                if (!string.IsNullOrEmpty(typen))
+                string locale = _sisConfig.getConfigValue("//startup//locale")?.ToLower();
+                if (!string.IsNullOrEmpty(locale))
                 {
                     string helpLink;
                     // Matches are tried in order, so a locale containing both "es" and "fr" gets
                     // Spanish; any other locale falls back to English.
-                    if (typen.Contains("es"))
+                    if (locale.Contains("es"))
                     {
                         helpLink = "https://help.vendor.example/hc/es-mx/categories/360002816012-Player";
                     }
-                    else if (typen.Contains("fr"))
+                    else if (locale.Contains("fr"))
                     {
                         helpLink = "https://help.vendor.example/hc/fr-ca/categories/360002816012-Player";
                     }

@@ -510,12 +510,12 @@ namespace BriraTix.Webservice.Commands
         private bool IsSoapResponseValid(string soapResponse)
         {
             var IsValid = false;
-            var si = _containerProvider.Resolve<IQuatetroConfig>();
+            var quatetroConfig = _containerProvider.Resolve<IQuatetroConfig>();
             // The "ERROR:\n" marker in the response is treated as a connection failure and clears
             // the internet flag.
             if (soapResponse.Contains("ERROR:\n"))
             {
-                si.IsConnectedToInternet = false;
+                quatetroConfig.IsConnectedToInternet = false;
                 _backgroundWorker.ReportProgress(50,
                     soapResponse + "\n" + _sisMsg.getMessage("StatusProblem") + "\n" +
                     _sisMsg.getMessage("DownloadFailed") + "\n");

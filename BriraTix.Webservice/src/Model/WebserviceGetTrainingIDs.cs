@@ -152,9 +152,9 @@ namespace BriraTix.Webservice.Model
                     // reported back.
                     if (xmlsoap.HasElements)
                     {
-                        TrainingRecordRecoveryTool _trrt = new TrainingRecordRecoveryTool(_containerProvider, xmlsoap.ToString(), Max, StartDateTime, EndDateTime, _xmlLinq);
+                        TrainingRecordRecoveryTool recoveryTool = new TrainingRecordRecoveryTool(_containerProvider, xmlsoap.ToString(), Max, StartDateTime, EndDateTime, _xmlLinq);
 
-                        TrReturnValues trReturn = _trrt.ProcessTrainingRecords();
+                        TrReturnValues trReturn = recoveryTool.ProcessTrainingRecords();
 
                         this.ReportTrainingIDsResults(trReturn);
                     }

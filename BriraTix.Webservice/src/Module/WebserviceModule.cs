@@ -289,11 +289,11 @@ namespace BriraTix.Webservice.Module
                 // Guarded by ContainersRegionWithName above, because the Regions indexer throws
                 // for an unknown name. If the shell has no footer region, the status view is
                 // simply left out.
-                var regiom = regionManager.Regions["FooterLmsConnection"];
+                var region = regionManager.Regions["FooterLmsConnection"];
                 // Resolved by concrete type, so the container builds a new view with its
                 // dependencies injected before it is added.
                 var item = containerProvider.Resolve<WebserviceWeldaRexStatusView>();
-                regiom.Add(item);
+                region.Add(item);
             }
 
             //******************WebserviceUpdateStatusView related to webservice region************************
@@ -301,9 +301,9 @@ namespace BriraTix.Webservice.Module
             {
                 // Same guard as the connection view: without a "FooterUpdateStatus" region, the
                 // update status view is skipped rather than failing startup.
-                var regiom = regionManager.Regions["FooterUpdateStatus"];
+                var region = regionManager.Regions["FooterUpdateStatus"];
                 var item = containerProvider.Resolve<WebserviceUpdateStatusView>();
-                regiom.Add(item);
+                region.Add(item);
             }
             _logger.Log("WebServiceModule Initialize Completed", Category.Issue, Priority.None);
         }
