@@ -114,7 +114,7 @@ namespace BriraTix.ControlPanel.ViewModel
 		/// Two thirds of the primary screen height, in device-independent units. For example, 1080
 		/// - 360 = 720. Convert.ToInt32 rounds to nearest, so 1000 - 333.33 gives 667.
 		/// </summary>
-		public int Height => Convert.ToInt32((double)SystemParameters.PrimaryScreenHeight - (double)SystemParameters.PrimaryScreenHeight / 3.0);
+		public int Height => Convert.ToInt32(SystemParameters.PrimaryScreenHeight - SystemParameters.PrimaryScreenHeight / 3.0);
 
 		/// <summary>
 		/// Leaves 40 units below Height; for a 1080 screen this is 680.

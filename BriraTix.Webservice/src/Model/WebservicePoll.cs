@@ -126,13 +126,13 @@ public partial class WebservicePoll
                     let dateCreated = s.Element("dateCreated")
                     select new PollCommand
                     {
-                        ID = (id == null ? (string)null : (string)s.Element("id").Value),
-                        Command = (command == null ? (string)null : (string)s.Element("command").Value),
+                        ID = (id == null ? (string)null : s.Element("id").Value),
+                        Command = (command == null ? (string)null : s.Element("command").Value),
                         Parms = (parms == null ? null : s.Element("parms").Value.Split(';').Select(x => x.Split('=')).ToDictionary(x => x[0], x => x[1])),
-                        Archived = (archived == null ? (string)null : (string)s.Element("archived").Value),
-                        Description = (description == null ? (string)null : (string)s.Element("description").Value),
-                        Creator = (creator == null ? (string)null : (string)s.Element("creator").Value),
-                        DateCreated = (dateCreated == null ? (string)null : (string)s.Element("dateCreated").Value)
+                        Archived = (archived == null ? (string)null : s.Element("archived").Value),
+                        Description = (description == null ? (string)null : s.Element("description").Value),
+                        Creator = (creator == null ? (string)null : s.Element("creator").Value),
+                        DateCreated = (dateCreated == null ? (string)null : s.Element("dateCreated").Value)
                     })
                 {
                     // An item with no command element leaves Command null, and ToUpper then
