@@ -48,8 +48,7 @@ namespace BriraTix.EvviVan.Model
                 sisConfig.UpdateConfigValue("//webservices//cmd_upload_serverport", EvviVanViewModel.EvviVanUploadCmdServerPortValue);
                 sisConfig.UpdateConfigValue("//startup//auto_sync_required", EvviVanViewModel.IsAutomaticDownloadedRequired ? "yes" : "no");
                 sisConfig.UpdateConfigValue("//startup//debug", EvviVanViewModel.EnableDebugMode ? "yes" : "no");
-                string Lmsadminworksite = EvviVanViewModel.LMSAdminWorkSite;
-                sisConfig.UpdateConfigValue("//webservices//location", Lmsadminworksite);
+                sisConfig.UpdateConfigValue("//webservices//location", EvviVanViewModel.LMSAdminWorkSite);
 
 
             }

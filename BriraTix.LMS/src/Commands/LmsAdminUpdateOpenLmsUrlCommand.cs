@@ -69,8 +69,7 @@ namespace BriraTix.LMS.Commands
         public string GetManagerUrl(string currentManagerUrl, string currentDownloadUrl, string currentProtocol)
         {
             var strippedUrl = currentDownloadUrl.StartsWith(DefaultManagerUrl) ? new Regex(RegexDefaultUrlParse).Match(currentDownloadUrl).Value : new Regex(RegexManagerUrlParse).Match(currentDownloadUrl).Value;
-            var launchUrl = currentProtocol + "://" + strippedUrl;
-            return launchUrl;
+            return currentProtocol + "://" + strippedUrl;
         }
     }
 }

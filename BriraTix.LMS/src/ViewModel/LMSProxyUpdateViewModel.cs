@@ -172,11 +172,9 @@ namespace BriraTix.LMS.ViewModel
                 
                 // Host and user id are written before the password check, so on a mismatch they
                 // are still saved while the password and port are not.
-                string lmsproxyhostnameval = vm.LMSProxyHostnameValue;
-                SisConfig.UpdateConfigValue("//webservices//proxy", lmsproxyhostnameval);
+                SisConfig.UpdateConfigValue("//webservices//proxy", vm.LMSProxyHostnameValue);
                 
-                string lmsproxyuserid = vm.LMSProxyUserIdValue;
-                SisConfig.UpdateConfigValue("//webservices//proxy_userid", lmsproxyuserid);
+                SisConfig.UpdateConfigValue("//webservices//proxy_userid", vm.LMSProxyUserIdValue);
 
                 string LmsProxyPasswordValue = vm.LMSProxyPasswordValue;
                 string LmsConfirmProxyPasswordValue = vm.LMSConfirmProxyPasswordValue;
@@ -195,8 +193,7 @@ namespace BriraTix.LMS.ViewModel
                     return;
                 }
                 
-                string lmsproxyportval = vm.LMSProxyPortValue;
-                SisConfig.UpdateConfigValue("//webservices//proxy_port", lmsproxyportval);
+                SisConfig.UpdateConfigValue("//webservices//proxy_port", vm.LMSProxyPortValue);
                 
                 //call refresh data
                 LmsAdminRefreshSimpleSoap lmsAdminWebService = new LmsAdminRefreshSimpleSoap();

@@ -549,8 +549,7 @@ namespace BriraTix.Webservice.Commands
         {
             _backgroundWorker.ReportProgress(0, _sisMsg.getMessage("PostingMessage"));
             var soapEnvelopeXml = _ws.BuildSoapXML();
-            var response = _ws.PostSoap(_ws.WebserviceUrl, soapEnvelopeXml, _ws.DownloadTimeout);
-            return response;
+            return _ws.PostSoap(_ws.WebserviceUrl, soapEnvelopeXml, _ws.DownloadTimeout);
         }
 
         public string HandleResponseForUsers(string soapResponse)

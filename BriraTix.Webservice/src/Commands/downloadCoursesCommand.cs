@@ -363,8 +363,7 @@ namespace BriraTix.Webservice.Commands
         private void _backgroundWorker1_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             var text = e.UserState as string;
-            int daChange = e.ProgressPercentage;
-            UpdateProgress(daChange, text);
+            UpdateProgress(e.ProgressPercentage, text);
         }
 
         private void HandleAutoDownloadProgressUpdate(AutomaticDownloadProgressEventArgs progressEvent)
