@@ -241,7 +241,7 @@ namespace BriraTix.Webservice.Commands
             {
                 //remove control characters
                 soapResponse = new string(soapResponse.Where(c => !char.IsControl(c)).ToArray());
-                //SDC-604 Remove HTML from Worksite
+                //Remove HTML from Worksite
                 soapResponse = Regex.Replace(soapResponse, @"<Worksite>(.*?)</Worksite>", match =>
                 {
                     var clean = SecurityElement.Escape(WebUtility.HtmlDecode(match.Groups[1].Value));
