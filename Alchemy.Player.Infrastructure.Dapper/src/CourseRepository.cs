@@ -321,10 +321,8 @@ namespace Alchemy.Player.Infrastructure.Dapper
         {
             using (var dbConnection = _databaseConnectionProvider.GetDbConnection())
             {
-                var courseFile = dbConnection.QueryFirstOrDefault<CourseFile>(
+                return dbConnection.QueryFirstOrDefault<CourseFile>(
                     "select * from CourseFiles where CourseID = @CourseID", new { CourseID = courseId });
-
-                return courseFile;
             }
         }
 

@@ -60,8 +60,7 @@ public class PlayListRepository : IPlayListRepository
         // playlist with three courses returns three rows.
         var query = 
             @"select p.Course_PlaylistID as PlaylistId, p.Name, iip.CourseCode, iip.Ordering, p.Display_In_SelfService as IsInSelfService from Course_Playlist as p join Is_In_Playlist as iip on p.Course_PlaylistID = iip.Course_PlaylistID Order by p.Name;";
-        var dynamicQueryResult = connection.Query<CoursePLaylistDetails>(query, buffered: true);
-        return dynamicQueryResult;
+        return connection.Query<CoursePLaylistDetails>(query, buffered: true);
     }
 
     public long GetPlayListIdByName(string playListName)

@@ -33,11 +33,10 @@ public class UserGroupRepository : IUserGroupRepository
 
 		// The insert and last_insert_rowid() run on the same connection, so the id returned is the
 		// row just inserted.
-		var result = _dapperWrapper.ExecuteScalar<long>(conn, @"INSERT INTO User_Group (Name)
+		return _dapperWrapper.ExecuteScalar<long>(conn, @"INSERT INTO User_Group (Name)
                         VALUES (@Name);
                     SELECT last_insert_rowid()",
 			new { Name = name });
-		return result;
 	}
 
 	/// <inheritdoc cref="IUserGroupRepository.AddUserToGroup"/>
