@@ -271,14 +271,14 @@ namespace Alchemy.Player.Infrastructure.Dapper
         {
             using (var dbConnection = _databaseConnectionProvider.GetDbConnection())
             {
-                var filePath = dbConnection.QueryFirstOrDefault<CourseFile>(
+                var courseFile = dbConnection.QueryFirstOrDefault<CourseFile>(
                     "select * from CourseFiles where CourseID = @CourseID", new { CourseID = courseId });
 
                 // No file row, or a file without a type, counts as an attendance course. A "url"
                 // type, in any case, counts as online, and every other type gives an empty string.
-                if (filePath?.Type == null) return "Attendance";
+                if (courseFile?.Type == null) return "Attendance";
 
-                if (filePath.Type.Equals("url", StringComparison.InvariantCultureIgnoreCase))
+                if (courseFile.Type.Equals("url", StringComparison.InvariantCultureIgnoreCase))
                     return "Online";
 
                 return string.Empty;
