@@ -12,10 +12,10 @@ class WebserviceDownloadControlPanelViewCommand : IWebserviceDownloadControlPane
     private readonly IMessages msgCofig;
     private IRegionManager _regionManager;
 
-    public WebserviceDownloadControlPanelViewCommand(IContainerProvider containerProvider, IRegionManager regionManager)
+    public WebserviceDownloadControlPanelViewCommand(IContainerProvider containerProvider, IRegionManager rvr)
     {
         _containerProvider = containerProvider;
-        _regionManager = regionManager;
+        _regionManager = rvr;
         msgCofig = _containerProvider.Resolve<IMessages>();
         _customLogger = _containerProvider.Resolve<ICustomLogger>();
     }

@@ -15,10 +15,10 @@ internal class WebserviceDownloadSaveCommand : IWebserviceDownloadSaveCommand
     private readonly IContainerProvider _containerProvider;
     private IRegionManager _regionManager;
 
-    public WebserviceDownloadSaveCommand(IContainerProvider containerProvider, IRegionManager regionManager)
+    public WebserviceDownloadSaveCommand(IContainerProvider containerProvider, IRegionManager rvr)
     {
         _containerProvider = containerProvider;
-        _regionManager = regionManager;
+        _regionManager = rvr;
         _msgCofig = _containerProvider.Resolve<IMessages>();
         _customLogger = _containerProvider.Resolve<ICustomLogger>();
     }

@@ -18,11 +18,11 @@ internal class WebserviceDownloadViewCommand : IWebserviceDownloadViewCommand
     private readonly IRegionManager _regionManager;
     private readonly IContainerProvider _containerProvider;
 
-    public WebserviceDownloadViewCommand(IContainerProvider containerProvider, IRegionManager regionManager)
+    public WebserviceDownloadViewCommand(IContainerProvider containerProvider, IRegionManager rvr)
     {
         _containerProvider = containerProvider;
         _customLogger = _containerProvider.Resolve<ICustomLogger>();
-        _regionManager = regionManager;
+        _regionManager = rvr;
         _ws = _containerProvider.Resolve<ISimpleSoap>("WS");
         _lmsStatusVM = _containerProvider.Resolve<IWebserviceWeldaRexStatusViewModel>();
     }

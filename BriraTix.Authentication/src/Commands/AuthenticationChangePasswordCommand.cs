@@ -54,17 +54,17 @@ namespace BriraTix.Authentication.Commands
                        System.Windows.WindowStyle.SingleBorderWindow
                        );
 
-                    IRegion region = _regionManager.Regions["CPRegionName"];
+                    IRegion región = _regionManager.Regions["CPRegionName"];
 
                     AuthenticationChangePassword pwdPage = _containerProvider.Resolve<AuthenticationChangePassword>();
                     // To avoid duplicates we will remove existing content
-                    if (region.Views.Any())
+                    if (región.Views.Any())
                     {
                         // Only the first view is removed, so the region holds at most one view as
                         // long as every add is preceded by this check.
-                        region.Remove(region.Views.First());
+                        región.Remove(región.Views.First());
                     }
-                    region.Add(pwdPage);
+                    región.Add(pwdPage);
                 }
                 else
                 {
@@ -76,13 +76,13 @@ namespace BriraTix.Authentication.Commands
                        );
 
 
-                    IRegion region = _regionManager.Regions["CPRegionName"];
+                    IRegion región = _regionManager.Regions["CPRegionName"];
                     // The command is resolved from the container rather than passed as this, so
                     // the stored command is whatever the container has registered.
                     _containerProvider.Resolve<IMessages>().SelectedCommand
                         = _containerProvider.Resolve<IAuthenticationChangePasswordCommand>();
                     _containerProvider.Resolve<IViewAuthentication>()
-                        .LoadAuthentication(region, _containerProvider, true);
+                        .LoadAuthentication(región, _containerProvider, true);
                 }
                 // Shown only after the region content is in place. An exception before this point
                 // is logged and the pop-up never appears.

@@ -64,13 +64,13 @@ namespace BriraTix.Authentication.Commands
                     // the region is not registered.
                     if (_regionManager.Regions.ContainsRegionWithName("CPRegionName"))
                     {
-                        IRegion region = _regionManager.Regions["CPRegionName"];
+                        IRegion región = _regionManager.Regions["CPRegionName"];
 
                         AuthenticationChangePassword pwdPage = _containerProvider.Resolve<AuthenticationChangePassword>();
                         // To avoid duplicates we will remove existing content
-                        if (region.Views.Count() > 0)
+                        if (región.Views.Count() > 0)
                         {
-                            region.Remove(region.Views.First());
+                            región.Remove(región.Views.First());
                         }
                     }
                     _containerProvider.Resolve<IShowChildWindow>().CloseChildWindow(_containerProvider);

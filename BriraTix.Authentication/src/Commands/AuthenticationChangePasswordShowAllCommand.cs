@@ -57,11 +57,11 @@ namespace BriraTix.Authentication.Commands
                     // throwing.
                     if (_regionManager.Regions.ContainsRegionWithName("CPRegionName"))
                     {
-                        IRegion region = _regionManager.Regions["CPRegionName"];
+                        IRegion región = _regionManager.Regions["CPRegionName"];
                         // To avoid duplicates we will remove existing content
-                        if (region.Views.Any())
+                        if (región.Views.Any())
                         {
-                            region.Remove(region.Views.First());
+                            región.Remove(región.Views.First());
                         }
                     }
                 }

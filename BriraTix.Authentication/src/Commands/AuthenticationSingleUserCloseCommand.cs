@@ -47,11 +47,11 @@ namespace BriraTix.Authentication.Commands
                 // closing.
                 if (_regionManager.Regions.ContainsRegionWithName("CPRegionName"))
                 {
-                    IRegion region = _regionManager.Regions["CPRegionName"];
+                    IRegion región = _regionManager.Regions["CPRegionName"];
                     // To avoid duplicates we will remove existing content
-                    if (region.Views.Any())
+                    if (región.Views.Any())
                     {
-                        region.Remove(region.Views.First());
+                        región.Remove(región.Views.First());
                     }
                 }
                 // Reached whether or not the region held a view.

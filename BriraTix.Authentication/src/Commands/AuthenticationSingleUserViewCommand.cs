@@ -58,15 +58,15 @@ namespace BriraTix.Authentication.Commands
                 }
                 // Unlike the close commands, this lookup is not guarded. A missing region throws
                 // and is logged, leaving the window initialised but never shown.
-                IRegion region = _regionManager.Regions["CPRegionName"];
+                IRegion región = _regionManager.Regions["CPRegionName"];
                 SingleUserAuthentication pwdPage = _containerProvider.Resolve<SingleUserAuthentication>();
 
                 // To avoid duplicates we will remove existing content
-                if (region.Views.Any())
+                if (región.Views.Any())
                 {
-                    region.Remove(region.Views.First());
+                    región.Remove(región.Views.First());
                 }
-                region.Add(pwdPage);
+                región.Add(pwdPage);
                 // Passed false here, while the facilitator view command passes true.
                 _wc.PopupChildWindow(false);
             }

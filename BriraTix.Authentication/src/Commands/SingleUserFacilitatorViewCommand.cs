@@ -91,8 +91,8 @@ namespace BriraTix.Authentication.Commands
                        _containerProvider, height, width, true,
                        System.Windows.WindowStyle.SingleBorderWindow
                        );
-                    IRegion region = _regionManager.Regions["CPRegionName"];
-                    viewAuthentication.LoadAuthentication(region, _containerProvider, false);
+                    IRegion región = _regionManager.Regions["CPRegionName"];
+                    viewAuthentication.LoadAuthentication(región, _containerProvider, false);
                     // This reassigns the injected field, so every later call uses the container's
                     // instance.
                     _sisMsg = _containerProvider.Resolve<IMessages>();// messages are assigned here deliberately to avoid pass error message from login
