@@ -94,13 +94,6 @@ namespace BriraTix.Zip
                     catch (Exception exp)
                     {
                         _customLogger.LogExceptionMessage(exp);
-
-                        Message errMessage = new Message();
-                        errMessage.CreatedDateTime = DateTime.Now;
-                        errMessage.InformationalMessage = exp.Message;
-                        errMessage.MessageBoxButton = MessageBoxButton.OK;
-                        errMessage.MessageBoxImage = MessageBoxImage.Error;
-                        eventAgg.GetEvent<MessageEvent>().Publish(errMessage);
                     }
                 }
             }

@@ -117,15 +117,6 @@ namespace BriraTix.Zip
                     // Any other extraction failure is logged and shown to the user, and the
                     // completion log line below is not written.
                     _customLogger.LogExceptionMessage(exp);
-
-                    MessageEvent errEvent = eventAgg.GetEvent<MessageEvent>();
-
-                    Message errMessage = new Message();
-                    errMessage.CreatedDateTime = DateTime.Now;
-                    errMessage.InformationalMessage = exp.Message;
-                    errMessage.MessageBoxButton = MessageBoxButton.OK;
-                    errMessage.MessageBoxImage = MessageBoxImage.Error;
-                    errEvent.Publish(errMessage);
                     return;
                 }
 

@@ -98,14 +98,6 @@ namespace BriraTix.Zip
                 catch (Exception ex)
                 {
                     _customLogger.LogExceptionMessage(ex);
-
-                    eventAggregator.GetEvent<MessageEvent>().Publish(new Message
-                    {
-                        CreatedDateTime = DateTime.Now,
-                        InformationalMessage = ex.Message,
-                        MessageBoxButton = MessageBoxButton.OK,
-                        MessageBoxImage = MessageBoxImage.Error
-                    });
                     return;
                 }
 
