@@ -476,7 +476,7 @@ namespace BriraTix.Connection
 
             };
 
-            lock (BufferQueue.SyncRoot) BufferQueue.Enqueue(remote);
+            BufferQueue.Enqueue(remote);
         }
 
         public Remote_Answer RemoveItemFromQueue()
