@@ -66,8 +66,8 @@ namespace BriraTix.Webservice.Commands
             try
             {
                 // Automatic course downloads stay off while this command runs. They are switched
-                // back on at 284 when the worker completes normally, or at 341 when a waited-for
-                // automatic update finishes.
+                // back on when the worker completes normally, when a waited-for automatic update
+                // finishes (HandleAutoDownloadComplete), or here when no download starts.
                 autoUpdater = _containerProvider.Resolve<IAutomaticCourseUpdates>();
                 autoUpdater.ExecuteAutomaticCourseDownloads = false;
                 _webViewModel.WebserviceDownloadSubTitle = _sisMsg.getMessage("CheckingManager");
