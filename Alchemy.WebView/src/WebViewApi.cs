@@ -165,7 +165,7 @@ namespace Alchemy.WebView
 
             Runtime.AllowProprietaryMediaFormats();
             // Engine options are global defaults. They affect engines created after this point.
-            Runtime.DefaultEngineOptions.RemoteDebugPort = 1234;
+            Runtime.DefaultEngineOptions.RemoteDebugPort = enableDebugMode ? 1234 : 0;
 
             // required for html2canvas photo generation for certificates
             Runtime.DefaultEngineOptions.DisableGPU = true;

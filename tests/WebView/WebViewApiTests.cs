@@ -80,6 +80,12 @@ public sealed class WebViewApiTests : IDisposable
         Assert.Equal(parsed, _view.FunctionCalls[0].Arguments[2]);
     }
 
+    [Fact]
+    public void The_browser_opens_no_remote_debug_port_outside_debug_mode()
+    {
+        Assert.Equal(0, EO.WebBrowser.Runtime.DefaultEngineOptions.RemoteDebugPort);
+    }
+
     [Theory]
     [InlineData("2.0.0", "1.0.0", "1.0.0")]
     [InlineData("2.1.0", "1.0.0", "1.1.0")]
