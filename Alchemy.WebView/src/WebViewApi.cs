@@ -294,7 +294,7 @@ namespace Alchemy.WebView
 
             if (courseData != null && subLocale != null && isPlaybook)
             {
-                LoadCourseJs(courseData, subLocale);
+                LoadCourseJs(courseData, null);
                 return;
             }
 

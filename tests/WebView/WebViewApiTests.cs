@@ -81,6 +81,19 @@ public sealed class WebViewApiTests : IDisposable
     }
 
     [Fact]
+    public void A_playbook_course_in_memory_with_a_subtitle_locale_is_loaded_without_subtitle_data()
+    {
+        const string data = "{\"code\":\"SB1\"}";
+        _api.LoadCourse("en-US", _dir, _dir, "manifest.xml", data, subLocale: "fr-FR", isPlaybook: true);
+
+        var loaded = _view.FunctionCalls.Single();
+        Assert.Equal("localController.loadCourse", loaded.Function);
+        Assert.Equal(data, loaded.Arguments[2]);
+        Assert.Null(loaded.Arguments[3]);
+        Assert.Equal("fr-FR", loaded.Arguments[25]);
+    }
+
+    [Fact]
     public void The_browser_opens_no_remote_debug_port_outside_debug_mode()
     {
         Assert.Equal(0, EO.WebBrowser.Runtime.DefaultEngineOptions.RemoteDebugPort);
