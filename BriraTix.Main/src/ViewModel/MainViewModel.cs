@@ -547,8 +547,9 @@ namespace BriraTix.Main.ViewModel
                             Port = 587,
                             EnableSsl = true
                         };
+                        // The mail account comes from config, beside the recipient.
                         var basicAuthenticationInfo =
-                            new NetworkCredential("player@mail.example", "<SMTP_PASSWORD>");
+                            new NetworkCredential(_sisConfig.getConfigValue("//startup//email_user"), _sisConfig.getConfigValue("//startup//email_password"));
                         smtpClient.Credentials = basicAuthenticationInfo;
                         smtpClient.DeliveryMethod = SmtpDeliveryMethod.Network;
 
