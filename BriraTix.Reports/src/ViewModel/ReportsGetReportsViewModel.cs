@@ -195,8 +195,20 @@ namespace BriraTix.Reports.ViewModel {
                 Filter     = "Zipped XML Files (*.zip)|*.zip"
             };
 
-            //Create a thread for file access handling
-            Action ma = () => CreateFileContents(dlg);
+            var viewModel = _containerProvider.Resolve<IDownloadZipRecordsViewModel>();
+            //Create a thread for file access handling; the status dialog is told how the zip ended
+            Action ma = () =>
+            {
+                try
+                {
+                    if (CreateFileContents(dlg))
+                        Application.Current.Dispatcher.Invoke(viewModel.SetSuccess);
+                }
+                catch (Exception)
+                {
+                    Application.Current.Dispatcher.Invoke(viewModel.SetFailure);
+                }
+            };
             
             // The new thread opens a WPF dialog, which needs an STA apartment; the default for a
             // new Thread is MTA.
@@ -208,7 +220,6 @@ namespace BriraTix.Reports.ViewModel {
             //Create a popup window telling the user the download has finished
             IRegion region;
 
-            var viewModel = _containerProvider.Resolve<IDownloadZipRecordsViewModel>();
             var reportsDownloadFinishedView = new DownloadZipRecords(viewModel, _containerProvider.Resolve<IQuatetroConfig>());
             // Falls back to the shell region when the child-window region is absent.
             region = _regionManager.Regions.ContainsRegionWithName("CPRegionName") ? _regionManager.Regions["CPRegionName"] : _regionManager.Regions["AlchemyShellCPRegion"];
@@ -220,17 +231,17 @@ namespace BriraTix.Reports.ViewModel {
         }
 
         /// <summary>
-        /// Does nothing if the user cancels or leaves the name empty. An existing zip is deleted
-        /// first, because CreateFromDirectory throws when the target file exists.
+        /// Does nothing and returns false if the user cancels or leaves the name empty. An existing
+        /// zip is deleted first, because CreateFromDirectory throws when the target file exists.
         /// </summary>
-        public void CreateFileContents(SaveFileDialog dlg)
+        public bool CreateFileContents(SaveFileDialog dlg)
         {
             if (dlg.ShowDialog() == true)
             {
                 var xmlPath = Path.GetTempPath() + "UncompressedXMLDownloadResults";
                 var zipPath = dlg.FileName;
                 if (string.IsNullOrEmpty(zipPath))
-                    return;
+                    return false;
                 
                 // Makes sure the temp folder exists, so an empty zip is made when there are no
                 // files rather than an exception.
@@ -238,7 +249,9 @@ namespace BriraTix.Reports.ViewModel {
                 if (File.Exists(zipPath))
                     File.Delete(zipPath);
                 ZipFile.CreateFromDirectory(Path.GetTempPath() + "UncompressedXMLDownloadResults", zipPath);
+                return true;
             }
+            return false;
         }
 
         public void ShowExportReports()
