@@ -126,7 +126,7 @@ namespace BriraTix.Webservice.Commands
                     return;
                 }
 
-                ShowDownloadDialog();
+                if (!ShowDownloadDialog()) return;
                 // An automatic update already owns the connection, so this waits for it.
                 // HandleAutoDownloadComplete starts the download afterwards.
                 if (_containerProvider.Resolve<IAutomaticCourseUpdates>().AutoDownloadWindowInProgress)
@@ -147,7 +147,7 @@ namespace BriraTix.Webservice.Commands
             }
         }
 
-        private void ShowDownloadDialog()
+        private bool ShowDownloadDialog()
         {
             _webViewModel.WebserviceDownloadSubTitle = _sisMsg.getMessage("CheckingManager");
             // && binds tighter than ||. The prompt appears when a proxy and user are set without a
@@ -161,7 +161,7 @@ namespace BriraTix.Webservice.Commands
                 // credentials are entered.
                 _ws.InvokingCommand = _containerProvider.Resolve<IDownloadCoursesAndUsersCommand>();
                 _containerProvider.Resolve<IWebserviceProxyAuthenticationViewCommand>().Execute(null);
-                return;
+                return false;
             }
 
             _lmsStatusVm.CheckNetConnectivity();
@@ -169,7 +169,7 @@ namespace BriraTix.Webservice.Commands
             {
                 _ws.InvokingCommand = _containerProvider.Resolve<IDownloadCoursesAndUsersCommand>();
                 _containerProvider.Resolve<IWebserviceProxyAuthenticationViewCommand>().Execute(null);
-                return;
+                return false;
             }
 
             // Each run starts out successful, and any failing step clears the flag.
@@ -213,6 +213,7 @@ namespace BriraTix.Webservice.Commands
                     _objHideorShowCloseButton.Hide();
                 }));
             }
+            return true;
         }
 
         public void RunDownload()
