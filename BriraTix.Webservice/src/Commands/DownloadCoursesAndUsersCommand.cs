@@ -174,6 +174,7 @@ namespace BriraTix.Webservice.Commands
 
             // Each run starts out successful, and any failing step clears the flag.
             _isDownloadSuccess = true;
+            _canUseAutomaticRestData = false;
             _webViewModel.WebServiceIcon =
                 "/BriraTix.Shell;component/Images/Icons-48/download%20icon-48.png";
             _webViewModel.StatusImage = DownloadSuccessImage;
@@ -328,9 +329,9 @@ namespace BriraTix.Webservice.Commands
 
                 #endregion
 
-                // Set only by HandleAutoDownloadComplete and never cleared, so after an automatic
-                // run this instance only repeats the player checks. The success flag then comes
-                // from the automatic result.
+                // Set by HandleAutoDownloadComplete for the run that waited for it, so that run
+                // only repeats the player checks. The success flag then comes from the automatic
+                // result.
                 if (!_canUseAutomaticRestData)
                 {
                     // 2. User list download / upload
