@@ -47,10 +47,10 @@ namespace BriraTix.Connection
                 {
                     sortedCollection.Add(o.ToString());
                 }
-                // The passed collection is emptied and availableArray is replaced by the sorted
-                // copy, so a caller holding the old collection sees it empty.
+                // The passed collection is refilled from the sorted copy, so a caller holding it
+                // sees the freed number in order.
                 myArr.Clear();
-                availableArray = (sortedCollection);
+                foreach (var o in sortedCollection) myArr.Add(o);
         }
 
         public void deleteItemFromAvailableList(MTObservableCollection<string> myArr, int item)

@@ -115,5 +115,19 @@ namespace BriraTix.Tests.Remotes
             Assert.Equal(254, again.availableArray.Count);
             Assert.Empty(Backups());
         }
+
+        [Fact]
+        public void A_freed_number_shows_in_the_free_list_the_add_screen_holds()
+        {
+            var codes = Load(null);
+            var shown = codes.availableArray;
+            codes.deleteItemFromAvailableList(shown, 3);
+
+            // Freed as the remove screen does.
+            codes.addItemToAvailableList(codes.availableArray, 3);
+
+            Assert.Same(shown, codes.availableArray);
+            Assert.Equal(Enumerable.Range(1, 255).Select(n => n.ToString()), shown);
+        }
     }
 }
