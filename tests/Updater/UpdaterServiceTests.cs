@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Json;
@@ -94,6 +95,24 @@ public class UpdaterServiceTests : IClassFixture<UpdaterServiceFixture>
         Assert.Equal("/s /w /v/qn exited", File.ReadAllText(_f.InstalledMarker).Trim());
         Assert.Equal(100, (await _f.Http.GetFromJsonAsync<ProgressModel>("api/v1/progress")).Percent);
         Assert.False(Directory.Exists(Path.GetDirectoryName(package)));
+    }
+
+    [Fact]
+    public async Task Install_answers_a_problem_when_the_installer_exits_with_an_error()
+    {
+        string installer = Path.Combine(_f.Root, "failing", "setup.exe");
+        Directory.CreateDirectory(Path.GetDirectoryName(installer)!);
+        File.WriteAllText(installer, "#!/bin/sh\nexit 1\n");
+        File.SetUnixFileMode(installer, (UnixFileMode)0b111_101_101);
+        string package = Path.Combine(_f.Root, "install-failing", "Updater", "PlayerZip.zip");
+        Directory.CreateDirectory(Path.GetDirectoryName(package)!);
+        ZipFile.CreateFromDirectory(Path.GetDirectoryName(installer)!, package);
+
+        var response = await _f.Http.PostAsJsonAsync("api/v1/update/install", new InstallRequest { InstallerPath = package });
+
+        Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+        var problem = await response.Content.ReadFromJsonAsync<JsonElement>();
+        Assert.Equal("Installer launch failed", problem.GetProperty("title").GetString());
     }
 
     [Fact]

@@ -1,7 +1,7 @@
 namespace Alchemy.Player.UpdaterService.Application.Interfaces;
 
 /// <summary>
-/// LaunchInstaller returns whether the installer at the path was started.
+/// LaunchInstaller returns whether the installer at the path ran and exited with code 0.
 /// </summary>
 public interface IInstallerService
 {

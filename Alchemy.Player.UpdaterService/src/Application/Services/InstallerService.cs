@@ -220,8 +220,8 @@ namespace Alchemy.Player.UpdaterService.Application.Services
                 process.WaitForExit();
                 _progressService.ReportProgress(80);
 
-                _logger.Log("Installer finished executing.", Category.System, Priority.Normal);
-                return true;
+                _logger.Log($"Installer finished executing with exit code {process.ExitCode}.", Category.System, Priority.Normal);
+                return process.ExitCode == 0;
             }
             catch (Exception ex)
             {
