@@ -80,6 +80,25 @@ public class UpdaterServiceTests : IClassFixture<UpdaterServiceFixture>
     }
 
     [Fact]
+    public async Task Download_refuses_an_update_url_over_plain_http()
+    {
+        string destination = Path.Combine(_f.Root, "refused-http", "PlayerZip.temp");
+        File.WriteAllText(Path.Combine(_f.Cloud.DataFolder, "configs.json"),
+            $"[{{\"id\":\"PLAYER_AUTO_UPDATE_URL\",\"category\":\"player\",\"value\":\"http://{new Uri(_f.Cloud.BaseUrl).Authority}/updates/Player/\"}}]");
+        try
+        {
+            var response = await _f.Http.PostAsJsonAsync("api/v1/update/download", new DownloadRequest { DestinationPath = destination });
+
+            Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+            Assert.Equal("Invalid PLAYER_AUTO_UPDATE_URL configuration url.", (await response.Content.ReadFromJsonAsync<DownloadResponse>()).Message);
+        }
+        finally
+        {
+            _f.WriteConfigs(true);
+        }
+    }
+
+    [Fact]
     public async Task Install_waits_for_the_player_runs_the_installer_reports_100_and_cleans_up()
     {
         string package = Path.Combine(_f.Root, "install", "Updater", "PlayerZip.zip");

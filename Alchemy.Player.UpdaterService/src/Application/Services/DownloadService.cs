@@ -92,7 +92,7 @@ namespace Alchemy.Player.UpdaterService.Application.Services
             string blackboxDefaultInstallerName = _configuration.GetValue<string>("BLACKBOX_AUTO_UPDATE_DEFAULT_INSTALLER_NAME");
 
             if (!Uri.TryCreate(blackboxUrl, UriKind.Absolute, out var baseUri) ||
-                (baseUri.Scheme != Uri.UriSchemeHttps && baseUri.Scheme != Uri.UriSchemeHttp))
+                baseUri.Scheme != Uri.UriSchemeHttps)
             {
                 string blackboxNotValidErrorMsg = $"Malformed BLACKBOX_AUTO_UPDATE_INSTALLER_URL configuration url.";
                 _logger.Log(blackboxNotValidErrorMsg, Category.Exception, Priority.High);
@@ -330,7 +330,7 @@ namespace Alchemy.Player.UpdaterService.Application.Services
             string defaultInstallerName = _configuration.GetValue<string>("PLAYER_AUTO_UPDATE_DEFAULT_INSTALLER_NAME");
 
             if (!Uri.TryCreate(baseUrl, UriKind.Absolute, out var baseUri) ||
-                (baseUri.Scheme != Uri.UriSchemeHttps && baseUri.Scheme != Uri.UriSchemeHttp))
+                baseUri.Scheme != Uri.UriSchemeHttps)
             {
                 return Result.Fail("Invalid PLAYER_AUTO_UPDATE_URL configuration url.");
             }
