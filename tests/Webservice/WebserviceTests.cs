@@ -272,6 +272,18 @@ namespace BriraTix.Tests.Webservice
         }
 
         [Theory]
+        [InlineData("courses.json", "[{\"id\":1,\"code\":\"UABC-en-US\",\"name\":\"No parent\",\"type\":\"alchemy\"}]")]
+        public async Task Course_list_that_cannot_be_stored_is_reported_as_failed(string list, string content)
+        {
+            await using var player = await WebservicePlayer.StartAsync();
+            var calls = CourseListServices(player);
+            player.Cloud.Write(list, content);
+
+            Assert.False(player.Get<IDownloadCourses>().GetCourses());
+            Assert.Equal(0, calls.MenuReloads);
+        }
+
+        [Theory]
         [InlineData("updates/ContentPlayer/Version.txt", "3.2.0", null)]
         [InlineData("updates/missing.zip", null, typeof(System.Net.Http.HttpRequestException))]
         public async Task Course_file_is_downloaded_with_its_progress_or_its_error(string path, string content, Type error)

@@ -272,6 +272,7 @@ namespace BriraTix.Course.Model
             catch (Exception ex)
             {
                 _customLogger.LogException(ex);
+                throw;
             }
         }
     }
