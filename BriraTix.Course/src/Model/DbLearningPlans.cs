@@ -102,9 +102,9 @@ namespace BriraTix.Course.Model
 
             catch (Exception e)
             {
-                // Failures are logged and swallowed, so callers cannot tell whether the refresh
-                // happened.
+                // Failures are logged and passed on, so callers can tell the refresh failed.
                 _customLogger.LogException(e);
+                throw;
             }
 
         }
