@@ -274,6 +274,7 @@ namespace BriraTix.Tests.Webservice
         [Theory]
         [InlineData("courses.json", "[{\"id\":1,\"code\":\"UABC-en-US\",\"name\":\"No parent\",\"type\":\"alchemy\"}]")]
         [InlineData("learning_plans.json", "[{\"id\":4,\"code\":\"LP4\",\"name\":\"No requirements\",\"translated_names\":[]}]")]
+        [InlineData("parent_courses.json", "[{\"id\":3,\"code\":\"P3\",\"name\":\"No translations\"}]")]
         public async Task Course_list_that_cannot_be_stored_is_reported_as_failed(string list, string content)
         {
             await using var player = await WebservicePlayer.StartAsync();

@@ -61,12 +61,13 @@ namespace BriraTix.Course.Model
                 }
 
                 // All parents and their translations are saved in one call; a failure before this
-                // leaves the parent tables empty, and the catch only logs it.
+                // leaves the parent tables empty, and the catch logs it and passes it on.
                 _parentRepository.SaveParents(parentsToSave);
             }
             catch (Exception e)
             {
                 _customLogger.LogException(e);
+                throw;
             }
         }
 
