@@ -125,6 +125,7 @@ public class RemovePlaylistCommand : IRemovePlaylistCommand
             if (playlistName.ToUpper() == "LAST PLAYLIST")
             {
                 _customLogger.LogMessageBox(ReservedPlaylistNameDeleteInformation, Category.Warn, Priority.Low);
+                return;
             }
             else
             {
@@ -148,13 +149,13 @@ public class RemovePlaylistCommand : IRemovePlaylistCommand
                     case MessageBoxResult.No:
                         // On No nothing is removed, and focus returns to the editor.
                         _viewModel.IsFocused = true;
-                        break;
+                        return;
                     default:
-                        break;
+                        return;
                 }
             }
 
-            // Runs after the reserved-name warning and after either dialog answer. Each enrolled
+            // Runs only after the deletion was confirmed with Yes. Each enrolled
             // course is removed one at a time through the remove command. The list is resolved
             // again on every pass because that command shrinks it.
             while (_containerProvider.Resolve<ObservableCollection<IMenuCourseItem>>("CoursesEnrolledList").Any())
