@@ -157,6 +157,7 @@ namespace BriraTix.User.Commands
             }
             catch (Exception exp)
             {
+                CursorChanger.SetCursor(null);
                 _customLogger.LogException(exp);
             }
 
