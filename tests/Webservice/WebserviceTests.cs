@@ -275,6 +275,8 @@ namespace BriraTix.Tests.Webservice
         [InlineData("courses.json", "[{\"id\":1,\"code\":\"UABC-en-US\",\"name\":\"No parent\",\"type\":\"alchemy\"}]")]
         [InlineData("learning_plans.json", "[{\"id\":4,\"code\":\"LP4\",\"name\":\"No requirements\",\"translated_names\":[]}]")]
         [InlineData("parent_courses.json", "[{\"id\":3,\"code\":\"P3\",\"name\":\"No translations\"}]")]
+        [InlineData("tests.json", "[{\"id\":5,\"passing_percent\":80,\"question_sections\":[{\"questions\":[]}]}]")]
+        [InlineData("evaluations.json", "[{\"id\":6,\"question_sections\":[{\"questions\":[]}]}]")]
         public async Task Course_list_that_cannot_be_stored_is_reported_as_failed(string list, string content)
         {
             await using var player = await WebservicePlayer.StartAsync();

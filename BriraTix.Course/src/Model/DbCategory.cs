@@ -26,8 +26,8 @@ namespace BriraTix.Course.Model
         }
 
         /// <summary>
-        /// Replaces all stored categories and their translations with the service's list; on any
-        /// exception it is logged and the store may be left emptied.
+        /// Replaces all stored categories and their translations with the service's list; any
+        /// exception is logged and passed on, and the store may be left emptied.
         /// </summary>
         public void SaveToDb(IEnumerable<ICategory> categoriesFromRestApi)
         {
@@ -72,6 +72,7 @@ namespace BriraTix.Course.Model
             catch (Exception ex)
             {
                 _customLogger.LogException(ex);
+                throw;
             }
         }
 

@@ -85,13 +85,14 @@ namespace BriraTix.Course.Model
                         }
                     }
                 }
-                // Saved in one call; any exception is logged and nothing from this batch is
-                // stored.
+                // Saved in one call; any exception is logged, nothing from this batch is
+                // stored, and the exception is passed on.
                 _testRepository.SaveTests(testList);
             }
             catch (Exception ex)
             {
                 _customLogger.LogException(ex);
+                throw;
             }
         }
     }

@@ -86,11 +86,11 @@ namespace BriraTix.Course.Model
 
                     tests.Add(test);
                 }
-                // Saved only after every test converts; any exception is logged and nothing from
-                // this batch is saved.
+                // Saved only after every test converts; any exception is logged, nothing from
+                // this batch is saved, and the exception is passed on.
                 _testRepository.SaveTests(tests);
             }
-            catch (Exception e) { _customLogger.LogException(e); }
+            catch (Exception e) { _customLogger.LogException(e); throw; }
         }
     }
 }
