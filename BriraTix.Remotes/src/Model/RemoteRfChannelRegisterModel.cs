@@ -44,6 +44,7 @@ public class RemoteRfChannelRegisterModel : IRemoteRfChannelRegisterModel
         _remoteobj = containerProvider.Resolve<IRemotesModel>();
         _message = containerProvider.Resolve<IMessages>();
         _customLogger = containerProvider.Resolve<ICustomLogger>();
+        _displayData = containerProvider.Resolve<DisplayData>("DisplayDataRfChannel");
     }
 
     public string RemoteIdentifyExceptionCaught
@@ -61,10 +62,6 @@ public class RemoteRfChannelRegisterModel : IRemoteRfChannelRegisterModel
         get { return _remoteIdentifyInvalidOperationText ?? (_remoteIdentifyInvalidOperationText = _message.getMessage("ConnectionInvalidOperationException")); }
     }
 
-    /// <summary>
-    /// _displayData is never assigned in this class, so the RemoteList line below throws and is
-    /// caught and logged.
-    /// </summary>
     public void AddStartBinding()
     {
         try
