@@ -237,15 +237,16 @@ namespace BriraTix.Remotes.Model
                 if (_connectionobj.SerialObject.GetBufferQueue.Count <= 0)
                     _connectionobj.SerialObject.SingleSetOffOtherRemotes();
                 // Blocks the timer thread for 2.5 s before reading resumes; no poll runs during
-                // this wait.
+                // this wait. RegisterClose_Click run meanwhile has cleared TimerOn; reading and
+                // binding then stay off.
                 System.Threading.Thread.Sleep(2500);
-                _connectionobj.SerialObject.Read_Port = true;
+                if (TimerOn) _connectionobj.SerialObject.Read_Port = true;
                 Console.WriteLine(RemoteAddReadPortText, _connectionobj.SerialObject.Read_Port);
                 _connectionobj.SerialObject.ProcessInProgress = false;
                 _connectionobj.SerialObject.CurrentRemote = string.Empty;
                 _objtestchannelVm.IsAnsweredEnabled = true;
                 // Binding is restarted so the next remote can register.
-                StartBinding();
+                if (TimerOn) StartBinding();
                 Stage = "Waiting";
                 BsNextCommand = "";
 
