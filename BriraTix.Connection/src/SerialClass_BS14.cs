@@ -998,7 +998,9 @@ namespace BriraTix.Connection
 
             Console.WriteLine(DateTime.Now.TimeOfDay.ToString() + ": WriteReadCommand Wait Time:" + waittime.ToString());
             Thread.Sleep(waittime);
-            byte[] readBuffer = ReadCommandResponse();
+            // With reading on, the reply and any remote frames are left to DataReceived, which
+            // queues the remotes' frames; reading them here would drop them.
+            byte[] readBuffer = Read_Port ? new byte[0] : ReadCommandResponse();
             IsBaseStationBusy = false;
             return readBuffer;
         }
