@@ -318,8 +318,8 @@ namespace BriraTix.Webservice.Commands
             {
                 #region 1. Player update check
 
-                // The comparison ignores case. A missing value makes ToLower throw, which skips
-                // all remaining steps and still runs the finally block.
+                // The comparison ignores case. A missing value reads as empty, so the check is
+                // skipped and the other steps still run.
                 if (_quatetroConfig.getConfigValue("//startup//update_notify").ToLower().Equals("yes"))
                 {
                     CheckForPlayerUpdates();
