@@ -132,6 +132,7 @@ namespace BriraTix.Tests.Core
         [InlineData("https://updates.example/quatetro/player/", "https://updates.example/quatetro")]
         [InlineData("https://updates.example/quatetro/", "https://updates.example/quatetro/")]
         [InlineData("", null)]
+        [InlineData("http://updates.example/quatetro/Player", null)]
         public void The_update_host_is_the_player_update_tunable_without_its_Player_folder(string tunable, string expected)
         {
             var config = new MemoryConfig();

@@ -15,6 +15,7 @@ using BriraTix.Core.Service;
 using BriraTix.Shell.Model;
 using BriraTix.Tests.Core;
 using BriraTix.Tests.Data;
+using BriraTix.Tests.Webservice;
 using Alchemy.Player.Infrastructure.Dapper;
 using Microsoft.Data.Sqlite;
 using Prism.Events;
@@ -242,23 +243,21 @@ namespace BriraTix.Tests.Shell
         [InlineData("9.1.0", false, false)]
         [InlineData("8.4.0", true, false)]
         [InlineData(null, true, false)]
-        public void The_update_check_tells_the_views_of_a_later_player_once_its_release_notes_are_in(string served, bool md5Matches, bool told)
+        public async Task The_update_check_tells_the_views_of_a_later_player_once_its_release_notes_are_in(string served, bool md5Matches, bool told)
         {
             const string notes = "<whatsnew><en-us>Hello</en-us><en-us>New</en-us><en-us>Features</en-us></whatsnew>";
             var md5 = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(md5Matches ? notes : notes + " "))).ToLowerInvariant();
-            using var host = new FileHost(new Dictionary<string, string>
-            {
-                ["/updates/Player/Version.txt"] = served,
-                ["/updates/Player/WhatsNew.xml"] = notes,
-                ["/updates/Player/WhatsNew.xml.md5"] = md5,
-            });
+            await using var host = await PlayerCloud.StartAsync();
+            if (served != null) host.Write("updates/Player/Version.txt", served);
+            host.Write("updates/Player/WhatsNew.xml", notes);
+            host.Write("updates/Player/WhatsNew.xml.md5", md5);
             var pending = Path.Combine(DownloadService.PENDING_PATH, "Player");
             if (Directory.Exists(DownloadService.PENDING_PATH)) Directory.Delete(DownloadService.PENDING_PATH, true);
             try
             {
                 var logger = new RecordingLogger();
                 var rest = new TunableRestService();
-                if (served != null) rest.Tunables[UpdateMetadataService.PLAYER_AUTO_UPDATE_URL] = host.BaseUrl + "updates/Player";
+                if (served != null) rest.Tunables[UpdateMetadataService.PLAYER_AUTO_UPDATE_URL] = host.Server.BaseUrl + "updates/Player";
                 var downloads = new DownloadService(logger);
                 var config = new MemoryConfig();
                 var events = new EventAggregator();

@@ -68,9 +68,9 @@ namespace BriraTix.Webservice.Services
                 }
 
                 var autoUpdateUrl = _restService.GetTunable(AutoUpdateUrlTunable);
-                if (string.IsNullOrEmpty(autoUpdateUrl))
+                if (string.IsNullOrEmpty(autoUpdateUrl) || !autoUpdateUrl.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
                 {
-                    _customLogger.Log("Content Player: no " + AutoUpdateUrlTunable + " from the server", Category.Info, Priority.Medium);
+                    _customLogger.Log("Content Player: no https " + AutoUpdateUrlTunable + " from the server", Category.Info, Priority.Medium);
                     return installed;
                 }
 

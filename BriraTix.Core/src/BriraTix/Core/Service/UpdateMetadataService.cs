@@ -32,7 +32,7 @@ public class UpdateMetadataService : IUpdateMetadataService
   public string GetBaseUrl()
   {
     var urlForPlayer = GetTunable(PLAYER_AUTO_UPDATE_URL);
-    if (string.IsNullOrEmpty(urlForPlayer))
+    if (string.IsNullOrEmpty(urlForPlayer) || !urlForPlayer.StartsWith("https://", System.StringComparison.OrdinalIgnoreCase))
     {
       return null;
     }
