@@ -137,6 +137,7 @@ namespace BriraTix.Tests.Webservice
             container.RegisterInstance(typeof(IXmlLinq), new XmlLinqIO(player.Db.Logger, new DisabledDataEncryptionService()));
             container.Register<IGatherAnalyticsService>(() => new GatherAnalyticsService(player.Db.Logger));
             container.Register(typeof(IRestService), typeof(RestService));
+            container.Register(typeof(IUpdateMetadataService), typeof(UpdateMetadataService));
             new MessageFileModule().RegisterTypes(container);
             new ZipModule().RegisterTypes(container);
             ContainerLocator.SetContainerExtension(() => container);

@@ -165,7 +165,7 @@ namespace BriraTix.Webservice.Module
             // the service is first requested, so they may come from modules that load after this
             // one. Each request builds a new instance.
             containerRegistry.Register<IDownloadContentPlayer>(() => new DownloadContentPlayer(
-                ContainerLocator.Container.Resolve<IRestService>(),
+                ContainerLocator.Container.Resolve<IUpdateMetadataService>(),
                 ContainerLocator.Container.Resolve<ICustomLogger>(),
                 ContainerLocator.Container.Resolve<IQuatetroConfig>(),
                 ContainerLocator.Container.Resolve<IMessages>(),

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Net.Http;
 using System.Security.Cryptography;
-using System.Text.RegularExpressions;
 using BriraTix.Core.Events;
 using BriraTix.Core.Interface;
 using Prism.Events;
@@ -14,30 +13,29 @@ namespace BriraTix.Webservice.Services
     /// Keeps the content player (the course player in COURSEPLAYER beside the settings file) at the
     /// server's version. The files sit on the update host next to the player's own updates, as the
     /// Blackbox ones do: &lt;base&gt;/ContentPlayer/Version.txt, ContentPlayer.zip and its .md5,
-    /// the base being the PLAYER_AUTO_UPDATE_URL tunable without its "/Player" end.
+    /// the base being the update host that IUpdateMetadataService gives (the PLAYER_AUTO_UPDATE_URL
+    /// tunable without its "/Player" end, https only).
     /// </summary>
     public class DownloadContentPlayer : IDownloadContentPlayer
     {
-        private const string AutoUpdateUrlTunable = "PLAYER_AUTO_UPDATE_URL";
         private const string UrlPath = "ContentPlayer";
         private const string VersionFileName = "Version.txt";
         private const string ZipFileName = "ContentPlayer.zip";
         private const string Md5FileName = "ContentPlayer.zip.md5";
         private const string ContentPlayerFolder = "COURSEPLAYER";
         private const string VersionSetting = "//training_module//course_player_version";
-        private static readonly Regex RgxStripPlayerFromEnd = new Regex("/Player/?$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
         private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromMinutes(30) };
-        private readonly IRestService _restService;
+        private readonly IUpdateMetadataService _updateMetadataService;
         private readonly ICustomLogger _customLogger;
         private readonly IQuatetroConfig _quatetroConfig;
         private readonly IMessages _messages;
         private readonly IUnCompressContentPlayer _unCompressContentPlayer;
         private readonly IEventAggregator _eventAggregator;
 
-        public DownloadContentPlayer(IRestService restService, ICustomLogger customLogger, IQuatetroConfig quatetroConfig,
+        public DownloadContentPlayer(IUpdateMetadataService updateMetadataService, ICustomLogger customLogger, IQuatetroConfig quatetroConfig,
             IMessages messages, IUnCompressContentPlayer unCompressContentPlayer, IEventAggregator eventAggregator)
         {
-            _restService = restService;
+            _updateMetadataService = updateMetadataService;
             _customLogger = customLogger;
             _quatetroConfig = quatetroConfig;
             _messages = messages;
@@ -62,19 +60,14 @@ namespace BriraTix.Webservice.Services
             var downloading = false;
             try
             {
-                if (!_restService.CreateClient(_quatetroConfig.getConfigValue("//webservices//rest_url")))
+                var updateHost = _updateMetadataService.GetBaseUrl();
+                if (updateHost == null)
                 {
+                    _customLogger.Log("Content Player: no https update host from the server", Category.Info, Priority.Medium);
                     return installed;
                 }
 
-                var autoUpdateUrl = _restService.GetTunable(AutoUpdateUrlTunable);
-                if (string.IsNullOrEmpty(autoUpdateUrl) || !autoUpdateUrl.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
-                {
-                    _customLogger.Log("Content Player: no https " + AutoUpdateUrlTunable + " from the server", Category.Info, Priority.Medium);
-                    return installed;
-                }
-
-                var baseUrl = RgxStripPlayerFromEnd.Replace(autoUpdateUrl, "").TrimEnd('/') + "/" + UrlPath + "/";
+                var baseUrl = updateHost.TrimEnd('/') + "/" + UrlPath + "/";
                 var version = Client.GetStringAsync(baseUrl + VersionFileName).GetAwaiter().GetResult().Trim();
                 if (version.Length == 0 || string.Equals(version, installed, StringComparison.OrdinalIgnoreCase))
                 {
