@@ -326,8 +326,8 @@ namespace BriraTix.Remotes.Model
         }
 
         /// <summary>
-        /// Must run on the UI thread. The close-blocking hook is installed only when the window
-        /// already has an HwndSource, that is, once it has been shown.
+        /// Must run on the UI thread. The close-blocking hook is installed once, only when the window
+        /// already has an HwndSource, that is, once it has been shown; later calls reuse it.
         /// </summary>
         private void DisableWindowClosing()
         {
@@ -338,8 +338,11 @@ namespace BriraTix.Remotes.Model
 
             if (_hwndSource != null)
             {
-                _objDisableClosing = new WindowDisableCloseButton();
-                _hwndSource.AddHook(_objDisableClosing.HwndSourceHook);
+                if (_objDisableClosing == null)
+                {
+                    _objDisableClosing = new WindowDisableCloseButton();
+                    _hwndSource.AddHook(_objDisableClosing.HwndSourceHook);
+                }
                 _objDisableClosing.allowClosing = false;
             }
         }
