@@ -265,9 +265,13 @@ namespace BriraTix.Reports.ViewModel {
             if(path == null)
                 return;
 
-            // The export runs without being awaited, and any exception from it is not observed
-            // here; the progress dialog below opens at the same time.
-            Task.Factory.StartNew(() => ExportReport(path));
+            // The export runs without being awaited; the progress dialog below opens at the same
+            // time. If the export fails, the dialog is closed and the error is shown.
+            Task.Factory.StartNew(() => ExportReport(path)).ContinueWith(t => Application.Current.Dispatcher.Invoke(() =>
+            {
+                OnClose();
+                MessageBox.Show(t.Exception!.GetBaseException().Message, _messages.getMessage("ErrorOccurred"));
+            }), TaskContinuationOptions.OnlyOnFaulted);
 
             if(_regionManager.Regions.ContainsRegionWithName("CPRegionName")){
                 var viewModel = _containerProvider.Resolve<IReportsGetDBDataViewModel>();
